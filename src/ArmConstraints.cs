@@ -1,0 +1,4 @@
+public enum ArmConstraints
+{
+    RightArm, LeftArm
+}

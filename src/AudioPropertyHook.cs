@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public struct AudioPropertyHook 
+{
+    public PropertyName audioProperty;
+    public string fmodParameterName;
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace CALRIVAN.DeferredDecals
+{
+    [Flags]
+    public enum DecalFeature
+    {
+        Diffuse = 1,
+        Normal = 2,
+        Smoothness = 4,
+        Emission = 8
+    }
+}

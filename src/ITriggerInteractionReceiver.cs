@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface ITriggerInteractionReceiver
+{
+	void OnEnteredTrigger(TriggerEventSender sender);
+	void OnExitedTrigger(TriggerEventSender sender);
+}

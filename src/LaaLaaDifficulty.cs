@@ -1,0 +1,6 @@
+public enum LaaLaaDifficulty
+{
+    Disable,
+    Enable
+       
+}

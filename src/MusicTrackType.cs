@@ -1,0 +1,5 @@
+public enum MusicTrackType
+{
+	Ambient,
+	Chase
+}

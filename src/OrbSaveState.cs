@@ -1,0 +1,5 @@
+internal struct OrbSaveState
+{
+	public MagicOrb.State s;
+	public bool enabled;
+}

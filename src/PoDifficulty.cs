@@ -1,0 +1,5 @@
+public enum PoDifficulty
+{
+    Disable,
+    Enable
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ReorderWindow : MonoBehaviour
+{
+    private void OnEnable()
+    {
+        FindObjectOfType<PCOverlay>().BringToFront(this);
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace SysaNex
+{
+    public enum AnimationEventType
+    {
+        OneShot,
+        Enter,
+        Exit
+    }
+}

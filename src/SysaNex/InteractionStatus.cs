@@ -1,0 +1,9 @@
+namespace SysaNex
+{
+    public enum InteractionStatus
+    {
+        Done,
+        InProgress,
+        CancelHold
+    }
+}

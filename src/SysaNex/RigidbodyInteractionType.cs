@@ -1,0 +1,12 @@
+using Unity.Burst;
+using UnityEngine;
+
+namespace SysaNex
+{
+    public enum RigidbodyInteractionType
+    {
+        None,
+        Kinematic,
+        SimulatedDynamic
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public struct TerrainSurface
+{
+	public string m_LayerName;
+	public Sounds m_Sound;
+}

@@ -1,0 +1,8 @@
+public enum TrapState
+{
+	Closed,
+	Armed,
+	ArmedByPlayer,
+	Bunny,
+	Jumpscare
+}

@@ -1,0 +1,5 @@
+internal enum VersusObjective
+{
+	Counter,
+	KillHim
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.Scripting;
+
+public enum ZeroFullScreenMode
+{
+	Exclusive,
+	Borderless,
+	Windowed
+}
