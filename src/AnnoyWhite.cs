@@ -57,7 +57,7 @@ public class AnnoyWhite : Interactable
                     completedObjective = true;
                     _dialogueWall.SetActive(false);
 
-                    if (STR.GameState.gameplay.level == STR.GameLevel.MainlandDay)
+                    if (STR.GameState.gameplay.level == GameLevel.MainlandDay)
                     {
                         FindObjectOfType<DayQuestLine>().OnFoundWhite();
                         _afterDialogueTrigger.SetActive(true);
@@ -144,7 +144,7 @@ public class AnnoyWhite : Interactable
 
         // After more than 42 knocks, outside MainlandDay, the _hm objects are turned off. This
         // repeats on every later knock.
-        if(knocksCount > 42 && STR.GameState.gameplay.level != STR.GameLevel.MainlandDay)
+        if(knocksCount > 42 && STR.GameState.gameplay.level != GameLevel.MainlandDay)
         {
             for(int i = 0; i < _hm.Length; i++)
             {

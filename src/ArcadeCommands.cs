@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 static class ArcadeCommands
 {
-    [ConsoleMethod("win", "", ignoreCheats: true)]
+    [ConsoleMethod("win", "", isCheat: false)]
     public static void win()
     {
         ArcadeQuest arcadeQuest = GameObject.FindObjectOfType<ArcadeQuest>();
@@ -35,7 +35,7 @@ static class ArcadeCommands
         }
     }
 
-    [ConsoleMethod("atime", "", ignoreCheats: true)]
+    [ConsoleMethod("atime", "", isCheat: false)]
     public static void SetArcadeTime(float time)
     {
         GameAnalytics.instance.timeStartedRecording = Time.timeAsDouble - time;

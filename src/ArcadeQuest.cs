@@ -63,10 +63,10 @@ public class ArcadeQuest : MonoBehaviour
         activeTimeOfDay = arcadeState.timeOfDay;
         activeDifficulty = arcadeState.tinkyDifficulty;
 
-        if (arcadeState.poDifficulty == PoDifficulty.Off)
+        if (arcadeState.poDifficulty == PoDifficulty.Disable)
             _po.gameObject.SetActive(false);
 
-        if (arcadeState.laaLaaDifficulty == LaaLaaDifficulty.Off)
+        if (arcadeState.laaLaaDifficulty == LaaLaaDifficulty.Disable)
             _laaLaa.gameObject.SetActive(false);
         else
             _laaLaa.m_MaxSpawnCount = (int)arcadeState.laaLaaDifficulty;
@@ -89,7 +89,7 @@ public class ArcadeQuest : MonoBehaviour
 
         // Runs after the Demon branch. In Demon mode it also sets a difficulty on the regular
         // Tinky, which is already inactive.
-        if (arcadeState.tinkyDifficulty == TinkyDifficulty.Off)
+        if (arcadeState.tinkyDifficulty == TinkyDifficulty.Disable)
             _tinky.gameObject.SetActive(false);
         else
             _tinky.SetDifficultyLevel((int)arcadeState.tinkyDifficulty);
@@ -98,9 +98,9 @@ public class ArcadeQuest : MonoBehaviour
 
         // Sergei only appears when every other enemy is off, so a run always has at least one
         // enemy.
-        if (arcadeState.poDifficulty == PoDifficulty.Off && 
-            arcadeState.laaLaaDifficulty == LaaLaaDifficulty.Off && 
-            arcadeState.tinkyDifficulty == TinkyDifficulty.Off)
+        if (arcadeState.poDifficulty == PoDifficulty.Disable && 
+            arcadeState.laaLaaDifficulty == LaaLaaDifficulty.Disable && 
+            arcadeState.tinkyDifficulty == TinkyDifficulty.Disable)
             _sergei.gameObject.SetActive(true);
 
         int randomSpawnNumber = UnityEngine.Random.Range(0, _playerSpawnPoints.Length);
@@ -258,11 +258,11 @@ public class ArcadeQuest : MonoBehaviour
     /// <summary>
     /// Any TimeOfDay value outside the three known ones throws.
     /// </summary>
-    private static STR.GameLevel TimeOfDayToGameLevel(TimeOfDay day) {
+    private static GameLevel TimeOfDayToGameLevel(TimeOfDay day) {
         switch(day) {
-            case TimeOfDay.Day: return STR.GameLevel.ArcadeDay;
-            case TimeOfDay.Dusk: return STR.GameLevel.ArcadeDusk;
-            case TimeOfDay.Night: return STR.GameLevel.ArcadeNight;
+            case TimeOfDay.Day: return GameLevel.ArcadeDay;
+            case TimeOfDay.Dusk: return GameLevel.ArcadeDusk;
+            case TimeOfDay.Night: return GameLevel.ArcadeNight;
             default: throw new ArgumentOutOfRangeException(nameof(day), day, null);
         }
     }

@@ -211,9 +211,9 @@ public class ArcadeScoringGUI : MonoBehaviour
                 _bestTime.Value = (float)report.totalTime;
                 GameState.gameplay.arcade.bestTime.At(report.custardCount) = report.totalTime;
             }
-            if (report.difficulty >= CutsceneLogic.Difficulty.Hard && report.custardCount >= 7)
+            if (report.difficulty >= TinkyDifficulty.Hard && report.custardCount >= 7)
                 GameState.gameplay.arcade.achievements |= ArcadeAchievement.HighDifficulty;
-            if (report.difficulty >= CutsceneLogic.Difficulty.Nightmare && report.custardCount >= 8)
+            if (report.difficulty >= TinkyDifficulty.Demon && report.custardCount >= 8)
                 GameState.gameplay.arcade.achievements |= ArcadeAchievement.DemonDifficulty;
 
             // A total of -1000 or below grants both negative-score achievements.

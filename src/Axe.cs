@@ -6,7 +6,6 @@ using SysaNex;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Timeline;
-using SysaNex.Flags;
 using System;
 
 public class Axe : Item, IAnimatorEventReciever
@@ -42,7 +41,7 @@ public class Axe : Item, IAnimatorEventReciever
 
     public override void EquipmentUpdate(EquipmentItemEvent evt)
     {
-        if (evt == EquipmentItemEvent.Tick)
+        if (evt == EquipmentItemEvent.Equipped)
         {
             if (InputManager.Instance.PressingLMB)
             {

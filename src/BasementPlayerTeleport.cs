@@ -1,4 +1,5 @@
 using UnityEngine;
+using SysaNex;
 
 public class BasementPlayerTeleport : MonoBehaviour
 {

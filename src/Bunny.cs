@@ -26,9 +26,9 @@ public class Bunny : Interactable
 
     public override string GetDescription(bool justSelected)
 	{
-		// Forest and Dusk use the day text; every other chapter falls through to the night text.
+		// Day and Dusk use the day text; every other chapter falls through to the night text.
 		GameStoryChapter chapter = (GameStoryChapter)GameState.gameplay.chapter;
-		if (chapter == GameStoryChapter.Forest || chapter == GameStoryChapter.Dusk)
+		if (chapter == GameStoryChapter.Day || chapter == GameStoryChapter.Dusk)
 		{
 			return _description.ReadLocalized();
 		}
@@ -58,7 +58,7 @@ public class Bunny : Interactable
         {
             var trap = GetComponentInParent<Trap>();
             if (trap)
-                trap.BreakFree();
+                trap.BreakFree(null);
 
             // Only a Tinky in the AFK state gets the extra 20 seconds; other states are left
             // alone.

@@ -1,6 +1,3 @@
-using Managers;
-using Player;
-
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
@@ -58,17 +55,17 @@ public class Clawy : MonoBehaviour
         }
 
         // Always faces the player while waiting.
-        Quaternion rotation = Quaternion.LookRotation(Player.Player.Instance.transform.position - transform.position);
+        Quaternion rotation = Quaternion.LookRotation(Player.Instance.transform.position - transform.position);
         transform.rotation = rotation;
 
 
-        float dot = Vector3.Dot((transform.position - Player.Player.Instance.transform.position).normalized, Player.Player.Instance.transform.forward);
-        float distance = Vector3.Distance(Player.Player.Instance.transform.position, transform.position);
-        Vector3 direction = transform.position - Player.Player.Instance.transform.position;
+        float dot = Vector3.Dot((transform.position - Player.Instance.transform.position).normalized, Player.Instance.transform.forward);
+        float distance = Vector3.Distance(Player.Instance.transform.position, transform.position);
+        Vector3 direction = transform.position - Player.Instance.transform.position;
 
         // Triggers when within _glitchDistance, or when inside the view cone and no collider lies
         // between camera and apparition. With 35 degrees the cone needs dot >= about 0.82.
-        if (distance <= _glitchDistance || (dot >= Mathf.Cos(_glitchAngle * Mathf.Deg2Rad) && !Physics.Raycast(Player.Player.Instance.Camera.transform.position, direction, distance)))
+        if (distance <= _glitchDistance || (dot >= Mathf.Cos(_glitchAngle * Mathf.Deg2Rad) && !Physics.Raycast(Player.Instance.Camera.transform.position, direction, distance)))
         {
             glitchTime = _glitchDuration;
             _glitchVolume.SetActive(true);

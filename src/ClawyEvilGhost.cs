@@ -1,4 +1,3 @@
-using SysaNex.Tweening;
 using System;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;

@@ -5,7 +5,6 @@ using STR;
 using STR.AI2;
 using UnityEngine;
 using UnityEngine.AI;
-using STR.EditorUtilities;
 using UnityEngine.UI;
 using UnityEngine.Timeline;
 using Cysharp.Threading.Tasks;
@@ -657,7 +656,7 @@ public class CollectAI : CoreAI, IDamageable
 }
 internal static class VersusCommmands
 {
-    [SysaNex.Debugging.ConsoleMethod("damwhin", "", awakeOnly: true)]
+    [SysaNex.Debugging.ConsoleMethod("damwhin", "")]
     public static void DamageWhinky()
     {
         GameObject.FindObjectOfType<CollectAI>().Damage(DamageSource.Player);

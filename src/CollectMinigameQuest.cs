@@ -278,6 +278,6 @@ public class CollectMinigameQuest : MonoBehaviour
             await UniTask.WaitForEndOfFrame();
         }
         ScreenOverlay.FadeIn(0);
-        await STR.GameSceneManager.LoadScenesWithFade(STR.GameLevel.MainlandVersus, 0, 0.5f);
+        await STR.GameSceneManager.LoadScenesWithFade(GameLevel.MainlandVersus, 0, 0.5f);
     }
 }

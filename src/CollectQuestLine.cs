@@ -3,7 +3,6 @@ using Cysharp.Threading.Tasks;
 using FMODUnity;
 using SysaNex.CoreAI;
 using PrimeTween;
-using STR.Global.Helpers;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -13,7 +12,7 @@ using UnityEngine.Events;
 /// </summary>
 public class CollectQuestLine : MonoBehaviour
 {
-	public STR.GameLevel _nextLevel = STR.GameLevel.MinigameGreenRedLight;
+	public GameLevel _nextLevel = GameLevel.MinigameGreenRedLight;
 	public float _datamoshOffTime = 0.2f;
 	private int custardsCollected;
 	public STR.FloatRange _tinkyAfkAfterCollect = new(30, 60);
@@ -76,7 +75,7 @@ public class CollectQuestLine : MonoBehaviour
 	/// <summary>
 	/// Static, so it keeps running after this object is destroyed by the scene load it starts.
 	/// </summary>
-	private static async UniTask FinishNightCollectSequence(STR.GameLevel nextLevel, float noUpdateTime)
+	private static async UniTask FinishNightCollectSequence(GameLevel nextLevel, float noUpdateTime)
 	{
 		using var _ = GameTime.PauseBlockScope();
 

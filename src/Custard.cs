@@ -37,7 +37,7 @@ public class Custard : Interactable
 		base.Update();
 
 		// Reapplied every frame so the hold time follows possession changes as they happen.
-		if (possesed != CustardPossesedFlags.None)
+		if (possesed != 0)
 		{
 			m_HoldDuration = _possesedInteractTime;
 		}
@@ -71,7 +71,7 @@ public class Custard : Interactable
 		OnCollected?.Invoke(this);
 		Remove();
 
-		if (_ghost != null && _ghost.state == PoGhostState.Following)
+		if (_ghost != null && _ghost.state == PoPropHuntGhost.State.GuardCustard)
 		{
 			// Only triggered when the ghost is following at the moment of collection.
 			RemoveWall().Forget();

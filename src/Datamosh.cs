@@ -47,6 +47,15 @@ public class Datamosh : MonoBehaviour
         set => fadeOut = value;
     }
 
+    /// <summary>
+    /// Effect strength, 1 at full and 0 faded out: the inverse of effectTransparency.
+    /// </summary>
+    public float Opacity
+    {
+        get => 1f - effectTransparency;
+        set => effectTransparency = Mathf.Clamp01(1f - value);
+    }
+
     private void Awake()
     {
         cmd = new CommandBuffer { name = "Datamosh" };

@@ -8,7 +8,7 @@ using UnityEngine.Events;
 /// </summary>
 public class DatamoshCoroutine : MonoBehaviour
 {
-	public Damosh m_DatamoshScript;
+	public Datamosh m_DatamoshScript;
 
 	public static DatamoshCoroutine Instance;
 

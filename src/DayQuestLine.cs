@@ -1,7 +1,6 @@
 using SysaNex.CoreAI;
 using UnityEngine;
 using STR;
-using STR.Global.Helpers;
 
 /// <summary>
 /// Drives the day search objectives and sets the creature's idle time and difficulty as notes are

@@ -312,7 +312,7 @@ public class DeathScreenGUI : MonoBehaviour
         numSelectedIndices = 0;
         for (int i = 0; i < _hints.Length; ++i)
         {
-            if ((_hints[i].flags & flags) != HintConditionFlags.None)
+            if ((_hints[i].flags & flags) != 0)
             {
                 selectedHintIndices[numSelectedIndices] = (byte)i;
                 ++numSelectedIndices;
@@ -327,7 +327,7 @@ public class DeathScreenGUI : MonoBehaviour
         bool isNightmare = (GameLevelUtility.IsArcade(ineedtogohomeandmaybetestthisinbuild) ||
             ineedtogohomeandmaybetestthisinbuild == GameLevel.MainlandNightCollect);
 
-        HintConditionFlags conditionFlags = HintConditionFlags.None;
+        HintConditionFlags conditionFlags = 0;
 
         // Stack buffer sized to the hint count; a very large array could overflow the stack.
         Span<byte> selectedHintIndices = stackalloc byte[_hints.Length];
@@ -365,7 +365,7 @@ public class DeathScreenGUI : MonoBehaviour
             }
         }
 
-        if (conditionFlags == HintConditionFlags.None)
+        if (conditionFlags == 0)
         {
             conditionFlags = HintConditionFlags.Normal;
 
@@ -450,7 +450,7 @@ public class DeathScreenGUI : MonoBehaviour
     private async UniTask RestartRoutine()
     {
         // Hide is delayed by one second so the screen stays up until the fade covers it.
-        GameSceneManager.LoadScenesWithFade(GameSceneManager.GetOpenedScenes()).Forget();
+        GameSceneManager.LoadScenesWithFade(GameSceneManager.GetOpenedScenes(), SceneLoadFlags.None).Forget();
         await UniTask.Delay(TimeSpan.FromSeconds(1.0));
         Hide();
     }

@@ -1,4 +1,3 @@
-using Interactions;
 using UnityEngine;
 
 /// <summary>

@@ -57,7 +57,7 @@ public class Diary : Item
 
     public override void EquipmentUpdate(EquipmentItemEvent evt)
     {
-        if (evt == EquipmentItemEvent.Tick)
+        if (evt == EquipmentItemEvent.Equipped)
         {
             HealthGUI.PingHealth();
         }
@@ -74,9 +74,9 @@ public class Diary : Item
         {
             var objective = m_ObjectivesSource.objectives[i];
 
-            // Locked objectives are left out; completed ones are struck through with TextMeshPro
+            // Unset objectives are left out; completed ones are struck through with TextMeshPro
             // <s> tags.
-            if (objective.state != CampaignObjective.State.Locked)
+            if (objective.state != CampaignObjective.State.None)
             {
                 if (objective.state == CampaignObjective.State.Completed)
                     _objectiveTextBuilder.Append("<s>");

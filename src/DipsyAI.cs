@@ -116,7 +116,7 @@ public class DipsyAI : Interactable
 	{
 		// The bunny is taken from the inventory before the cap is checked, so a fourth bunny is
 		// consumed with no reward.
-		if (Player.Instance.Inventory.TakeBunny())
+		if (Player.Instance.Inventory.TakeBunny(true))
 		{
 			if (bunniesAmount >= 3)
 			{
@@ -139,7 +139,7 @@ public class DipsyAI : Interactable
 				// True for the first two bunnies, false once the count reaches 3.
 				bool isFirst = bunniesAmount < 3;
 
-				ScreamerManager.Instance.PlaySpecialScreamer(isFirst ? Screamer.DipsyHappy1 : Screamer.DipsyHappy2);
+				ScreamerManager.Instance.PlaySpecialScreamer(Screamer.DipsyFlash, false, isFirst ? 0 : 1);
 
 				if (Tinky.instance)
 				{

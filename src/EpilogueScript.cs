@@ -1,6 +1,5 @@
 using System.Collections;
 using Cinemachine;
-using SysaNex.DataPools;
 using STR;
 using UnityEngine;
 using UnityEngine.Playables;

@@ -36,7 +36,7 @@ public class Flashlight : Item
 
     public override void EquipmentUpdate(EquipmentItemEvent evt)
     {
-        if (evt == EquipmentItemEvent.Tick)
+        if (evt == EquipmentItemEvent.Equipped)
         {
             if (InputManager.Instance.LMBTriggered())
             {

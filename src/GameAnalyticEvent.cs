@@ -18,5 +18,6 @@ public enum GameAnalyticEvent
    GaveBunnyToDipsy,
    PlayerDied,
    ArcadeTimerOver,
+   Cheat,
    Count
 }

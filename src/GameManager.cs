@@ -1,8 +1,5 @@
 using UnityEngine;
-using STR.Audio;
-using STR.SceneManagement;
 using System;
-using STR.Extensions;
 using Random = UnityEngine.Random;
 using STR.AI;
 using STR.AI2;

@@ -1,7 +1,6 @@
 using FMOD.Studio;
 using FMODUnity;
 using SysaNex;
-using SysaNex.Flags;
 using UnityEngine;
 using static UnityEngine.EventSystems.EventTrigger;
 
@@ -71,7 +70,7 @@ public class Inventory : MonoBehaviour
             allItems[i].gameObject.SetActive(false);
         }
         // One array entry per InventorySlot value below MAX, indexed by casting the slot to int.
-        carriedItems = new Item[(int)InventorySlot.MAX];
+        carriedItems = new Item[(int)InventorySlot.Count];
         for (int i = 0; i < _startingItems.Length; i++)
         {
             Item item = _startingItems[i];
@@ -185,7 +184,7 @@ public class Inventory : MonoBehaviour
             if (carriedItems[i])
             {
                 carriedItems[i].IsEquipped = carriedItems[i] == current;
-                carriedItems[i].EquipmentUpdate(carriedItems[i].IsEquipped ? EquipmentItemEvent.Tick : EquipmentItemEvent.NotTick);
+                carriedItems[i].EquipmentUpdate(carriedItems[i].IsEquipped ? EquipmentItemEvent.Equipped : EquipmentItemEvent.NonEquipped);
             }
         }
     }
@@ -203,7 +202,7 @@ public class Inventory : MonoBehaviour
         {
             slot++;
             // Wraps past the last slot back to Flashlight.
-            if (slot >= InventorySlot.MAX) slot = InventorySlot.Flashlight;
+            if (slot >= InventorySlot.Count) slot = InventorySlot.Flashlight;
             for (int i = (int)slot; i < carriedItems.Length; ++i)
             {
                 if (carriedItems[i] && i != (int)InventorySlot.Diary && i != (int)InventorySlot.Empty)
@@ -481,7 +480,7 @@ public class Inventory : MonoBehaviour
     {
         // Out-of-range slots, including Invalid when it lies outside this range, return null
         // instead of indexing the array.
-        if (carriedItems == null || item < InventorySlot.Empty || item >= InventorySlot.MAX)
+        if (carriedItems == null || item < InventorySlot.Empty || item >= InventorySlot.Count)
         {
             return null;
         }

@@ -48,7 +48,7 @@ public class InventoryGUI : MonoBehaviour
         Player player = Player.Instance;
         if (player != null)
         {
-            visible |= player.Inventory.state != InventoryState.Closed;
+            visible |= player.Inventory.state != InventoryState.Normal;
 
             // unfortunately, inventory is our model, so we need to update the view
             // in view we can see de items usability and selected item

@@ -265,7 +265,7 @@ public class LaaLaaAI : MonoBehaviour
 			var d = m_CustardSpawnDistance.Random();
 			var offset = Quaternion.AngleAxis(UnityEngine.Random.Range(0f, 360f), Vector3.up) * Vector3.forward * d;
 			var situtation = custardPosition + offset;
-			if (CoreAI.NavigationServer.MapLocation(situtation, new Vector3(0.1f, 20, 0.1f), 0, out var position))
+			if (NavigationServer.MapLocation(situtation, new Vector3(0.1f, 20, 0.1f), 0, out var position))
 			{
 				return position;
 			}

@@ -1,7 +1,6 @@
 using UnityEngine;
 using STR;
 using SysaNex;
-using STR.CutsceneSystem;
 using Cysharp.Threading.Tasks;
 
 public class Ladder : Interactable

@@ -1,9 +1,6 @@
 using cherrydev;
 using Drawing;
 using STR;
-using STR.GameEvents;
-using Tryhardsnake;
-using UI;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,5 +1,6 @@
 using System.Runtime.CompilerServices;
 using STR;
+using SysaNex;
 using AOT;
 using UnityEngine;
 using Unity.Burst;

@@ -43,7 +43,7 @@ public class Menu : MonoBehaviour
         Time.timeScale = 1;
         GameSessionSettings settings = GameSession.Instance.CurrentSettings;
         GameSession.Instance.StartSession(settings);
-        GameSceneManager.LoadScenesWithFade(GameSceneManager.GetOpenedScenes()).Forget();
+        GameSceneManager.LoadScenesWithFade(GameSceneManager.GetOpenedScenes(), SceneLoadFlags.None).Forget();
 
         if (DeathScreenGUI.instance)
         {

@@ -1,7 +1,6 @@
 using FMODUnity;
 using SysaNex;
 using SysaNex.Debugging;
-using SysaNex.Flags;
 using UnityEngine;
 
 internal static class NVCameraCommands

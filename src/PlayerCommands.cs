@@ -91,7 +91,7 @@ public static class PlayerCommands
     }
 
     [ConsoleMethod("load_level", "", true)]
-    public static void LoadLevel(STR.GameLevel level)
+    public static void LoadLevel(GameLevel level)
     {
         GameSceneManager.LoadScenesWithFade(level).Forget();
     }

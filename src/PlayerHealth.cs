@@ -3,7 +3,6 @@ using FMOD.Studio;
 using FMODUnity;
 using SysaNex;
 
-using SysaNex.MemoSystem;
 using STR.AI2;
 using UnityEngine;
 using UnityEngine.Playables;

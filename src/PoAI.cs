@@ -131,7 +131,7 @@ public class PoAi : MonoBehaviour
             if (Vector3.Distance(Player.Instance.transform.position, transform.position) <= m_TouchDistance)
             {
                 // On contact it plays a screamer and relocates instead of dealing damage.
-                ScreamerManager.Instance.PlayScreamer((int)Screamer.PoTouch);
+                ScreamerManager.Instance.PlaySpecialScreamer(Screamer.PoAgro, false, 0);
                 PoTeleport();
             }
         }
@@ -147,7 +147,7 @@ public class PoAi : MonoBehaviour
             if (currentAgro <= 0.0f)
             {
                 if (hasScreamed)
-                    ScreamerManager.Instance.PlayScreamer((int)Screamer.PoCalmDown);
+                    ScreamerManager.Instance.PlaySpecialScreamer(Screamer.PoAgro, false, 2);
 
                 meshRenderer.enabled = false;
                 PostProcessingVolume.weight = 0.0f;
@@ -173,7 +173,7 @@ public class PoAi : MonoBehaviour
             // hasScreamed makes the transition to Angry happen only once per aggro cycle.
             if (!hasScreamed)
             {
-                ScreamerManager.Instance.PlayScreamer((int)Screamer.PoMaxAgro);
+                ScreamerManager.Instance.PlaySpecialScreamer(Screamer.PoAgro, false, 1);
 
                 currentPhase = PoPhases.None;
                 currentState = PoStates.Angry;

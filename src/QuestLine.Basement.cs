@@ -3,6 +3,7 @@ using Cysharp.Threading.Tasks;
 using FMOD.Studio;
 using STR;
 using STR.Quests;
+using SysaNex;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using EVENT_CALLBACK = FMOD.Studio.EVENT_CALLBACK;
@@ -271,7 +272,7 @@ public class BasementQuestLine : MonoBehaviour
 	    }
 	    for (int i = 0; i < instance._ghosts.Length; i++) {
 		    instance._ghosts[i]._hackCustard.gameObject.SetActive(true);
-		    instance._ghosts[i].SetState(PoPropHuntGhost.State.GuardCustard, force: true);
+		    instance._ghosts[i].SetState(PoPropHuntGhost.State.GuardCustard);
 	    }
 
 	    // Waits a frame so the screamer started above is marked as playing before the loop checks

@@ -18,7 +18,7 @@ public class RandomChanceEvent : MonoBehaviour
     private void OnTriggerEnter(Collider other)
     {
         // With no player instance, any collider can trigger it.
-        if (Player.Player.Instance && other != Player.Player.Instance.Collider)
+        if (Player.Instance && other != Player.Instance.Collider)
         {
             return;
         }

@@ -210,7 +210,7 @@ public class RedLightGreenLight : MonoBehaviour
 
     public void Jumpscare()
     {
-        Player.Instance.FreezePlayer();
+        Player.Instance.FreezePlayer(true);
         ScreamerManager.Instance.PlaySpecialScreamer(Screamer.LaaLaaFlash, false);
     }
 

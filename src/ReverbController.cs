@@ -22,7 +22,7 @@ public class ReverbController : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (other == Player.Player.Instance.Collider)
+        if (other == Player.Instance.Collider)
         {
             // Starting again while already playing restarts the snapshot.
             currentInstance.start();
@@ -31,7 +31,7 @@ public class ReverbController : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        if (other == Player.Player.Instance.Collider)
+        if (other == Player.Instance.Collider)
         {
             currentInstance.stop(STOP_MODE.ALLOWFADEOUT);
         }

@@ -98,7 +98,7 @@ public class ScaryMaze : MonoBehaviour
             yield return null;
         }
 
-        GameSceneManager.LoadScenes(GameLevelDatabase.GetScenes(GameLevel.MainlandVersus)).Forget();
+        GameSceneManager.LoadScenes(GameLevelDatabase.GetScenes(GameLevel.MainlandVersus), SceneLoadFlags.None).Forget();
     }
 
     private void Update()
@@ -108,8 +108,8 @@ public class ScaryMaze : MonoBehaviour
         _PoAnger += Time.deltaTime * m_PoAngerIncrement;
         if (_PoAnger >= 1)
         {
-            Player.Instance.FreezePlayer();
-            ScreamerManager.Instance.PlayScreamer(ScreamerType.Trans);
+            Player.Instance.FreezePlayer(true);
+            ScreamerManager.Instance.PlayScreamer(0);
         }
         for (int i = 0; i < m_Lights.Count; i++)
         {
@@ -130,8 +130,8 @@ public class ScaryMaze : MonoBehaviour
         _timeLeft -= Time.deltaTime;
         if (_timeLeft <= 0)
         {
-            Player.Instance.FreezePlayer();
-            ScreamerManager.Instance.PlayScreamer(ScreamerType.Trans);
+            Player.Instance.FreezePlayer(true);
+            ScreamerManager.Instance.PlayScreamer(0);
         }
     }
 

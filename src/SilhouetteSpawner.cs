@@ -35,8 +35,8 @@ public class SilhouetteSpawner : MonoBehaviour
     {
         // A random yaw within plus or minus the angle; subtracting places it behind the player, so
         // 0 degrees is directly behind.
-        Vector3 direction = Quaternion.AngleAxis(Random.Range(-m_MaxSpawnAngle, m_MaxSpawnAngle), Vector3.up) * Player.Player.Instance.transform.forward;
-        return Player.Player.Instance.transform.position - (direction * m_SpawnDistance);
+        Vector3 direction = Quaternion.AngleAxis(Random.Range(-m_MaxSpawnAngle, m_MaxSpawnAngle), Vector3.up) * Player.Instance.transform.forward;
+        return Player.Instance.transform.position - (direction * m_SpawnDistance);
     }
 
     private void SpawnSilhouette()

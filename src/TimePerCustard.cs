@@ -8,4 +8,6 @@ public unsafe struct TimePerCustard
     /// past 11 is not checked.
     /// </summary>
     public fixed double timeMap[12];
+
+    public ref double At(int custardCount) => ref timeMap[custardCount];
 }

@@ -2,6 +2,7 @@ using System;
 using STR;
 using FMODUnity;
 using SysaNex.CoreAI;
+using SysaNex;
 using UnityEngine;
 
 /// <summary>

@@ -52,7 +52,7 @@ public class TinkySillyModule : MonoBehaviour
 	{
 		// Grows while close, unaware and rendered, and decays otherwise. Reaching m_TrailingTime
 		// starts a teleport.
-		if (Vector3.Distance(base.transform.position, Player.Instance.transform.position) <= m_TrailingDistance && TinkyAI.Instance.awareness == PlayerAwareness.Unaware && _visibility.IsVisible())
+		if (Vector3.Distance(base.transform.position, Player.Instance.transform.position) <= m_TrailingDistance && TinkyAI.Instance.awareness == PlayerAwareness.NotAware && _visibility.IsVisible())
 		{
 			_trailingTimer += Time.deltaTime;
 			if (_trailingTimer >= m_TrailingTime)
@@ -78,7 +78,7 @@ public class TinkySillyModule : MonoBehaviour
 				_trailingTimer -= Time.deltaTime;
 			}
 		}
-		if (TinkyAI.Instance.awareness == PlayerAwareness.Unaware)
+		if (TinkyAI.Instance.awareness == PlayerAwareness.NotAware)
 		{
 			AngerMeter();
 		}

@@ -1,3 +1,4 @@
+using SysaNex;
 using UnityEngine;
 using STR;
 using STR.AI2;

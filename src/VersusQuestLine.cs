@@ -31,7 +31,7 @@ public class VersusQuestLine : MonoBehaviour
 	public EventReference _versusSoundSnapshotRef;
 
 	[Space]
-	public STR.GameLevel _nextLevel;
+	public GameLevel _nextLevel;
 
 	// Start is called once before the first execution of Update after the MonoBehaviour is created
 	void Start()

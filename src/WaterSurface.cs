@@ -24,11 +24,11 @@ public class WaterSurface : MonoBehaviour
 
     private void OnTriggerStay(Collider other)
     {
-        if (!Player.Player.Instance) return;
+        if (!Player.Instance) return;
 
-        if (other == Player.Player.Instance.Collider) {
+        if (other == Player.Instance.Collider) {
             // Uses only vertical distance to the origin.
-            distance = Mathf.Abs((m_WaterPushOrigin.transform.position - Player.Player.Instance.transform.position).y);
+            distance = Mathf.Abs((m_WaterPushOrigin.transform.position - Player.Instance.transform.position).y);
 
             // Maps distance linearly from min to max onto 0..1: with 5 and 10, distance 7.5 gives
             // 0.5. Equal min and max divides by zero.
@@ -36,7 +36,7 @@ public class WaterSurface : MonoBehaviour
 
             // No push nearer than the minimum distance.
             if (forceMultiplier > 0.0f) {
-                Player.Player.Instance.MotorController.Push(m_PushDirection.normalized * forceMultiplier * m_PushForce);
+                Player.Instance.MotorController.Push(m_PushDirection.normalized * forceMultiplier * m_PushForce);
             }
         }
     }

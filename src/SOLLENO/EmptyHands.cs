@@ -1,4 +1,4 @@
-namespace SOLLENO
+namespace STR
 {
     /// <summary>
     /// Adds no members of its own over Item.

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
-namespace SOLLENO
+namespace STR
 {
     /// <summary>
     /// Static coordinator for additive scene swaps; isLoading makes overlapping loads log an error
@@ -41,7 +41,7 @@ namespace SOLLENO
             
             SceneLoadFlags flags = SceneLoadFlags.None;
             
-            if (level == GameLevel.Credits)
+            if (level == GameLevel.Epilogue)
                 flags |= SceneLoadFlags.DestroyPlayer;
 
             if (level == GameLevel.MainlandVersus)

@@ -3,7 +3,7 @@ using Cysharp.Threading.Tasks;
 using Unity.Burst;
 using UnityEngine;
 
-namespace SOLLENO
+namespace STR
 {
     public class GameState
     {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace SOLLENO
+namespace STR
 {
     /// <summary>
     /// Campaign progress saved to save.json.

@@ -1,7 +1,7 @@
 using SysaNex;
 using UnityEngine;
 
-namespace SOLLENO
+namespace STR
 {
     /// <summary>
     /// User settings saved to settings.json; fields missing from an older file keep the values from

@@ -23,7 +23,7 @@ namespace STR
         [InlineProperty]
         [ArrayElementName(typeof(GameAnalyticEvent))]
         [FormerlySerializedAs("events")]
-        public Event[] eventMap = new Event [11];
+        public Event[] eventMap = new Event [(int)GameAnalyticEvent.Count];
 
         public double totalTime;
         public int    totalTimeScore;

@@ -113,7 +113,7 @@ namespace STR
             }
         }
 
-        public static bool IsArcade(GameLevel level)
+        public static bool IsArcade(this GameLevel level)
         {
             return level >= GameLevel.ArcadeDay && level <= GameLevel.ArcadeNight;
         }

@@ -3,46 +3,6 @@ using System;
 namespace STR
 {
     /// <summary>
-    /// Levels are numbered from Menu = 0 in declaration order. Inserting a member shifts every
-    /// later level.
-    /// </summary>
-    [Serializable]
-    public enum GameLevel
-    {
-        Menu,
-
-        HideoutDay,
-
-        MainlandDay,
-
-        HideoutDusk,
-
-        MainlandDusk,
-
-        StorageBasementDusk,
-
-        HideoutNight,
-
-        MainlandNight,
-
-        MinigameGreenRedLight,
-
-        MainlandNightCollect,
-
-        MinigameCollect,
-
-        MainlandVersus,
-
-        Epilogue,
-
-        ArcadeDay,
-
-        ArcadeDusk,
-
-        ArcadeNight
-    }
-
-    /// <summary>
     /// Count (5) is the number of real chapters. Invalid (-1) falls outside the range 0 to Count-1.
     /// </summary>
     public enum GameStoryChapter

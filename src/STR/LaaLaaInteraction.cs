@@ -35,7 +35,7 @@ namespace STR
         public override void Interact()
         {
             // GiveBunny is called only when the inventory actually gave up a bunny.
-            if (Player.Instance.Inventory.TakeBunny(respawn: true))
+            if (Player.Instance.Inventory.TakeBunny(true))
             {
                 _laaLaa.GiveBunny();
             }

@@ -1,13 +1,11 @@
 using UnityEngine;
 using ImGuiNET;
-using Core;
 using Unity.Collections.LowLevel.Unsafe;
 using Unity.Collections;
 using Unity.Collections.LowLevel.Unsafe;
 using System.Text;
 using System;
 using UnityEngine.InputSystem;
-using Core;
 
 namespace SysaNex
 {
@@ -356,7 +354,7 @@ namespace SysaNex
         public static void LabelSelectable(string text)
         {
             ImGui.PushID(controlID++);
-            ImGui.PushItemWidth(ImGui.GetWindowSize().x);
+            ImGui.PushItemWidth(ImGui.GetWindowSize().X);
             ImGui.PushStyleColor(ImGuiCol.FrameBg, 0);
             ImGui.InputTextMultiline("", ref text, (uint)text.Length, ImGui.CalcTextSize(text) + new Vector2(10, 10), ImGuiInputTextFlags.ReadOnly);
             ImGui.PopStyleColor();

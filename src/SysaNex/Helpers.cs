@@ -7,7 +7,6 @@ using UnityEngine.InputSystem;
 using Unity.Collections;
 using Unity.Collections.LowLevel.Unsafe;
 using ImGuiNET;
-using Core;
 using SysaNex.Debugging;
 
 namespace SysaNex
@@ -265,7 +264,7 @@ namespace SysaNex
             if (DIGUI.BeginWindow("Console", ImGuiWindowFlags.NoBringToFrontOnFocus))
             {
                 // Leaves room under the scroll area for one input row and its spacing.
-                float consoleInputHeight = DIGUI.GetStyle().ItemSpacing.y + DIGUI.GetFrameHeightWithSpacing();
+                float consoleInputHeight = DIGUI.GetStyle().ItemSpacing.Y + DIGUI.GetFrameHeightWithSpacing();
                 
                 if (DIGUI.BeginChild("Scroll Region", new Vector2(0, -consoleInputHeight), false, ImGuiWindowFlags.HorizontalScrollbar))
                 {

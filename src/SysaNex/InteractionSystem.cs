@@ -137,7 +137,7 @@ namespace SysaNex
                     else
                     {
                         // At full progress Begin is sent. InProgress moves to the Update state and
-                        // DidInteract sends End. Any other status stays in Hold, so Begin is sent
+                        // Done sends End. Any other status stays in Hold, so Begin is sent
                         // again next frame while the button is held.
                         data.evt = InteractionEvent.Begin;
                         InteractionStatus status = selection.target.UpdateInteraction(ref data);
@@ -146,7 +146,7 @@ namespace SysaNex
                             currentEvent = InteractionEvent.Update;
                             focusedInteraction = selection.target;
                         }
-                        else if (status == InteractionStatus.DidInteract)
+                        else if (status == InteractionStatus.Done)
                         {
                             SendInteractableEvent(ref data, ref selection, InteractionEvent.End);
                         }
@@ -156,7 +156,7 @@ namespace SysaNex
                 {
                     data.evt = InteractionEvent.Update;
                     var status = selection.target.UpdateInteraction(ref data);
-                    if (status == InteractionStatus.DidInteract)
+                    if (status == InteractionStatus.Done)
                     {
                         SendInteractableEvent(ref data, ref selection, InteractionEvent.End);
                     }
@@ -203,7 +203,7 @@ namespace SysaNex
                                 currentEvent = InteractionEvent.Update;
                                 return;
                             }
-                            if (status == InteractionStatus.DidInteract)
+                            if (status == InteractionStatus.Done)
                             {
                                 SendInteractableEvent(ref data, ref selection, InteractionEvent.End);
                                 return;

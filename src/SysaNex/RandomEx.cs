@@ -15,7 +15,7 @@ namespace SysaNex
         /// Keeps only the fractional part, so the result is in [0, 1). For example 0.5 becomes
         /// 2.118, then 0.118.
         /// </summary>
-        public static float NextGoldenSequence(float v)
+        public static float NextGoldenSequence(this float v)
         {
             v += GOLDEN_RATIO;
             v -= Mathf.Floor(v);

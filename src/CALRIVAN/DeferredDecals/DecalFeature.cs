@@ -8,6 +8,7 @@ namespace CALRIVAN.DeferredDecals
         Diffuse = 1,
         Normal = 2,
         Smoothness = 4,
-        Emission = 8
+        Emission = 8,
+        ALL_FEATURES = Diffuse | Normal | Smoothness | Emission
     }
 }

@@ -1,11 +1,11 @@
 using FMODUnity;
-using SOLLENO.Sessions;
+using STR.Sessions;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Animations.Rigging;
 
-namespace SOLLENO.AI2
+namespace STR.AI2
 {
     [DisallowMultipleComponent]
     public class TinkyAI : CoreAI, ITrappable

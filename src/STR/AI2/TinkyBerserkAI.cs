@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using STR.EndingSystem;
 using STR.Sessions;
 using UnityEngine;
 using UnityEngine.AI;

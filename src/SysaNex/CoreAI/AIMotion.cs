@@ -390,7 +390,7 @@ namespace SysaNex.CoreAI
                         m_Animator.CrossFadeInFixedTime("Turn180_R", 0.1f, 0);
                         // Heading warp makes the turn clip end facing the ideal direction, not the
                         // clip's fixed angle.
-                        WarpState(WarpFlags.Heading, default, idealHeadingDirection);
+                        WarpState(WarpFlags.Rotation, default, idealHeadingDirection);
                         warp.targetStateName = (HashedString)"Turn180_R";
                         // Marks a transition now, so the next frames do not start another turn
                         // before the Animator reports the crossfade.
@@ -399,21 +399,21 @@ namespace SysaNex.CoreAI
                     else if (angelBetwixt < -130)
                     {
                         m_Animator.CrossFadeInFixedTime("Turn180_L", 0.1f, 0);
-                        WarpState(WarpFlags.Heading, default, idealHeadingDirection);
+                        WarpState(WarpFlags.Rotation, default, idealHeadingDirection);
                         warp.targetStateName = (HashedString)"Turn180_L";
                         nextState = AIAnimationState.Transition;
                     }
                     else if (angelBetwixt > 85)
                     {
                         m_Animator.CrossFadeInFixedTime("Turn90_R", 0.1f, 0);
-                        WarpState(WarpFlags.Heading, default, idealHeadingDirection);
+                        WarpState(WarpFlags.Rotation, default, idealHeadingDirection);
                         warp.targetStateName = (HashedString)"Turn90_R";
                         nextState = AIAnimationState.Transition;
                     }
                     else if (angelBetwixt < -85)
                     {
                         m_Animator.CrossFadeInFixedTime("Turn90_L", 0.1f, 0);
-                        WarpState(WarpFlags.Heading, default, idealHeadingDirection);
+                        WarpState(WarpFlags.Rotation, default, idealHeadingDirection);
                         warp.targetStateName = (HashedString)"Turn90_L";
                         nextState = AIAnimationState.Transition;
                     }

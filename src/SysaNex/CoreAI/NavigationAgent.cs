@@ -12,12 +12,9 @@ using UnityEngine.Events;
 using UnityEngine.Experimental.AI;
 
 using STR;
-using STR.EditorTools;
-using STR.MathDrawing;
 using SysaNex.Utilities.Splines;
 
 using static STR.VectorExtensions;
-using static SysaNex.Utilities.VectorUtils;
 
 namespace SysaNex.CoreAI
 {
@@ -388,7 +385,7 @@ namespace SysaNex.CoreAI
             else
             {
                 // Ground movement
-                finalVelocity   = Reorient(in finalVelocity, in motor.GroundingStatus.GroundNormal);
+                finalVelocity   = VectorUtils.Reorient(in finalVelocity, in motor.GroundingStatus.GroundNormal);
                 // Reoriented to the ground normal so slopes are followed instead of pushed into.
                 rVelocity       = finalVelocity;
             }

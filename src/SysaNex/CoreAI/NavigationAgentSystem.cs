@@ -4,7 +4,7 @@ using Unity.Collections;
 using Unity.Collections.LowLevel.Unsafe;
 using System;
 using STR;
-using Line = SysaNex.CoreAI.RVO.Line;
+using Line = SysaNex.CoreAI.Line;
 using Unity.Mathematics;
 
 namespace SysaNex.CoreAI

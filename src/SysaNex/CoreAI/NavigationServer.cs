@@ -435,6 +435,8 @@ namespace SysaNex.CoreAI {
                 this.rawPath = rawPath;
             }
 
+            public unsafe ref TPostProcessor postProcessor => ref *postProcessorPtr;
+
             public int Length => path.Length;
 
             public NavMeshLocation this[int index] {

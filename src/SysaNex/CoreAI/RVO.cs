@@ -1,4 +1,5 @@
 using System;
+using Unity.Collections;
 using UnityEngine;
 
 namespace SysaNex.CoreAI
@@ -417,6 +418,46 @@ namespace SysaNex.CoreAI
 
             // An agent on the circle (one tangent) or inside it gets no cone.
             return default;
+        }
+
+        /// <summary>
+        /// Collects, in ascending order, the distances along <paramref name="ray"/> at which it
+        /// crosses the edges of the other cones, bracketed by 0 and <paramref name="maxDist"/>, so
+        /// each consecutive pair of values bounds a piece of the ray that is either inside or
+        /// outside every other cone.
+        /// </summary>
+        public static void FindAllIntersections(Ray2D ray, float maxDist, ReadOnlySpan<RVOCone> cones, int skipIndex, ref NativeList<float> tOut)
+        {
+            tOut.Add(0f);
+            for (int i = 0; i < cones.Length; i++)
+            {
+                if (i == skipIndex)
+                    continue;
+
+                if (IntersectRayRay(cones[i].LeftRay, ray, out float t) && float.IsFinite(t) && t > 0f && t < maxDist)
+                    tOut.Add(t);
+
+                if (IntersectRayRay(cones[i].RightRay, ray, out t) && float.IsFinite(t) && t > 0f && t < maxDist)
+                    tOut.Add(t);
+            }
+            tOut.Add(maxDist);
+
+            tOut.AsSpan().Sort();
+        }
+
+        /// <summary>
+        /// Returns the index of the first cone, other than <paramref name="skipIndex"/>, that contains
+        /// <paramref name="p"/>, or -1 if none does.
+        /// </summary>
+        public static int IsInAnyCone(Vector2 p, ReadOnlySpan<RVOCone> cones, int skipIndex)
+        {
+            for (int i = 0; i < cones.Length; i++)
+            {
+                if (i != skipIndex && ConeContains(in cones[i], in p))
+                    return i;
+            }
+
+            return -1;
         }
 
         private static float Cross(Vector2 a, Vector2 b) => a.x * b.y - a.y * b.x;

@@ -318,8 +318,8 @@ namespace SysaNex.CoreAI
 
 		protected virtual ActionResult StateUpdate(AIAction action, ActionEvent evt)
 		{
-			// By default Wait and Delay complete at once and every other action keeps going.
-			if (action == AIAction.Wait || action == AIAction.Delay)
+			// By default Wait completes at once and every other action keeps going.
+			if (action == AIAction.Wait)
 				return ActionResult.Complete;
 			else
 				return ActionResult.Continue;

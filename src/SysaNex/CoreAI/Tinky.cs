@@ -3,10 +3,7 @@ using System.Diagnostics;
 using FMOD.Studio;
 using FMODUnity;
 using SysaNex.CoreAI;
-using SysaNex.GameSystems.Audio;
-using SysaNex.Player;
 using STR;
-using STR.AI.Tinky;
 using Unity.Mathematics;
 using UnityEngine;
 using UnityEngine.AI;
@@ -15,10 +12,6 @@ using UnityEngine.Serialization;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 using STR.AI;
-using STR.GameSystems.Audio;
-using STR.GameVars;
-using STR.Player;
-using STR.Utility;
 
 namespace SysaNex.CoreAI
 {

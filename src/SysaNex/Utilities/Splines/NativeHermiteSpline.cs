@@ -120,6 +120,8 @@ namespace SysaNex.Utilities.Splines
             return spline->knots[index];
         }
 
+        public readonly HermiteSplineKnot this[int index] => ReadAt(index);
+
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public readonly Vector3 EvaluatePosition(float t)
         {

@@ -1,0 +1,101 @@
+// Stand-in for Cinemachine.CinemachineBrain (Unity Cinemachine 2): settings are stored; each LateUpdate the brain's camera takes the pose of the live virtual camera, with no blending.
+using System;
+
+namespace Cinemachine
+{
+    public sealed class CinemachineBrain : UnityEngine.MonoBehaviour
+    {
+        public enum UpdateMethod
+        {
+            FixedUpdate,
+            LateUpdate,
+            SmartUpdate,
+            ManualUpdate
+        }
+
+        public enum BrainUpdateMethod
+        {
+            FixedUpdate,
+            LateUpdate
+        }
+
+        public bool m_ShowDebugText = false;
+        public bool m_ShowCameraFrustum = true;
+        public bool m_IgnoreTimeScale = false;
+        public UnityEngine.Transform m_WorldUpOverride;
+        public UpdateMethod m_UpdateMethod = UpdateMethod.SmartUpdate;
+        public BrainUpdateMethod m_BlendUpdateMethod = BrainUpdateMethod.LateUpdate;
+        public CinemachineBlendDefinition m_DefaultBlend = new CinemachineBlendDefinition(CinemachineBlendDefinition.Style.EaseInOut, 2f);
+
+        private UnityEngine.Camera m_OutputCamera;
+
+        public UnityEngine.Camera OutputCamera
+        {
+            get
+            {
+                if (m_OutputCamera == null)
+                {
+                    m_OutputCamera = GetComponent<UnityEngine.Camera>();
+                }
+                return m_OutputCamera;
+            }
+        }
+
+        public ICinemachineCamera ActiveVirtualCamera => CinemachineVirtualCameraBase.FindLive();
+        public bool IsBlending => false;
+        public UnityEngine.Vector3 DefaultWorldUp => m_WorldUpOverride != null ? m_WorldUpOverride.up : UnityEngine.Vector3.up;
+
+        public bool IsLive(ICinemachineCamera vcam) => vcam != null && ReferenceEquals(vcam, ActiveVirtualCamera);
+
+        private void LateUpdate()
+        {
+            if (m_UpdateMethod != UpdateMethod.ManualUpdate)
+            {
+                ManualUpdate();
+            }
+        }
+
+        /// <summary>Puts the output camera where the live virtual camera is.</summary>
+        public void ManualUpdate()
+        {
+            CinemachineVirtualCameraBase live = CinemachineVirtualCameraBase.FindLive();
+            UnityEngine.Camera cam = OutputCamera;
+            if (live == null || cam == null)
+            {
+                return;
+            }
+            UnityEngine.Transform t = cam.transform;
+            t.position = live.transform.position;
+            t.rotation = live.transform.rotation;
+        }
+    }
+
+    [Serializable]
+    public struct CinemachineBlendDefinition
+    {
+        public enum Style
+        {
+            Cut,
+            EaseInOut,
+            EaseIn,
+            EaseOut,
+            HardIn,
+            HardOut,
+            Linear,
+            Custom
+        }
+
+        public Style m_Style;
+        public float m_Time;
+        public UnityEngine.AnimationCurve m_CustomCurve;
+
+        public CinemachineBlendDefinition(Style style, float time)
+        {
+            m_Style = style;
+            m_Time = time;
+            m_CustomCurve = null;
+        }
+
+        public float BlendTime => m_Style == Style.Cut ? 0f : m_Time;
+    }
+}

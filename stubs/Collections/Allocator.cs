@@ -1,0 +1,21 @@
+// Stand-in for Unity.Collections.Allocator and NativeArrayOptions (Unity.Collections package).
+namespace Unity.Collections
+{
+    public enum Allocator
+    {
+        Invalid = 0,
+        None = 1,
+        Temp = 2,
+        TempJob = 3,
+        Persistent = 4,
+        AudioKernel = 5,
+        Domain = 6,
+        FirstUserIndex = 64
+    }
+
+    public enum NativeArrayOptions
+    {
+        UninitializedMemory = 0,
+        ClearMemory = 1
+    }
+}

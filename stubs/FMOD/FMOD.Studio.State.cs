@@ -1,0 +1,233 @@
+// Stand-in for FMOD Studio's runtime state (FMOD for Unity): the table behind every Studio handle (events, instances, buses, globals).
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace FMOD.Studio
+{
+    internal sealed class DescriptionState
+    {
+        public IntPtr handle;
+        public string path;
+        public GUID id;
+        public IntPtr userData;
+        public EVENT_CALLBACK callback;
+        public EVENT_CALLBACK_TYPE callbackMask;
+        public bool sampleDataLoaded;
+    }
+
+    internal sealed class InstanceState
+    {
+        public IntPtr handle;
+        public DescriptionState description;
+        public readonly Dictionary<string, float> parameters = new Dictionary<string, float>(StringComparer.OrdinalIgnoreCase);
+        public PLAYBACK_STATE state = PLAYBACK_STATE.STOPPED;
+        public bool released;
+        public bool paused;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public ATTRIBUTES_3D attributes;
+        public UnityEngine.Transform attachedTo;
+        public IntPtr userData;
+        public EVENT_CALLBACK callback;
+        public EVENT_CALLBACK_TYPE callbackMask;
+        public int timelinePosition;
+        public float reverbLevel;
+        public uint listenerMask = 0xFFFFFFFF;
+        public readonly Dictionary<EVENT_PROPERTY, float> properties = new Dictionary<EVENT_PROPERTY, float>();
+    }
+
+    internal sealed class BusState
+    {
+        public IntPtr handle;
+        public string path;
+        public float volume = 1f;
+        public bool paused;
+        public bool mute;
+    }
+
+    // Handles are ids into these tables; a handle with no entry is invalid (released or never made).
+    internal static class StudioState
+    {
+        public static readonly object sync = new object();
+        private static long s_NextHandle = 0x1000;
+        private static readonly Dictionary<IntPtr, object> s_Objects = new Dictionary<IntPtr, object>();
+        private static readonly Dictionary<string, DescriptionState> s_Descriptions = new Dictionary<string, DescriptionState>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Dictionary<string, BusState> s_Buses = new Dictionary<string, BusState>(StringComparer.OrdinalIgnoreCase);
+        public static readonly Dictionary<string, float> globalParameters = new Dictionary<string, float>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Dictionary<PARAMETER_ID, string> s_ParameterNames = new Dictionary<PARAMETER_ID, string>();
+        private static readonly Dictionary<string, StringWrapper> s_Strings = new Dictionary<string, StringWrapper>();
+
+        private static IntPtr NewHandle()
+        {
+            s_NextHandle += 8;
+            return new IntPtr(s_NextHandle);
+        }
+
+        public static T Get<T>(IntPtr handle) where T : class
+        {
+            if (handle == IntPtr.Zero)
+            {
+                return null;
+            }
+            lock (sync)
+            {
+                return s_Objects.TryGetValue(handle, out object o) ? o as T : null;
+            }
+        }
+
+        public static void Remove(IntPtr handle)
+        {
+            lock (sync)
+            {
+                s_Objects.Remove(handle);
+            }
+        }
+
+        // A path-derived id, the same every run, for events known only by path.
+        public static GUID PathToGuid(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return default;
+            }
+            byte[] hash = global::System.Security.Cryptography.MD5.HashData(global::System.Text.Encoding.UTF8.GetBytes(path.ToLowerInvariant()));
+            return new GUID(new Guid(hash));
+        }
+
+        public static DescriptionState Description(GUID id, string path)
+        {
+            if (id.IsNull)
+            {
+                id = PathToGuid(path);
+            }
+            string key = id.ToString();
+            lock (sync)
+            {
+                if (!s_Descriptions.TryGetValue(key, out DescriptionState d))
+                {
+                    d = new DescriptionState { handle = NewHandle(), id = id, path = path ?? string.Empty };
+                    s_Descriptions[key] = d;
+                    s_Objects[d.handle] = d;
+                }
+                else if (string.IsNullOrEmpty(d.path) && !string.IsNullOrEmpty(path))
+                {
+                    d.path = path;
+                }
+                return d;
+            }
+        }
+
+        public static InstanceState CreateInstance(DescriptionState description)
+        {
+            var instance = new InstanceState { description = description };
+            lock (sync)
+            {
+                instance.handle = NewHandle();
+                s_Objects[instance.handle] = instance;
+            }
+            return instance;
+        }
+
+        public static List<InstanceState> Instances(DescriptionState description)
+        {
+            var list = new List<InstanceState>();
+            lock (sync)
+            {
+                foreach (object o in s_Objects.Values)
+                {
+                    if (o is InstanceState i && (description == null || i.description == description))
+                    {
+                        list.Add(i);
+                    }
+                }
+            }
+            return list;
+        }
+
+        public static BusState Bus(string path)
+        {
+            path = path ?? string.Empty;
+            lock (sync)
+            {
+                if (!s_Buses.TryGetValue(path, out BusState bus))
+                {
+                    bus = new BusState { handle = NewHandle(), path = path };
+                    s_Buses[path] = bus;
+                    s_Objects[bus.handle] = bus;
+                }
+                return bus;
+            }
+        }
+
+        public static PARAMETER_ID ParameterId(string name)
+        {
+            GUID g = PathToGuid("parameter:/" + name);
+            var id = new PARAMETER_ID { data1 = (uint)g.Data1, data2 = (uint)g.Data2 };
+            lock (sync)
+            {
+                s_ParameterNames[id] = name;
+            }
+            return id;
+        }
+
+        public static string ParameterName(PARAMETER_ID id)
+        {
+            lock (sync)
+            {
+                return s_ParameterNames.TryGetValue(id, out string name) ? name : null;
+            }
+        }
+
+        public static StringWrapper String(string s)
+        {
+            lock (sync)
+            {
+                if (!s_Strings.TryGetValue(s, out StringWrapper w))
+                {
+                    w = StringWrapper.Alloc(s);
+                    s_Strings[s] = w;
+                }
+                return w;
+            }
+        }
+
+        public static PARAMETER_DESCRIPTION ParameterDescription(string name, bool global)
+        {
+            return new PARAMETER_DESCRIPTION
+            {
+                name = String(name),
+                id = ParameterId(name),
+                minimum = 0f,
+                maximum = 1f,
+                defaultvalue = 0f,
+                type = PARAMETER_TYPE.GAME_CONTROLLED,
+                flags = global ? PARAMETER_FLAGS.GLOBAL : 0,
+            };
+        }
+
+        // Calls the instance's callback (or else its description's) when the mask asks for this type.
+        public static void Fire(InstanceState instance, EVENT_CALLBACK_TYPE type)
+        {
+            EVENT_CALLBACK callback = instance.callback;
+            EVENT_CALLBACK_TYPE mask = instance.callbackMask;
+            if (callback == null)
+            {
+                callback = instance.description.callback;
+                mask = instance.description.callbackMask;
+            }
+            if (callback == null || (mask & type) == 0)
+            {
+                return;
+            }
+            try
+            {
+                callback(type, instance.handle, IntPtr.Zero);
+            }
+            catch (Exception e)
+            {
+                UnityEngine.Debug.LogException(e);
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for Unity.Jobs.IJob and IJobExtensions (Unity engine): Schedule executes the job at once on the calling thread.
+namespace Unity.Jobs
+{
+    public interface IJob
+    {
+        void Execute();
+    }
+
+    public static class IJobExtensions
+    {
+        public static JobHandle Schedule<T>(this T jobData, JobHandle dependsOn = default) where T : struct, IJob
+        {
+            jobData.Execute();
+            return default;
+        }
+    }
+}

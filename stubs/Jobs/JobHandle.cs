@@ -1,0 +1,14 @@
+// Stand-in for Unity.Jobs.JobHandle (Unity engine): jobs run inline when scheduled, so every handle is already complete.
+namespace Unity.Jobs
+{
+    public struct JobHandle
+    {
+        public bool IsCompleted => true;
+
+        public void Complete()
+        {
+        }
+
+        public static JobHandle CombineDependencies(JobHandle job0, JobHandle job1) => default;
+    }
+}

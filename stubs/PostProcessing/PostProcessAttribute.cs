@@ -1,0 +1,29 @@
+// Stand-in for PostProcessAttribute and PostProcessEvent (Unity Post Processing v2): ties a settings class to its renderer.
+using System;
+
+namespace UnityEngine.Rendering.PostProcessing
+{
+    public enum PostProcessEvent
+    {
+        BeforeTransparent = 0,
+        BeforeStack = 1,
+        AfterStack = 2
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public sealed class PostProcessAttribute : Attribute
+    {
+        public readonly Type renderer;
+        public readonly PostProcessEvent eventType;
+        public readonly string menuItem;
+        public readonly bool allowInSceneView;
+
+        public PostProcessAttribute(Type renderer, PostProcessEvent eventType, string menuItem, bool allowInSceneView = true)
+        {
+            this.renderer = renderer;
+            this.eventType = eventType;
+            this.menuItem = menuItem;
+            this.allowInSceneView = allowInSceneView;
+        }
+    }
+}

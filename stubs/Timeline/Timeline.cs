@@ -1,0 +1,132 @@
+// Stand-in for UnityEngine.Timeline (Unity engine): a TimelineAsset is a list of tracks (named outputs) and clips
+// whose end gives the duration (or a fixed duration); plain data for the PlayableDirector stand-in.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Playables;
+
+namespace UnityEngine.Timeline
+{
+    public class TimelineClip
+    {
+        public double start;
+        public double duration;
+        public string displayName = "";
+        public Object asset;
+        public double end { get { return start + duration; } }
+    }
+
+    public abstract class TrackAsset : PlayableAsset
+    {
+        public bool muted;
+        internal readonly List<TimelineClip> m_Clips = new List<TimelineClip>();
+        public Type outputType { get; protected set; }
+
+        public IEnumerable<TimelineClip> GetClips() { return m_Clips; }
+        public bool hasClips { get { return m_Clips.Count > 0; } }
+        public double end
+        {
+            get
+            {
+                double e = 0.0;
+                foreach (TimelineClip c in m_Clips)
+                    e = Math.Max(e, c.end);
+                return e;
+            }
+        }
+
+        // Stand-in helper for run/: adds a clip from start for duration seconds.
+        public TimelineClip CreateClip(double start, double duration)
+        {
+            var c = new TimelineClip { start = start, duration = duration };
+            m_Clips.Add(c);
+            return c;
+        }
+
+        public override double duration { get { return end; } }
+
+        public override IEnumerable<PlayableBinding> outputs
+        {
+            get { yield return new PlayableBinding { streamName = name, sourceObject = this, outputTargetType = outputType }; }
+        }
+
+        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner) { return Playable.Null; }
+    }
+
+    public class AnimationTrack : TrackAsset
+    {
+        public AnimationTrack() { outputType = typeof(Animator); }
+    }
+
+    public class ActivationTrack : TrackAsset
+    {
+        public ActivationTrack() { outputType = typeof(GameObject); }
+    }
+
+    public class SignalTrack : TrackAsset
+    {
+    }
+
+    public class SignalAsset : ScriptableObject
+    {
+    }
+
+    public class TimelineAsset : PlayableAsset
+    {
+        public enum DurationMode
+        {
+            BasedOnClips,
+            FixedLength
+        }
+
+        public DurationMode durationMode;
+        public double fixedDuration;
+        public List<TrackAsset> tracks = new List<TrackAsset>();
+
+        public override double duration
+        {
+            get
+            {
+                if (durationMode == DurationMode.FixedLength)
+                    return fixedDuration;
+                double e = 0.0;
+                foreach (TrackAsset t in tracks)
+                {
+                    if (t != null)
+                        e = Math.Max(e, t.end);
+                }
+                return e;
+            }
+        }
+
+        public int outputTrackCount { get { return tracks.Count; } }
+        public int rootTrackCount { get { return tracks.Count; } }
+        public TrackAsset GetOutputTrack(int index) { return tracks[index]; }
+        public TrackAsset GetRootTrack(int index) { return tracks[index]; }
+        public IEnumerable<TrackAsset> GetOutputTracks() { return tracks; }
+        public IEnumerable<TrackAsset> GetRootTracks() { return tracks; }
+
+        public T CreateTrack<T>(string name) where T : TrackAsset, new()
+        {
+            var t = ScriptableObject.CreateInstance<T>();
+            t.name = name;
+            tracks.Add(t);
+            return t;
+        }
+
+        public override IEnumerable<PlayableBinding> outputs
+        {
+            get
+            {
+                foreach (TrackAsset t in tracks)
+                {
+                    if (t == null)
+                        continue;
+                    foreach (PlayableBinding b in t.outputs)
+                        yield return b;
+                }
+            }
+        }
+
+        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner) { return Playable.Null; }
+    }
+}

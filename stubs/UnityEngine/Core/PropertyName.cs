@@ -1,0 +1,38 @@
+// Stand-in for UnityEngine.PropertyName (Unity engine): a name compared by its hash.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct PropertyName : IEquatable<PropertyName>
+    {
+        [SerializeField] internal int id;
+
+        public PropertyName(string name) { id = Hash(name); }
+        public PropertyName(int id) { this.id = id; }
+        public PropertyName(PropertyName other) { id = other.id; }
+
+        static int Hash(string s)
+        {
+            if (string.IsNullOrEmpty(s))
+                return 0;
+            unchecked
+            {
+                int h = (int)2166136261;
+                foreach (char c in s)
+                    h = (h ^ c) * 16777619;
+                return h == 0 ? 1 : h;
+            }
+        }
+
+        public static bool IsNullOrEmpty(PropertyName prop) { return prop.id == 0; }
+        public static implicit operator PropertyName(string name) { return new PropertyName(name); }
+        public static implicit operator PropertyName(int id) { return new PropertyName(id); }
+        public static bool operator ==(PropertyName lhs, PropertyName rhs) { return lhs.id == rhs.id; }
+        public static bool operator !=(PropertyName lhs, PropertyName rhs) { return lhs.id != rhs.id; }
+        public bool Equals(PropertyName other) { return id == other.id; }
+        public override bool Equals(object other) { return other is PropertyName p && p.id == id; }
+        public override int GetHashCode() { return id; }
+        public override string ToString() { return "Unknown:" + id; }
+    }
+}

@@ -1,0 +1,124 @@
+// Stand-in for UnityEngine.Events (Unity engine): UnityEvent with runtime listeners (no persistent calls).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
+
+    public enum PersistentListenerMode
+    {
+        EventDefined,
+        Void,
+        Object,
+        Int,
+        Float,
+        String,
+        Bool
+    }
+
+    public enum UnityEventCallState
+    {
+        Off = 0,
+        EditorAndRuntime = 1,
+        RuntimeOnly = 2
+    }
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [NonSerialized] readonly List<Delegate> m_Listeners = new List<Delegate>();
+
+        protected void AddDelegate(Delegate d)
+        {
+            if (d != null)
+                m_Listeners.Add(d);
+        }
+
+        protected void RemoveDelegate(Delegate d)
+        {
+            int i = m_Listeners.LastIndexOf(d);
+            if (i >= 0)
+                m_Listeners.RemoveAt(i);
+        }
+
+        // A snapshot, so that listeners may add or remove listeners while the event runs.
+        protected Delegate[] Listeners { get { return m_Listeners.ToArray(); } }
+
+        public void RemoveAllListeners() { m_Listeners.Clear(); }
+        public int GetPersistentEventCount() { return 0; }
+        public string GetPersistentMethodName(int index) { return ""; }
+        public Object GetPersistentTarget(int index) { return null; }
+        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
+        public override string ToString() { return base.ToString() + " " + GetType().FullName; }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { AddDelegate(call); }
+        public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
+
+        public void Invoke()
+        {
+            foreach (UnityAction d in Listeners)
+                d();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
+        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> d in Listeners)
+                d(arg0);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) { AddDelegate(call); }
+        public void RemoveListener(UnityAction<T0, T1> call) { RemoveDelegate(call); }
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (UnityAction<T0, T1> d in Listeners)
+                d(arg0, arg1);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) { AddDelegate(call); }
+        public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveDelegate(call); }
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
+        {
+            foreach (UnityAction<T0, T1, T2> d in Listeners)
+                d(arg0, arg1, arg2);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddDelegate(call); }
+        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveDelegate(call); }
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
+        {
+            foreach (UnityAction<T0, T1, T2, T3> d in Listeners)
+                d(arg0, arg1, arg2, arg3);
+        }
+    }
+}

@@ -1,0 +1,123 @@
+// Stand-in for UnityEngine.Gradient and its keys (Unity engine): colour ramps evaluated over 0..1.
+using System;
+
+namespace UnityEngine
+{
+    public enum GradientMode
+    {
+        Blend = 0,
+        Fixed = 1,
+        PerceptualBlend = 2,
+    }
+
+    [Serializable]
+    public struct GradientColorKey
+    {
+        public Color color;
+        public float time;
+
+        public GradientColorKey(Color col, float time)
+        {
+            color = col;
+            this.time = time;
+        }
+    }
+
+    [Serializable]
+    public struct GradientAlphaKey
+    {
+        public float alpha;
+        public float time;
+
+        public GradientAlphaKey(float alpha, float time)
+        {
+            this.alpha = alpha;
+            this.time = time;
+        }
+    }
+
+    [Serializable]
+    public class Gradient : IEquatable<Gradient>
+    {
+        [SerializeField] GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
+        [SerializeField] GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
+        [SerializeField] GradientMode m_Mode;
+
+        public GradientColorKey[] colorKeys
+        {
+            get => (GradientColorKey[])m_ColorKeys.Clone();
+            set
+            {
+                m_ColorKeys = (GradientColorKey[])value.Clone();
+                Array.Sort(m_ColorKeys, (a, b) => a.time.CompareTo(b.time));
+            }
+        }
+
+        public GradientAlphaKey[] alphaKeys
+        {
+            get => (GradientAlphaKey[])m_AlphaKeys.Clone();
+            set
+            {
+                m_AlphaKeys = (GradientAlphaKey[])value.Clone();
+                Array.Sort(m_AlphaKeys, (a, b) => a.time.CompareTo(b.time));
+            }
+        }
+
+        public GradientMode mode { get => m_Mode; set => m_Mode = value; }
+
+        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
+        {
+            this.colorKeys = colorKeys;
+            this.alphaKeys = alphaKeys;
+        }
+
+        public Color Evaluate(float time)
+        {
+            time = Mathf.Clamp01(time);
+            Color c = EvaluateColor(time);
+            c.a = EvaluateAlpha(time);
+            return c;
+        }
+
+        Color EvaluateColor(float time)
+        {
+            var k = m_ColorKeys;
+            if (k == null || k.Length == 0) return Color.white;
+            if (time <= k[0].time) return k[0].color;
+            for (int i = 1; i < k.Length; i++)
+            {
+                if (time <= k[i].time)
+                {
+                    if (m_Mode == GradientMode.Fixed) return k[i].color;
+                    float t = (time - k[i - 1].time) / (k[i].time - k[i - 1].time);
+                    return Color.LerpUnclamped(k[i - 1].color, k[i].color, t);
+                }
+            }
+            return k[k.Length - 1].color;
+        }
+
+        float EvaluateAlpha(float time)
+        {
+            var k = m_AlphaKeys;
+            if (k == null || k.Length == 0) return 1f;
+            if (time <= k[0].time) return k[0].alpha;
+            for (int i = 1; i < k.Length; i++)
+            {
+                if (time <= k[i].time)
+                {
+                    if (m_Mode == GradientMode.Fixed) return k[i].alpha;
+                    float t = (time - k[i - 1].time) / (k[i].time - k[i - 1].time);
+                    return Mathf.LerpUnclamped(k[i - 1].alpha, k[i].alpha, t);
+                }
+            }
+            return k[k.Length - 1].alpha;
+        }
+
+        public bool Equals(Gradient other) => other is not null && m_Mode == other.m_Mode
+            && ((System.Collections.IStructuralEquatable)m_ColorKeys).Equals(other.m_ColorKeys, System.Collections.StructuralComparisons.StructuralEqualityComparer)
+            && ((System.Collections.IStructuralEquatable)m_AlphaKeys).Equals(other.m_AlphaKeys, System.Collections.StructuralComparisons.StructuralEqualityComparer);
+
+        public override bool Equals(object o) => o is Gradient g && Equals(g);
+        public override int GetHashCode() => m_Mode.GetHashCode();
+    }
+}
