@@ -354,7 +354,7 @@ namespace SysaNex
         public static void LabelSelectable(string text)
         {
             ImGui.PushID(controlID++);
-            ImGui.PushItemWidth(ImGui.GetWindowSize().X);
+            ImGui.PushItemWidth(ImGui.GetWindowSize().x);
             ImGui.PushStyleColor(ImGuiCol.FrameBg, 0);
             ImGui.InputTextMultiline("", ref text, (uint)text.Length, ImGui.CalcTextSize(text) + new Vector2(10, 10), ImGuiInputTextFlags.ReadOnly);
             ImGui.PopStyleColor();

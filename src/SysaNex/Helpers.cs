@@ -264,7 +264,7 @@ namespace SysaNex
             if (DIGUI.BeginWindow("Console", ImGuiWindowFlags.NoBringToFrontOnFocus))
             {
                 // Leaves room under the scroll area for one input row and its spacing.
-                float consoleInputHeight = DIGUI.GetStyle().ItemSpacing.Y + DIGUI.GetFrameHeightWithSpacing();
+                float consoleInputHeight = DIGUI.GetStyle().ItemSpacing.y + DIGUI.GetFrameHeightWithSpacing();
                 
                 if (DIGUI.BeginChild("Scroll Region", new Vector2(0, -consoleInputHeight), false, ImGuiWindowFlags.HorizontalScrollbar))
                 {

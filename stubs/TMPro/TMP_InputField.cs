@@ -168,13 +168,13 @@ namespace TMPro
         public void SetGlobalFontAsset(TMP_FontAsset fontAsset) { this.fontAsset = fontAsset; }
         public void ReleaseSelection() { }
 
-        // The text host's typing: the whole text at once, then end of edit and submit.
+        // The text host's typing: the whole text at once, then Enter (submit, then end of edit).
         internal void SubmitFromHost(string value)
         {
             SetText(value, true);
+            m_OnSubmit.Invoke(m_Text);
             m_HasFocus = false;
             m_OnEndEdit.Invoke(m_Text);
-            m_OnSubmit.Invoke(m_Text);
         }
 
         protected override void OnEnable()

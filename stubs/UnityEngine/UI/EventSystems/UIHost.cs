@@ -140,8 +140,8 @@ namespace UnityEngine.EventSystems
             return true;
         }
 
-        // Sets what a user would: a Slider's value (firing onValueChanged), an input field's text (then end of edit and
-        // submit), a Toggle's state or a Scrollbar's value.
+        // Sets what a user would: a Slider's value (firing onValueChanged), an input field's text (then submit and end of
+        // edit, as on Enter), a Toggle's state or a Scrollbar's value.
         public static bool SetValue(GameObject go, string value)
         {
             if (go == null || !go.activeInHierarchy || BlocksPointer(go))

@@ -133,13 +133,13 @@ namespace UnityEngine.UI
         public void MoveTextStart(bool shift) { m_CaretPosition = 0; }
         public void ForceLabelUpdate() { UpdateLabel(); }
 
-        // The text host's typing: the whole text at once, then end of edit and submit.
+        // The text host's typing: the whole text at once, then Enter (submit, then end of edit).
         internal void SubmitFromHost(string value)
         {
             SetText(value, true);
+            m_OnSubmit.Invoke(m_Text);
             m_HasFocus = false;
             m_OnDidEndEdit.Invoke(m_Text);
-            m_OnSubmit.Invoke(m_Text);
         }
 
         protected override void OnEnable()
