@@ -18,6 +18,8 @@ namespace Run
             {
                 if (args[i] == "--data")
                     data = args[i + 1];
+                if (args[i] == "--version")
+                    Application.version = args[i + 1];
             }
 
             var host = new Host(data);
@@ -136,6 +138,14 @@ namespace Run
                     GameObject go = FindActive(nv[0]);
                     if (!go || nv.Length < 2 || !UIHost.SetValue(go, nv[1]))
                         output.WriteLine("nothing to set: " + rest);
+                    Frames(1);
+                    break;
+                }
+                case "rclick":
+                {
+                    GameObject go = FindActive(rest);
+                    if (!go || !UIHost.Click(go, PointerEventData.InputButton.Right))
+                        output.WriteLine("nothing to click: " + rest);
                     Frames(1);
                     break;
                 }

@@ -101,14 +101,16 @@ public static class ExcelElementExt
 		// With a language fallback, the order is language, then its fallback, then the default
 		// language.
 		string languageFallback = Localization.GetFallback(Localization.Language);
+		string readed;
 		if (!string.IsNullOrEmpty(languageFallback))
 		{
-			string readed = element.Read(Localization.Language, languageFallback, row);
+			readed = element.Read(Localization.Language, languageFallback, row);
 			if (string.IsNullOrEmpty(readed))
-			{ return element.Read(Localization.DefaultLanguage, row); }
-			return readed;
+			{ readed = element.Read(Localization.DefaultLanguage, row); }
 		}
 		else
-		{ return element.Read(Localization.Language, Localization.DefaultLanguage, row); }
+		{ readed = element.Read(Localization.Language, Localization.DefaultLanguage, row); }
+		// A cell empty in every language reads as the fallback, so gaps show on screen.
+		return string.IsNullOrEmpty(readed) ? fallback : readed;
 	}
 }

@@ -19,6 +19,14 @@ namespace Tests
 
         public static string Run(string dataFolder, params string[] lines)
         {
+            return Run(new string[0], dataFolder, lines);
+        }
+
+        /// <summary>
+        /// The same with more arguments for the start program (e.g. --version).
+        /// </summary>
+        public static string Run(string[] args, string dataFolder, params string[] lines)
+        {
             string runDll = Path.Combine(AppContext.BaseDirectory, "Run.dll");
             var info = new ProcessStartInfo("dotnet")
             {
@@ -31,6 +39,8 @@ namespace Tests
             info.ArgumentList.Add(runDll);
             info.ArgumentList.Add("--data");
             info.ArgumentList.Add(dataFolder);
+            foreach (string arg in args)
+                info.ArgumentList.Add(arg);
 
             using var process = Process.Start(info);
             var stdout = process.StandardOutput.ReadToEndAsync();

@@ -1,4 +1,4 @@
-// Stand-in for Cinemachine.CinemachineBrain (Unity Cinemachine 2): settings are stored; each LateUpdate the brain's camera takes the pose of the live virtual camera, with no blending.
+// Stand-in for Cinemachine.CinemachineBrain (Unity Cinemachine 2): settings are stored; each LateUpdate the brain's own transform (which carries its camera, on it or as a child) takes the pose of the live virtual camera, with no blending.
 using System;
 
 namespace Cinemachine
@@ -55,18 +55,15 @@ namespace Cinemachine
             }
         }
 
-        /// <summary>Puts the output camera where the live virtual camera is.</summary>
+        /// <summary>Puts the brain's transform where the live virtual camera is, as Cinemachine pushes its state.</summary>
         public void ManualUpdate()
         {
             CinemachineVirtualCameraBase live = CinemachineVirtualCameraBase.FindLive();
-            UnityEngine.Camera cam = OutputCamera;
-            if (live == null || cam == null)
+            if (live == null)
             {
                 return;
             }
-            UnityEngine.Transform t = cam.transform;
-            t.position = live.transform.position;
-            t.rotation = live.transform.rotation;
+            transform.SetPositionAndRotation(live.transform.position, live.transform.rotation);
         }
     }
 

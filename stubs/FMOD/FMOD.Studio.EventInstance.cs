@@ -1,4 +1,4 @@
-// Stand-in for FMOD.Studio.EventInstance (FMOD for Unity): a handle into the stand-in's table; parameters are kept, it plays until stopped.
+// Stand-in for FMOD.Studio.EventInstance (FMOD for Unity): a handle into the stand-in's table; parameters are kept; it plays until stopped or, with a length in the banks' data, to its end.
 using System;
 
 namespace FMOD.Studio
@@ -175,7 +175,7 @@ namespace FMOD.Studio
         public RESULT getTimelinePosition(out int position)
         {
             InstanceState s = S;
-            position = s?.timelinePosition ?? 0;
+            position = (int)(s?.timelinePosition ?? 0);
             return s == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
@@ -274,7 +274,7 @@ namespace FMOD.Studio
             return S == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
-        // STARTED (RESTARTED) on start() and STOPPED on stop() reach the callback; timeline events never happen.
+        // STARTED (RESTARTED) on start(), STOPPED on stop() or at the end, and TIMELINE_MARKER as the time passes reach the callback.
         public RESULT setCallback(EVENT_CALLBACK callback, EVENT_CALLBACK_TYPE callbackmask = EVENT_CALLBACK_TYPE.ALL)
         {
             return Set(s =>

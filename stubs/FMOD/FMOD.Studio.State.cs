@@ -1,7 +1,8 @@
-// Stand-in for FMOD Studio's runtime state (FMOD for Unity): the table behind every Studio handle (events, instances, buses, globals).
+// Stand-in for FMOD Studio's runtime state (FMOD for Unity): the table behind every Studio handle (events, instances, buses, globals), and the timeline that plays instances on.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using System.Text.Json;
 
 namespace FMOD.Studio
 {
@@ -14,6 +15,14 @@ namespace FMOD.Studio
         public EVENT_CALLBACK callback;
         public EVENT_CALLBACK_TYPE callbackMask;
         public bool sampleDataLoaded;
+        public EventData data;
+    }
+
+    // What a sound bank tells of an event that scripts wait for: its length and its timeline markers (ms).
+    internal sealed class EventData
+    {
+        public int length;
+        public Dictionary<string, int> markers;
     }
 
     internal sealed class InstanceState
@@ -31,7 +40,7 @@ namespace FMOD.Studio
         public IntPtr userData;
         public EVENT_CALLBACK callback;
         public EVENT_CALLBACK_TYPE callbackMask;
-        public int timelinePosition;
+        public double timelinePosition;
         public float reverbLevel;
         public uint listenerMask = 0xFFFFFFFF;
         public readonly Dictionary<EVENT_PROPERTY, float> properties = new Dictionary<EVENT_PROPERTY, float>();
@@ -57,6 +66,60 @@ namespace FMOD.Studio
         public static readonly Dictionary<string, float> globalParameters = new Dictionary<string, float>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<PARAMETER_ID, string> s_ParameterNames = new Dictionary<PARAMETER_ID, string>();
         private static readonly Dictionary<string, StringWrapper> s_Strings = new Dictionary<string, StringWrapper>();
+        private static Dictionary<string, EventData> s_Bank;
+
+        static StudioState()
+        {
+            UnityEngine.EngineHost.onUpdate += Tick;
+        }
+
+        // The banks' event data: FmodEvents.json beside the program, by event path.
+        private static EventData Data(string path)
+        {
+            if (s_Bank == null)
+            {
+                string file = global::System.IO.Path.Combine(AppContext.BaseDirectory, "FmodEvents.json");
+                s_Bank = global::System.IO.File.Exists(file)
+                    ? JsonSerializer.Deserialize<Dictionary<string, EventData>>(global::System.IO.File.ReadAllText(file), new JsonSerializerOptions { IncludeFields = true })
+                    : new Dictionary<string, EventData>();
+                s_Bank = new Dictionary<string, EventData>(s_Bank, StringComparer.OrdinalIgnoreCase);
+            }
+            return path != null && s_Bank.TryGetValue(path, out EventData d) ? d : null;
+        }
+
+        // Playing instances advance in real time: markers passed fire their callback, and an event with a length stops at its end.
+        private static void Tick()
+        {
+            double ms = UnityEngine.Time.unscaledDeltaTime * 1000.0;
+            foreach (InstanceState s in Instances(null))
+            {
+                if (s.state != PLAYBACK_STATE.PLAYING || s.paused)
+                {
+                    continue;
+                }
+                double from = s.timelinePosition;
+                s.timelinePosition = from + ms;
+                EventData data = s.description.data;
+                if (data == null)
+                {
+                    continue;
+                }
+                foreach (KeyValuePair<string, int> m in data.markers ?? new Dictionary<string, int>())
+                {
+                    if (m.Value >= from && m.Value < s.timelinePosition && s.state == PLAYBACK_STATE.PLAYING)
+                    {
+                        IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf<TIMELINE_MARKER_PROPERTIES>());
+                        Marshal.StructureToPtr(new TIMELINE_MARKER_PROPERTIES { name = String(m.Key), position = m.Value }, p, false);
+                        Fire(s, EVENT_CALLBACK_TYPE.TIMELINE_MARKER, p);
+                        Marshal.FreeHGlobal(p);
+                    }
+                }
+                if (data.length > 0 && s.timelinePosition >= data.length && s.state == PLAYBACK_STATE.PLAYING)
+                {
+                    new EventInstance(s.handle).stop(STOP_MODE.IMMEDIATE);
+                }
+            }
+        }
 
         private static IntPtr NewHandle()
         {
@@ -106,13 +169,14 @@ namespace FMOD.Studio
             {
                 if (!s_Descriptions.TryGetValue(key, out DescriptionState d))
                 {
-                    d = new DescriptionState { handle = NewHandle(), id = id, path = path ?? string.Empty };
+                    d = new DescriptionState { handle = NewHandle(), id = id, path = path ?? string.Empty, data = Data(path) };
                     s_Descriptions[key] = d;
                     s_Objects[d.handle] = d;
                 }
                 else if (string.IsNullOrEmpty(d.path) && !string.IsNullOrEmpty(path))
                 {
                     d.path = path;
+                    d.data = Data(path);
                 }
                 return d;
             }
@@ -207,7 +271,7 @@ namespace FMOD.Studio
         }
 
         // Calls the instance's callback (or else its description's) when the mask asks for this type.
-        public static void Fire(InstanceState instance, EVENT_CALLBACK_TYPE type)
+        public static void Fire(InstanceState instance, EVENT_CALLBACK_TYPE type, IntPtr parameters = default)
         {
             EVENT_CALLBACK callback = instance.callback;
             EVENT_CALLBACK_TYPE mask = instance.callbackMask;
@@ -222,7 +286,7 @@ namespace FMOD.Studio
             }
             try
             {
-                callback(type, instance.handle, IntPtr.Zero);
+                callback(type, instance.handle, parameters);
             }
             catch (Exception e)
             {

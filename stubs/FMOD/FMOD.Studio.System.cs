@@ -72,10 +72,10 @@ namespace FMOD.Studio
             return Result;
         }
 
-        // Events have no length in the stand-in.
+        // The length from the banks' data (0 when it has none).
         public RESULT getLength(out int length)
         {
-            length = 0;
+            length = S?.data?.length ?? 0;
             return Result;
         }
 

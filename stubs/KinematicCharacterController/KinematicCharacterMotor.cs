@@ -49,6 +49,7 @@ namespace KinematicCharacterController
         [NonSerialized] bool m_MustUnground;
         [NonSerialized] float m_FloorY;
         [NonSerialized] bool m_Initialized;
+        [NonSerialized] bool m_PassedThrough;
 
         const float GroundingThreshold = 0.02f;
         const float SnapDistance = 0.5f;
@@ -200,14 +201,19 @@ namespace KinematicCharacterController
             foreach (RaycastHit h in hits)
             {
                 if (!IsValid(h.collider))
+                {
+                    // A collider below that the controller rejects (noclip) is passed through: no stand-in floor from then on.
+                    m_PassedThrough |= h.collider != null && !IsOwn(h.collider);
                     continue;
+                }
+                m_PassedThrough = false;
                 groundY = h.point.y;
                 normal = h.normal;
                 collider = h.collider;
                 point = h.point;
                 return true;
             }
-            groundY = m_FloorY;
+            groundY = m_PassedThrough ? float.NegativeInfinity : m_FloorY;
             normal = Vector3.up;
             collider = null;
             point = new Vector3(position.x, m_FloorY, position.z);

@@ -1,4 +1,5 @@
-// Stand-in for Unity.Profiling.ProfilerRecorder (Unity engine): plain, it keeps its settings and records no samples.
+// Stand-in for Unity.Profiling.ProfilerRecorder (Unity engine): the CPU frame time recorders report the stand-in's frame
+// step; every other recorder records no samples.
 using System;
 
 namespace Unity.Profiling
@@ -26,26 +27,28 @@ namespace Unity.Profiling
     public struct ProfilerRecorder : IDisposable
     {
         private int m_Capacity;
+        private bool m_CpuFrameTime;
 
         public static ProfilerRecorder StartNew(ProfilerCategory category, string statName, int capacity = 1, ProfilerRecorderOptions options = ProfilerRecorderOptions.Default)
         {
-            return new ProfilerRecorder { m_Capacity = capacity };
+            return new ProfilerRecorder { m_Capacity = capacity, m_CpuFrameTime = statName.StartsWith("CPU") && statName.EndsWith("Frame Time") };
         }
 
         public int Capacity => m_Capacity;
 
-        public long LastValue => 0;
+        // Nanoseconds, as Unity's frame time recorders count.
+        public long LastValue => m_CpuFrameTime && m_Capacity > 0 ? (long)(UnityEngine.Time.unscaledDeltaTime * 1e9) : 0;
 
-        public double LastValueAsDouble => 0;
+        public double LastValueAsDouble => LastValue;
 
-        /// <summary>Nothing is recorded: the destination is zeroed and no samples are reported.</summary>
+        /// <summary>Every sample is the last frame's value.</summary>
         public unsafe int CopyTo(ProfilerRecorderSample* dest, int destSize, bool reset = false)
         {
             for (int i = 0; i < destSize; i++)
             {
-                dest[i] = default;
+                dest[i] = new ProfilerRecorderSample { Value = LastValue, Count = 1 };
             }
-            return 0;
+            return LastValue != 0 ? Math.Min(destSize, m_Capacity) : 0;
         }
 
         public void Dispose()

@@ -1,8 +1,10 @@
 // Stand-in for UImGui (the game's fork of the UImGui package): a static Layout event raised once a frame between ImGui.NewFrame and
 // ImGui.Render, only where the native cimgui library of ImGui.NET loads; otherwise the event never fires.
+// Like the package's Input System handler, it passes the keyboard's keys and typed characters to ImGui.
 using System;
 using ImGuiNET;
 using UnityEngine;
+using UnityEngine.InputSystem;
 
 namespace UImGui
 {
@@ -64,6 +66,11 @@ namespace UImGui
                 io.Fonts.SetTexID((IntPtr)1);
                 io.Fonts.ClearTexData();
                 s_Available = true;
+                Keyboard.current.onTextInput += c =>
+                {
+                    if (s_Instance == null || s_Instance.enabled)
+                        ImGui.GetIO().AddInputCharacter(c);
+                };
                 EngineHost.onLateUpdate += Frame;
             }
             catch (Exception)
@@ -71,6 +78,14 @@ namespace UImGui
                 s_Available = false;
             }
         }
+
+        private static readonly (Key, ImGuiKey)[] s_Keys =
+        {
+            (Key.Enter, ImGuiKey.Enter), (Key.Tab, ImGuiKey.Tab), (Key.Backspace, ImGuiKey.Backspace),
+            (Key.Delete, ImGuiKey.Delete), (Key.Escape, ImGuiKey.Escape), (Key.UpArrow, ImGuiKey.UpArrow),
+            (Key.DownArrow, ImGuiKey.DownArrow), (Key.LeftArrow, ImGuiKey.LeftArrow),
+            (Key.RightArrow, ImGuiKey.RightArrow), (Key.Home, ImGuiKey.Home), (Key.End, ImGuiKey.End),
+        };
 
         private static void Frame()
         {
@@ -81,6 +96,9 @@ namespace UImGui
             ImGuiIOPtr io = ImGui.GetIO();
             io.DisplaySize = new System.Numerics.Vector2(Math.Max(1, Screen.width), Math.Max(1, Screen.height));
             io.DeltaTime = Time.unscaledDeltaTime > 0f ? Time.unscaledDeltaTime : 1f / 60f;
+            Keyboard keyboard = Keyboard.current;
+            foreach ((Key key, ImGuiKey imKey) in s_Keys)
+                io.AddKeyEvent(imKey, keyboard[key].isPressed);
             ImGui.NewFrame();
             try
             {

@@ -8,7 +8,9 @@ namespace UnityEngine
     {
         [SerializeField] internal int id;
 
-        public PropertyName(string name) { id = Hash(name); }
+        static readonly System.Collections.Generic.Dictionary<int, string> s_Names = new System.Collections.Generic.Dictionary<int, string>();
+
+        public PropertyName(string name) { id = Hash(name); if (id != 0) lock (s_Names) s_Names[id] = name; }
         public PropertyName(int id) { this.id = id; }
         public PropertyName(PropertyName other) { id = other.id; }
 
@@ -33,6 +35,7 @@ namespace UnityEngine
         public bool Equals(PropertyName other) { return id == other.id; }
         public override bool Equals(object other) { return other is PropertyName p && p.id == id; }
         public override int GetHashCode() { return id; }
-        public override string ToString() { return "Unknown:" + id; }
+        // As in the Editor: the name it was made from, when known.
+        public override string ToString() { lock (s_Names) return (s_Names.TryGetValue(id, out string n) ? n : "Unknown") + ":" + id; }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Events (Unity engine): UnityEvent with runtime listeners (no persistent calls).
+// Stand-in for UnityEngine.Events (Unity engine): UnityEvent with runtime listeners, and persistent calls (the
+// inspector's, kept and retargeted when the object is cloned) that are added with UnityEventTools.AddPersistentListener.
 using System;
 using System.Collections.Generic;
 
@@ -33,6 +34,35 @@ namespace UnityEngine.Events
     {
         [NonSerialized] readonly List<Delegate> m_Listeners = new List<Delegate>();
 
+        [Serializable]
+        class PersistentCall
+        {
+            public Object m_Target;
+            public string m_MethodName;
+        }
+
+        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        internal void AddPersistentCall(Delegate call)
+        {
+            m_PersistentCalls.Add(new PersistentCall { m_Target = (Object)call.Target, m_MethodName = call.Method.Name });
+        }
+
+        Type ListenerType()
+        {
+            for (var t = GetType(); t != null; t = t.BaseType)
+            {
+                if (t.IsGenericType && t.Namespace == typeof(UnityEvent).Namespace)
+                {
+                    Type[] args = t.GetGenericArguments();
+                    Type def = args.Length == 1 ? typeof(UnityAction<>) : args.Length == 2 ? typeof(UnityAction<,>)
+                        : args.Length == 3 ? typeof(UnityAction<,,>) : typeof(UnityAction<,,,>);
+                    return def.MakeGenericType(args);
+                }
+            }
+            return typeof(UnityAction);
+        }
+
         protected void AddDelegate(Delegate d)
         {
             if (d != null)
@@ -47,12 +77,26 @@ namespace UnityEngine.Events
         }
 
         // A snapshot, so that listeners may add or remove listeners while the event runs.
-        protected Delegate[] Listeners { get { return m_Listeners.ToArray(); } }
+        // Persistent calls (on live targets) come first, as in Unity.
+        protected Delegate[] Listeners
+        {
+            get
+            {
+                var all = new List<Delegate>();
+                foreach (var call in m_PersistentCalls)
+                {
+                    if (call.m_Target != null)
+                        all.Add(Delegate.CreateDelegate(ListenerType(), call.m_Target, call.m_MethodName));
+                }
+                all.AddRange(m_Listeners);
+                return all.ToArray();
+            }
+        }
 
         public void RemoveAllListeners() { m_Listeners.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
-        public string GetPersistentMethodName(int index) { return ""; }
-        public Object GetPersistentTarget(int index) { return null; }
+        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
+        public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].m_MethodName; }
+        public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].m_Target; }
         public void SetPersistentListenerState(int index, UnityEventCallState state) { }
         public override string ToString() { return base.ToString() + " " + GetType().FullName; }
     }

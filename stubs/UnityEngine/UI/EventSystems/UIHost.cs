@@ -90,8 +90,8 @@ namespace UnityEngine.EventSystems
             s_Hovered = target;
         }
 
-        // A left click on go: enter, down, up and click go to the first object at or above go that handles clicks.
-        public static bool Click(GameObject go)
+        // A click (left unless told) on go: enter, down, up and click go to the first object at or above go that handles clicks.
+        public static bool Click(GameObject go, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
             if (go == null || !go.activeInHierarchy)
                 return false;
@@ -107,7 +107,7 @@ namespace UnityEngine.EventSystems
             var data = new PointerEventData(es)
             {
                 pointerId = -1,
-                button = PointerEventData.InputButton.Left,
+                button = button,
                 position = hit.screenPosition,
                 pressPosition = hit.screenPosition,
                 pointerCurrentRaycast = hit,

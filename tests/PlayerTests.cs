@@ -1,0 +1,77 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+    public class PlayerTests
+    {
+        const string Hideout = "Begin loading scenes (Assets/Scenes/HideoutDay.unity)";
+
+        static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
+
+        [Fact]
+        public void EnteringALevelSavesItAndContinueReturnsThere()
+        {
+            string data = GameProcess.NewDataFolder();
+            string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 200");
+            Assert.Contains("\"level\":1", File.ReadAllText(Path.Combine(data, "save.json")));
+
+            output = GameProcess.Run(data, "#wait 200", "#click Continue", "#wait 200", "#ui");
+            Assert.Contains(Hideout, output);
+            Assert.Contains("Canvas 'PlayerGUI'", output);
+        }
+
+        [Fact]
+        public void NoclipFlightAlongTheViewFallsBelowTheWorldAtItsSpeed()
+        {
+            // noclip flies at 1.5 x run speed (11.25 m/s) along the view; the pitch is clamped to 80 degrees,
+            // so the fall is 11.08 m/s and y = -200 (death) is reached after 18.05 s = 1083 frames.
+            string data = GameProcess.NewDataFolder();
+            string[] dive = { "cheats 1", "load_level HideoutDay", "#wait 200", "noclip", "#mouse 0 -1000", "#key W 1050", "#ui", "#key W 60", "#wait 10", "#ui" };
+            string output = GameProcess.Run(data, dive);
+            string[] screens = output.Split("Canvas 'PlayerGUI'");
+            Assert.Equal(3, screens.Length);
+            Assert.DoesNotContain("YOU ARE DEAD", screens[1]);
+            Assert.Contains("YOU ARE DEAD", screens[2]);
+
+            // A tenth of the sensitivity turns the view by 8 degrees only: the flight stays near the ground.
+            string settings = Path.Combine(data, "settings.json");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("\"mouseSensitivity\": 1.0", "\"mouseSensitivity\": 0.04"));
+            output = GameProcess.Run(data, dive);
+            Assert.DoesNotContain("YOU ARE DEAD", output);
+        }
+
+        [Fact]
+        public void DamageShowsTheHealthBarAndDeathOffersRestartAndQuit()
+        {
+            string data = GameProcess.NewDataFolder();
+            string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 200", "#ui", "dam 30", "#wait 10", "#ui",
+                "heal 10", "kill", "#wait 60", "#ui", "#click Restart", "#wait 200", "#ui", "kill", "#wait 60", "#click Quit", "#wait 200", "#ui");
+            string[] screens = output.Split("Canvas 'PlayerGUI'");
+            Assert.DoesNotContain("HealthBar", screens[1]);
+            Assert.Contains("Panel 'HealthBar' alpha=", screens[2]);
+            Assert.Contains("Text 'DeadText': \"YOU ARE DEAD\"", screens[3]);
+            Assert.Contains("Text 'HintText': \"Hint: damage fades", screens[3]);
+            Assert.Equal(2, Count(output, Hideout));
+            Assert.DoesNotContain("YOU ARE DEAD", screens[4]);
+            Assert.Contains("Begin loading scenes (Assets/Scenes/Menu.unity)", output);
+            Assert.Contains("Button2 'Continue'", screens[4]);
+        }
+
+        [Fact]
+        public void PlayerUiTogglesTheHudAndAWrongArgumentIsRefused()
+        {
+            string data = GameProcess.NewDataFolder();
+            string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 200", "player_ui", "#ui", "player_ui",
+                "player_hands", "ggf", "ggf", "dam", "load_level Nowhere", "#wait 10", "#ui");
+            string[] parts = output.Split("> ");
+            Assert.DoesNotContain("Canvas 'PlayerGUI'", parts[3]);
+            Assert.Contains("Canvas 'PlayerGUI'", parts[9]);
+            Assert.StartsWith("dam\n<color=red>Arguments are invalid", parts[8].Replace("\r", ""));
+            Assert.StartsWith("load_level Nowhere\n<color=red>Arguments are invalid", parts[9].Replace("\r", ""));
+            Assert.DoesNotContain("HealthBar", parts[9]);
+            Assert.Equal(1, Count(output, Hideout));
+        }
+    }
+}
