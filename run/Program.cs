@@ -182,9 +182,17 @@ namespace Run
             if (nameOrPath.Contains('/'))
                 return GameObject.Find(nameOrPath);
 
+            // "NAME#N" picks the N-th of several active objects of one name (1 = the first made).
+            int n = 1;
+            int hash = nameOrPath.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(nameOrPath.Substring(hash + 1), out n))
+                nameOrPath = nameOrPath.Substring(0, hash);
+            else
+                n = 1;
+
             foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>())
             {
-                if (t.name == nameOrPath && t.gameObject.activeInHierarchy)
+                if (t.name == nameOrPath && t.gameObject.activeInHierarchy && --n == 0)
                     return t.gameObject;
             }
             return null;

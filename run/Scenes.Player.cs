@@ -5,7 +5,9 @@ using Cinemachine;
 using SysaNex;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.Timeline;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Object = UnityEngine.Object;
@@ -32,8 +34,6 @@ namespace Run
             ground.GetComponent<BoxCollider>().size = new Vector3(1000f, 1f, 1000f);
             ground.transform.position = new Vector3(0f, -0.5f, 0f);
             ground.GetComponent<BoxCollider>().sharedMaterial = s_Grass;
-            Obj("TmpProbe", null, typeof(TmpProbe));
-            var enemy = Obj("TmpEnemy", null, typeof(BoxCollider)); enemy.tag = "Enemy"; enemy.transform.position = new Vector3(0, 0, 5);
             Obj("LevelSetter", null, typeof(LevelSetter)).GetComponent<LevelSetter>()._level = level;
             Object.Instantiate(Prefab("Run/MainCamera")).name = "MainCamera";
             Object.Instantiate(Prefab("Run/PlayerGUI")).name = "PlayerGUI";
@@ -126,8 +126,7 @@ namespace Run
             Set(death, "m_AnimatedTextPieces", new TMP_Text[] { dead });
             Set(death, "m_DeathSound", FMODUnity.EventReference.Find("event:/UI/DeathScreen"));
             Set(death, "_player", death.GetComponent<VideoPlayer>());
-            var clip = ScriptableObjectFree<VideoClip>("DeathClip");
-            Set(death, "_clips", new[] { clip });
+            Set(death, "_clips", new[] { new VideoClip { name = "DeathClip" } });
             Set(death, "_hintText", Text(death.transform, "HintText", ""));
             Set(death, "_hints", new[]
             {
@@ -145,13 +144,6 @@ namespace Run
             return root;
         }
 
-        static T ScriptableObjectFree<T>(string name) where T : Object, new()
-        {
-            var o = new T();
-            o.name = name;
-            return o;
-        }
-
         static DeathScreenGUI.HintInfo Hint(string text, HintConditionFlags flags)
         {
             var element = ScriptableObject.CreateInstance<ExcelElement>();
@@ -163,6 +155,7 @@ namespace Run
         static GameObject BuildPlayer()
         {
             var go = Obj("Player", null, typeof(CapsuleCollider));
+            go.tag = "Player";
             var capsule = go.GetComponent<CapsuleCollider>();
             capsule.radius = 0.35f;
             capsule.height = 1.8f;
@@ -199,6 +192,13 @@ namespace Run
             var health = go.AddComponent<PlayerHealth>();
             health.m_MaxHealth = 100;
             health.m_TinkyTeleportPoint = Obj("TinkyTeleportPoint", go.transform).transform;
+            health.m_PlayerDeathClue = FMODUnity.EventReference.Find("event:/Player/DeathClue");
+            // The enemy death cutscene: a timeline with the TINKY track that PlayDeathScene binds.
+            var deathTimeline = ScriptableObject.CreateInstance<TimelineAsset>();
+            deathTimeline.CreateTrack<AnimationTrack>("TINKY").CreateClip(0, 3);
+            health.m_DeathTimeline = Obj("DeathTimeline", go.transform, typeof(PlayableDirector));
+            health.m_DeathTimeline.GetComponent<PlayableDirector>().playableAsset = deathTimeline;
+            health.m_DeathTimeline.SetActive(false);
 
             var inventory = go.AddComponent<Inventory>();
             Set(inventory, "_startingItems", new Item[0]);
@@ -222,7 +222,7 @@ namespace Run
             steps.m_DefaultSoundID = Sounds.Concrete;
             steps.m_SurfacesObject = Surfaces();
             steps.m_FootstepSounds = FMODUnity.EventReference.Find("event:/Player/Footsteps");
-            go.AddComponent<Player>();
+            go.AddComponent<Player>().m_CameraPrefab = Prefab("Run/MainCamera");
             return go;
         }
     }

@@ -28,7 +28,7 @@ namespace Tests
             // noclip flies at 1.5 x run speed (11.25 m/s) along the view; the pitch is clamped to 80 degrees,
             // so the fall is 11.08 m/s and y = -200 (death) is reached after 18.05 s = 1083 frames.
             string data = GameProcess.NewDataFolder();
-            string[] dive = { "cheats 1", "load_level HideoutDay", "#wait 200", "noclip", "#mouse 0 -1000", "#key W 1050", "#ui", "#key W 60", "#wait 10", "#ui" };
+            string[] dive = { "cheats 1", "load_level HideoutDay", "#wait 200", "noclip", "#mouse 0 -1000", "#key W 1050", "#ui", "#key W 60", "#wait 40", "#ui" };
             string output = GameProcess.Run(data, dive);
             string[] screens = output.Split("Canvas 'PlayerGUI'");
             Assert.Equal(3, screens.Length);
@@ -47,7 +47,7 @@ namespace Tests
         {
             string data = GameProcess.NewDataFolder();
             string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 200", "#ui", "dam 30", "#wait 10", "#ui",
-                "heal 10", "kill", "#wait 60", "#ui", "#click Restart", "#wait 200", "#ui", "kill", "#wait 60", "#click Quit", "#wait 200", "#ui");
+                "heal 10", "kill", "#wait 60", "#ui", "#click Restart", "#wait 200", "#ui", "kill", "#wait 60", "#ui", "#click Quit", "#wait 200", "#ui");
             string[] screens = output.Split("Canvas 'PlayerGUI'");
             Assert.DoesNotContain("HealthBar", screens[1]);
             Assert.Contains("Panel 'HealthBar' alpha=", screens[2]);
@@ -55,8 +55,10 @@ namespace Tests
             Assert.Contains("Text 'HintText': \"Hint: damage fades", screens[3]);
             Assert.Equal(2, Count(output, Hideout));
             Assert.DoesNotContain("YOU ARE DEAD", screens[4]);
+            // Only the first death after start gets the damage hint; the next one a normal hint.
+            Assert.Contains("Text 'HintText': \"Hint: keep moving", screens[5]);
             Assert.Contains("Begin loading scenes (Assets/Scenes/Menu.unity)", output);
-            Assert.Contains("Button2 'Continue'", screens[4]);
+            Assert.Contains("Button2 'Continue'", screens[5].Substring(screens[5].IndexOf("Menu.unity")));
         }
 
         [Fact]
@@ -72,6 +74,7 @@ namespace Tests
             Assert.StartsWith("load_level Nowhere\n<color=red>Arguments are invalid", parts[9].Replace("\r", ""));
             Assert.DoesNotContain("HealthBar", parts[9]);
             Assert.Equal(1, Count(output, Hideout));
+            Assert.DoesNotContain("Error during command", output);
         }
     }
 }

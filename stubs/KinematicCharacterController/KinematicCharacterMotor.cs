@@ -13,7 +13,7 @@
 //
 // Each fixed step: ground probe (a downward ray; with no collider below at all, a floor at the height where the
 // character last stood or was placed), the controller's UpdateVelocity, a move by velocity * dt, and no sinking
-// below the ground. No wall collisions (no solver).
+// below the ground (standing CollisionOffset above it, as KCC does). No wall collisions (no solver).
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -53,6 +53,8 @@ namespace KinematicCharacterController
 
         const float GroundingThreshold = 0.02f;
         const float SnapDistance = 0.5f;
+        // As KCC's, the gap kept between the capsule and the surfaces it stands on.
+        public const float CollisionOffset = 0.01f;
 
         public CapsuleCollider Capsule
         {
@@ -272,7 +274,7 @@ namespace KinematicCharacterController
             bool real2 = FindGround(pos, out float newGroundY, out Vector3 n2, out Collider c2, out Vector3 p2);
             if (pos.y < newGroundY)
             {
-                pos.y = newGroundY;
+                pos.y = newGroundY + CollisionOffset;
                 if (BaseVelocity.y < 0f)
                     BaseVelocity.y = 0f;
                 if (!GroundingStatus.FoundAnyGround)
@@ -298,7 +300,7 @@ namespace KinematicCharacterController
             GroundingStatus.GroundPoint = point;
             if (stable)
             {
-                pos.y = groundY;
+                pos.y = groundY + CollisionOffset;
                 if (real)
                     m_FloorY = groundY;
             }
