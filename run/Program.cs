@@ -149,6 +149,10 @@ namespace Run
                     Frames(1);
                     break;
                 }
+                case "scroll":
+                    InputHost.Scroll(ParseFloat(rest.Split(' '), 0));
+                    Frames(1);
+                    break;
                 case "ui":
                     output.Write(UIHost.Describe());
                     break;
@@ -159,18 +163,34 @@ namespace Run
             return true;
         }
 
+        static readonly string[] s_MouseButtons = { "LeftButton", "RightButton" };
+
+        // "#key W+LeftShift 60" holds several keys at once; LeftButton and RightButton are the mouse's.
         void HoldKey(string rest, TextWriter output)
         {
             string[] k = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (k.Length == 0 || !InputHost.TryParseKey(k[0], out Key key))
+            var hold = new System.Collections.Generic.List<Action<bool>>();
+            foreach (string name in k.Length > 0 ? k[0].Split('+') : new string[0])
+            {
+                int button = Array.IndexOf(s_MouseButtons, name);
+                if (button >= 0)
+                    hold.Add(down => InputHost.SetMouseButton(button, down));
+                else if (InputHost.TryParseKey(name, out Key key))
+                    hold.Add(down => InputHost.SetKey(key, down));
+                else
+                    hold = null;
+                if (hold == null)
+                    break;
+            }
+            if (hold == null || hold.Count == 0)
             {
                 output.WriteLine("unknown key: " + rest);
                 return;
             }
 
-            InputHost.SetKey(key, true);
+            hold.ForEach(h => h(true));
             Frames(k.Length > 1 ? ParseInt(k[1], 1) : 1);
-            InputHost.SetKey(key, false);
+            hold.ForEach(h => h(false));
             Frames(1);
         }
 

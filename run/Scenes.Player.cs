@@ -31,7 +31,7 @@ namespace Run
         static void BuildLevelPlayer(GameLevel level)
         {
             var ground = Obj("Ground", null, typeof(BoxCollider));
-            ground.GetComponent<BoxCollider>().size = new Vector3(1000f, 1f, 1000f);
+            ground.GetComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
             ground.transform.position = new Vector3(0f, -0.5f, 0f);
             ground.GetComponent<BoxCollider>().sharedMaterial = s_Grass;
             Obj("LevelSetter", null, typeof(LevelSetter)).GetComponent<LevelSetter>()._level = level;
@@ -166,6 +166,11 @@ namespace Run
             var holder = Obj("CameraHolder", go.transform, typeof(CinemachineVirtualCamera), typeof(CinemachineBasicMultiChannelPerlin), typeof(ViewModifier));
             holder.transform.localPosition = new Vector3(0f, 1.7f, 0f);
             var body = Obj("BodyFirstPerson", go.transform, typeof(Animator), typeof(PlayerHands));
+            // PlayerBody's layers in their indices (LayerIndex_Hands = 1); the items add their hand states to it.
+            var bodyController = new RuntimeAnimatorController { name = "PlayerBody" };
+            bodyController.layers.AddRange(new[] { PlayerBody.Layer_Locomotion, PlayerBody.Layer_Hands, PlayerBody.Layer_Pickup, PlayerBody.Layer_Bunny });
+            bodyController.AddState("EmptyHands", 1f, true, null, PlayerBody.LayerIndex_Hands);
+            body.GetComponent<Animator>().runtimeAnimatorController = bodyController;
             var cutsceneBody = Obj("BodyCutscenes", go.transform, typeof(Animator));
             var shadow = Obj("BodyShadow", go.transform);
 

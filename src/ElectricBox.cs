@@ -18,8 +18,9 @@ public class ElectricBox : Interactable
     private int _progress;
 
     // Start is called before the first frame update
-    void Start()
+    protected override void Start()
     {
+        base.Start();
         animator = GetComponentInParent<Animator>();
     }
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -14,7 +15,7 @@ namespace Tests
         public void EnteringALevelSavesItAndContinueReturnsThere()
         {
             string data = GameProcess.NewDataFolder();
-            string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 200");
+            string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 300");
             Assert.Contains("\"level\":1", File.ReadAllText(Path.Combine(data, "save.json")));
 
             output = GameProcess.Run(data, "#wait 200", "#click Continue", "#wait 200", "#ui");
@@ -23,12 +24,37 @@ namespace Tests
         }
 
         [Fact]
+        public void WalkingCoversWalkSpeedTimesTimeAndOffTheGroundEdgeIsAFatalFall()
+        {
+            // 2.5 m/s (reached in 1/3 s): 39 s end 2.9 m before the ground's edge at 100 m, 41 s 2.1 m past it.
+            string data = GameProcess.NewDataFolder();
+            string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 300", "#key W 2340", "#wait 420", "#ui",
+                "#key W 120", "#wait 420", "#ui");
+            string[] screens = output.Split("Canvas 'PlayerGUI'");
+            Assert.DoesNotContain("YOU ARE DEAD", screens[1]);
+            Assert.Contains("YOU ARE DEAD", screens[2]);
+        }
+
+        [Fact]
+        public void RunningDrainsStaminaThatRechargesAfterTheDelayButCrouchingCannotRun()
+        {
+            string data = GameProcess.NewDataFolder();
+            string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 300", "#key LeftCtrl+LeftShift+W 120", "#ui",
+                "#key LeftShift+W 120", "#ui", "#wait 400", "#ui");
+            MatchCollection bars = Regex.Matches(output, @"Panel 'StaminaGUI' alpha=([0-9.]+)");
+            Assert.Equal(3, bars.Count);
+            Assert.True(float.Parse(bars[0].Groups[1].Value, CultureInfo.InvariantCulture) < 0.2f);
+            Assert.True(float.Parse(bars[1].Groups[1].Value, CultureInfo.InvariantCulture) > 0.8f);
+            Assert.True(float.Parse(bars[2].Groups[1].Value, CultureInfo.InvariantCulture) < 0.2f);
+        }
+
+        [Fact]
         public void NoclipFlightAlongTheViewFallsBelowTheWorldAtItsSpeed()
         {
             // noclip flies at 1.5 x run speed (11.25 m/s) along the view; the pitch is clamped to 80 degrees,
             // so the fall is 11.08 m/s and y = -200 (death) is reached after 18.05 s = 1083 frames.
             string data = GameProcess.NewDataFolder();
-            string[] dive = { "cheats 1", "load_level HideoutDay", "#wait 200", "noclip", "#mouse 0 -1000", "#key W 1050", "#ui", "#key W 60", "#wait 40", "#ui" };
+            string[] dive = { "cheats 1", "load_level HideoutDay", "#wait 300", "noclip", "#mouse 0 -1000", "#key W 1050", "#ui", "#key W 60", "#wait 40", "#ui" };
             string output = GameProcess.Run(data, dive);
             string[] screens = output.Split("Canvas 'PlayerGUI'");
             Assert.Equal(3, screens.Length);
@@ -43,10 +69,26 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHideoutIntroCutsceneHidesTheHudForItsLengthAndHoldingSpaceSkipsIt()
+        {
+            // The 2 s intro starts with the scene (about frame 65); the health bar shows only when no cutscene plays.
+            string data = GameProcess.NewDataFolder();
+            string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 80", "dam 10", "#ui", "#wait 150", "#ui",
+                "load_level HideoutDay", "#wait 80", "dam 10", "#key Space 65", "#ui");
+            string[] screens = output.Split("Canvas 'PlayerGUI'");
+            Assert.Contains("Slider 'SkipSlider' value=0", screens[1]);
+            Assert.DoesNotContain("HealthBar", screens[1]);
+            Assert.Contains("Panel 'HealthBar' alpha=", screens[2]);
+            Assert.DoesNotContain("SkipCutscene", screens[2]);
+            Assert.Contains("Slider 'SkipSlider' value=1", screens[3]);
+            Assert.Contains("Panel 'HealthBar' alpha=", screens[3]);
+        }
+
+        [Fact]
         public void DamageShowsTheHealthBarAndDeathOffersRestartAndQuit()
         {
             string data = GameProcess.NewDataFolder();
-            string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 200", "#ui", "dam 30", "#wait 10", "#ui",
+            string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 300", "#ui", "dam 30", "#wait 10", "#ui",
                 "heal 10", "kill", "#wait 60", "#ui", "#click Restart", "#wait 200", "#ui", "kill", "#wait 60", "#ui", "#click Quit", "#wait 200", "#ui");
             string[] screens = output.Split("Canvas 'PlayerGUI'");
             Assert.DoesNotContain("HealthBar", screens[1]);
@@ -62,19 +104,23 @@ namespace Tests
         }
 
         [Fact]
-        public void PlayerUiTogglesTheHudAndAWrongArgumentIsRefused()
+        public void PlayerUiTogglesTheHudGgfTriplesTheSpeedAndAWrongArgumentIsRefused()
         {
             string data = GameProcess.NewDataFolder();
-            string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 200", "player_ui", "#ui", "player_ui",
-                "player_hands", "ggf", "ggf", "dam", "load_level Nowhere", "#wait 10", "#ui");
+            string output = GameProcess.Run(data, "cheats 1", "load_level HideoutDay", "#wait 300", "player_ui", "#ui", "player_ui",
+                "player_hands", "dam", "load_level Nowhere", "#wait 10", "#ui", "ggf", "#key W 780", "#ui", "#key W 60", "#wait 420", "#ui");
             string[] parts = output.Split("> ");
             Assert.DoesNotContain("Canvas 'PlayerGUI'", parts[3]);
-            Assert.Contains("Canvas 'PlayerGUI'", parts[9]);
-            Assert.StartsWith("dam\n<color=red>Arguments are invalid", parts[8].Replace("\r", ""));
-            Assert.StartsWith("load_level Nowhere\n<color=red>Arguments are invalid", parts[9].Replace("\r", ""));
-            Assert.DoesNotContain("HealthBar", parts[9]);
+            Assert.StartsWith("dam\n<color=red>Arguments are invalid", parts[6].Replace("\r", ""));
+            Assert.StartsWith("load_level Nowhere\n<color=red>Arguments are invalid", parts[7].Replace("\r", ""));
+            Assert.Contains("Canvas 'PlayerGUI'", parts[7]);
+            Assert.DoesNotContain("HealthBar", parts[7]);
             Assert.Equal(1, Count(output, Hideout));
             Assert.DoesNotContain("Error during command", output);
+            // 3 x 2.5 m/s: 13 s end short of the ground's edge at 100 m, 14 s past it (a fatal fall).
+            string[] screens = parts[8].Split("Canvas 'PlayerGUI'");
+            Assert.DoesNotContain("YOU ARE DEAD", screens[1]);
+            Assert.Contains("YOU ARE DEAD", screens[2]);
         }
     }
 }

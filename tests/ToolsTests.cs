@@ -57,8 +57,8 @@ namespace Tests
             Assert.Contains("'Framerate': \"60.00\"", panel);
             Assert.Contains("'Level': \"HideoutDay\"", panel);
             Assert.Contains("'Chapter': \"Day\"", panel);
-            Assert.Contains("'Inventory': \"NULL; NULL; Normal\"", panel);
-            Assert.Contains("'Interaction': \"f: {}; l:{};", panel);
+            Assert.Contains("'Inventory': \"NULL; EmptyHands; TakeIn_Wait\"", panel);
+            Assert.Contains("'Interaction': \"f: {}; l:WhitesDiary;", panel);
         }
 
         [Fact]

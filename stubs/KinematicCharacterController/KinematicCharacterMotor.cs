@@ -11,7 +11,7 @@
 // file): the global namespace is searched before any using, so every bare name binds to the subclass without
 // ambiguity, and GetComponent of the base finds it. Add the global KinematicCharacterMotor to objects.
 //
-// Each fixed step: ground probe (a downward ray; with no collider below at all, a floor at the height where the
+// Each fixed step: ground probe (a downward ray; until a collider is found below, a floor at the height where the
 // character last stood or was placed), the controller's UpdateVelocity, a move by velocity * dt, and no sinking
 // below the ground (standing CollisionOffset above it, as KCC does). No wall collisions (no solver).
 using System;
@@ -49,7 +49,7 @@ namespace KinematicCharacterController
         [NonSerialized] bool m_MustUnground;
         [NonSerialized] float m_FloorY;
         [NonSerialized] bool m_Initialized;
-        [NonSerialized] bool m_PassedThrough;
+        [NonSerialized] bool m_SawGround;
 
         const float GroundingThreshold = 0.02f;
         const float SnapDistance = 0.5f;
@@ -118,6 +118,7 @@ namespace KinematicCharacterController
             TransientPosition = position;
             InitialSimulationPosition = position;
             m_FloorY = position.y;
+            m_SawGround = false;
         }
 
         public void SetRotation(Quaternion rotation, bool bypassInterpolation = true)
@@ -202,20 +203,17 @@ namespace KinematicCharacterController
             RaycastHit[] hits = Physics.RaycastAll(origin, Vector3.down, float.PositiveInfinity, CollidableLayers, QueryTriggerInteraction.Ignore);
             foreach (RaycastHit h in hits)
             {
+                // Once a real ground was seen, no stand-in floor: the character falls off its edge or through it (noclip).
+                m_SawGround |= h.collider != null && !IsOwn(h.collider);
                 if (!IsValid(h.collider))
-                {
-                    // A collider below that the controller rejects (noclip) is passed through: no stand-in floor from then on.
-                    m_PassedThrough |= h.collider != null && !IsOwn(h.collider);
                     continue;
-                }
-                m_PassedThrough = false;
                 groundY = h.point.y;
                 normal = h.normal;
                 collider = h.collider;
                 point = h.point;
                 return true;
             }
-            groundY = m_PassedThrough ? float.NegativeInfinity : m_FloorY;
+            groundY = m_SawGround ? float.NegativeInfinity : m_FloorY;
             normal = Vector3.up;
             collider = null;
             point = new Vector3(position.x, m_FloorY, position.z);

@@ -747,7 +747,7 @@ namespace STR.AI2
                     {
                         trappingTimer -= Time.deltaTime;
 
-                        if (trappingTimer <= 0f)
+                        if (trappingTimer <= 0f && !float.IsNegativeInfinity(trappingTimer))
                         {
                             // The ray starts one unit ahead and one unit up and reaches
                             // m_TrapSettingMaxHeight below Tinky's feet, so traps land only on
@@ -774,9 +774,13 @@ namespace STR.AI2
                                 Debug.LogError("Tried to place trap on invalid surface", this);
                             }
 
-                            trappingTimer = 0f;
+                            // The trap is placed once; the action then waits for the end animation.
+                            trappingTimer = float.NegativeInfinity;
                             _animator.CrossFade(m_SetupEndStateName, 0.1f);
+                        }
 
+                        if (float.IsNegativeInfinity(trappingTimer))
+                        {
                             currentAnimatorState = _animator.GetCurrentAnimatorStateInfo(0);
 
                             // The action completes once the end-of-setup animation has played and

@@ -114,7 +114,8 @@ namespace SysaNex.CoreAI
             rejectPathFrame     = Time.frameCount;
             rejectPathVersion   = pathVersion;
             
-            destination         = default;
+            // NaN, not zero: the next SetDestination must count as a change even near the origin.
+            destination         = new Vector3(float.NaN, float.NaN, float.NaN);
             destinationChanged  = false;
         }
 

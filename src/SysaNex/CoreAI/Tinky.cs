@@ -15,7 +15,7 @@ using STR.AI;
 
 namespace SysaNex.CoreAI
 {
-    public class Tinky : BaseAI, ITrappable
+    public partial class Tinky : BaseAI, ITrappable
     {
         public static Tinky instance = null;
         [Header("Sound")]
@@ -558,7 +558,7 @@ namespace SysaNex.CoreAI
                     }
                     
                     chaseTimer += GameTime.deltaTime;
-                    debug_builder.Append("Difficulty Level: ").Append(_difficultyLevels[difficultyLevel]).Append('\n');
+                    debug_builder.Append("Difficulty Level: ").Append(_difficultyLevels[difficultyLevel].name).Append('\n');
 
                     // Forced attacks take priority over running attacks. Both need the player at
                     // or beyond their distance, and a forced attack is raised only while the

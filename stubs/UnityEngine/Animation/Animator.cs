@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Animator (Unity engine): Play/CrossFade set the state of a layer, normalizedTime advances
 // with time (scaled by speed), cross-fades last their duration, parameters are stored, StateMachineBehaviours of
-// the declared states get enter/update/exit. No pose is evaluated: no root motion, bones or IK.
+// the declared states get enter/update/exit, their declared transitions (exit time, a bool) are taken. No pose is
+// evaluated: no root motion, bones or IK.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -538,6 +539,19 @@ namespace UnityEngine
                 Layer l = m_Layers[i];
                 if (l.current != null)
                     l.current.time += dt * l.current.speed;
+                if (l.next == null && l.current != null && l.current.decl != null)
+                {
+                    foreach (RuntimeAnimatorController.Transition t in l.current.decl.transitions)
+                    {
+                        if (GetBool(t.ifBool) == t.value)
+                        {
+                            Play(StringToHash(t.to), i);
+                            break;
+                        }
+                    }
+                }
+                if (l.next == null && l.current?.decl?.exitTo != null && !l.current.loop && l.current.time >= l.current.length)
+                    Play(StringToHash(l.current.decl.exitTo), i);
                 if (l.next != null)
                 {
                     l.next.time += dt * l.next.speed;

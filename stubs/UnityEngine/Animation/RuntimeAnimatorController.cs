@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.RuntimeAnimatorController and StateMachineBehaviour (Unity engine). There are no controller
-// assets, so the controller carries a stand-in-only list of layers and states (name, length, loop, tag, behaviours)
-// that run/ may fill; states not declared are 1 s long, not looping and untagged.
+// assets, so the controller carries a stand-in-only list of layers and states (name, length, loop, tag, exit state, bool
+// transitions, behaviours) that run/ may fill; states not declared are 1 s long, not looping and untagged.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Animations;
@@ -18,7 +18,18 @@ namespace UnityEngine
             public bool loop;
             public string tag;
             public float speed = 1f;
+            // Stand-in only: an exit-time transition to this state when a non-looping state ends.
+            public string exitTo;
             public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+            public List<Transition> transitions = new List<Transition>();
+        }
+
+        // Stand-in only: a transition to another state of the layer, taken when the bool parameter has the value.
+        public sealed class Transition
+        {
+            public string to;
+            public string ifBool;
+            public bool value = true;
         }
 
         // Stand-in only: layer names by index (layer 0 is "Base Layer" when empty).

@@ -108,6 +108,7 @@ namespace UnityEngine
                     if (rt != null && !rt.IsAbstract && GetComponent(rt) == null)
                         AddComponent(rt);
             var c = (Component)Activator.CreateInstance(componentType, true);
+            SerializationRules.FillNulls(c);
             c.m_GameObject = this;
             m_Components.Add(c);
             Lifecycle.ComponentAdded(c);

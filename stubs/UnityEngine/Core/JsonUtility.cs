@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -30,7 +31,10 @@ namespace UnityEngine
                     p.Readable = true;
                     p.Writable = true;
                     p.PropertyName = f.Name;
-                    if (typeof(Object).IsAssignableFrom(f.FieldType))
+                    var fixedBuffer = f.GetCustomAttribute<FixedBufferAttribute>();
+                    if (fixedBuffer != null)
+                        p.Converter = new FixedBufferConverter(fixedBuffer.ElementType, fixedBuffer.Length);
+                    else if (typeof(Object).IsAssignableFrom(f.FieldType))
                         p.Converter = ObjectRefConverter.Instance;
                     else if (f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
                         p.ItemConverter = ObjectRefConverter.Instance;
@@ -66,6 +70,54 @@ namespace UnityEngine
                     && !typeof(Object).IsAssignableFrom(objectType) && SerializationRules.IsSerializableType(objectType))
                     return CreateObjectContract(objectType);
                 return base.CreateContract(objectType);
+            }
+        }
+
+        // A fixed-size buffer of a primitive type (in a struct) is written as a JSON array of its elements.
+        sealed class FixedBufferConverter : JsonConverter
+        {
+            readonly Type m_Element;
+            readonly int m_Length;
+
+            public FixedBufferConverter(Type element, int length) { m_Element = element; m_Length = length; }
+
+            public override bool CanConvert(Type objectType) { return true; }
+
+            static void CopyBytes(object buffer, byte[] bytes, bool toBuffer)
+            {
+                var handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+                try
+                {
+                    if (toBuffer)
+                        Marshal.Copy(bytes, 0, handle.AddrOfPinnedObject(), bytes.Length);
+                    else
+                        Marshal.Copy(handle.AddrOfPinnedObject(), bytes, 0, bytes.Length);
+                }
+                finally
+                {
+                    handle.Free();
+                }
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                var array = Array.CreateInstance(m_Element, m_Length);
+                var bytes = new byte[Buffer.ByteLength(array)];
+                CopyBytes(value, bytes, false);
+                Buffer.BlockCopy(bytes, 0, array, 0, bytes.Length);
+                serializer.Serialize(writer, array);
+            }
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                var buffer = RuntimeHelpers.GetUninitializedObject(objectType);
+                if (serializer.Deserialize(reader, m_Element.MakeArrayType()) is Array array)
+                {
+                    var bytes = new byte[Buffer.ByteLength(Array.CreateInstance(m_Element, m_Length))];
+                    Buffer.BlockCopy(array, 0, bytes, 0, Math.Min(bytes.Length, Buffer.ByteLength(array)));
+                    CopyBytes(buffer, bytes, true);
+                }
+                return buffer;
             }
         }
 

@@ -47,6 +47,7 @@ namespace UnityEngine
             if (type == null || type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type))
                 return null;
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerializationRules.FillNulls(so);
             so.name = "";
             if (messages)
                 so.SendCreated();

@@ -40,7 +40,7 @@ namespace UnityEngine
             if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || f.IsLiteral)
                 return false;
             if (f.IsDefined(typeof(FixedBufferAttribute), false))
-                return false;
+                return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
             if (f.IsDefined(typeof(SerializeReference), true))
                 return !f.FieldType.IsValueType;
             if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))
@@ -58,6 +58,40 @@ namespace UnityEngine
                 r = Compute(t);
                 s_Serializable[t] = r;
                 return r;
+            }
+        }
+
+        // As Unity's serializer does for a new script or asset: a serialized field left null gets an empty
+        // string, an empty array or list, or a new instance of its serializable class (not for engine types).
+        internal static void FillNulls(object obj, int depth = 0)
+        {
+            if (obj == null || depth > 7 || obj.GetType().Assembly == StubsAssembly)
+                return;
+            foreach (var f in Fields(obj.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.IsDefined(typeof(SerializeReference), true) || f.IsDefined(typeof(FixedBufferAttribute), false))
+                    continue;
+                object v = f.GetValue(obj);
+                if (v == null)
+                {
+                    if (t == typeof(string))
+                        v = "";
+                    else if (t.IsArray)
+                        v = Array.CreateInstance(t.GetElementType(), 0);
+                    else if (!t.IsValueType && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                        v = Activator.CreateInstance(t);
+                    else
+                        continue;
+                    f.SetValue(obj, v);
+                }
+                if (!typeof(Object).IsAssignableFrom(t) && !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !t.IsArray
+                    && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+                {
+                    FillNulls(v, depth + 1);
+                    if (t.IsValueType)
+                        f.SetValue(obj, v);
+                }
             }
         }
 
