@@ -10,13 +10,15 @@ namespace Tests
         {
             string data = GameProcess.NewDataFolder();
 
-            string output = GameProcess.Run(data, "#wait 90", "#ui");
+            string output = GameProcess.Run(data, "#wait 90", "#ui", "#wait 600", "#click SetupContinue", "#wait 240");
 
             string settings = File.ReadAllText(Path.Combine(data, "settings.json"));
             Assert.Contains("\n", settings);
             Assert.Contains("\"masterVolume\": 0.8", settings);
             Assert.True(File.Exists(Path.Combine(data, "save.json")));
             Assert.Contains("Slide_Warning", output);
+            // The last slide's button leaves for the menu.
+            Assert.Contains("active scene: Menu", output);
         }
 
         [Fact]
