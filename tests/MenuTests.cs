@@ -35,7 +35,7 @@ namespace Tests
         public void ContinueIsLockedOnAFreshSaveAndLoadsTheLatestPlayedLevel()
         {
             string fresh = StartMenu(null, "#ui", "#click Continue", "#wait 70");
-            Assert.Contains("Button2 'Continue' \"Continue\"\n  Text 'Lock': \"(locked)\"", fresh);
+            Assert.Contains("Button2 'Continue' (selected) \"Continue\"\n  Text 'Lock': \"(locked)\"", fresh);
             Assert.Contains("Button 'Options' \"Options\"", fresh);
             Assert.DoesNotContain("Assets/Scenes/HideoutDay", fresh);
 
@@ -49,7 +49,7 @@ namespace Tests
         {
             string output = StartMenu(out string data, "{\"maxChapter\":4}", English, "#click NewGame", "#ui", "#click ChapterButton(Clone)", "#wait 150");
 
-            var labels = Regex.Matches(output, "Button 'ChapterButton\\(Clone\\)' \"([^\"]*)\"");
+            var labels = Regex.Matches(output, "Button 'ChapterButton\\(Clone\\)'(?: \\(selected\\))? \"([^\"]*)\"");
             Assert.Equal(new[] { "Day", "Dusk", "Night", "Nightmare I", "Nightmare II" }, System.Linq.Enumerable.Select(labels, m => m.Groups[1].Value));
             Assert.Contains("active scene: HideoutDay", output);
             Assert.Contains("\"latestPlayedLevel\":1", File.ReadAllText(Path.Combine(data, "save.json")));

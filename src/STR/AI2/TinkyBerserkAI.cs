@@ -119,7 +119,7 @@ namespace STR.AI2
             new[]
             {
                 AIAction.Death
-            }, AITags.Everything, AITags.None);
+            }, AITags.None, AITags.None);
 
         private void Start()
         {

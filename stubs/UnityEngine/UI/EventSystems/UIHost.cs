@@ -90,15 +90,17 @@ namespace UnityEngine.EventSystems
             s_Hovered = target;
         }
 
-        // A click (left unless told) on go: enter, down, up and click go to the first object at or above go that handles clicks.
+        // A click (left unless told) on go: enter, down, up and click go to the first object at or above go that handles clicks
+        // (or, as a slider, only presses).
         public static bool Click(GameObject go, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
         {
             if (go == null || !go.activeInHierarchy)
                 return false;
             var clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-            if (clickHandler == null || BlocksPointer(go))
+            var handler = clickHandler ?? ExecuteEvents.GetEventHandler<IPointerDownHandler>(go);
+            if (handler == null || BlocksPointer(go))
                 return false;
-            var selectable = clickHandler.GetComponent<Selectable>();
+            var selectable = handler.GetComponent<Selectable>();
             if (selectable != null && (!selectable.IsActive() || !selectable.IsInteractable()))
                 return false;
 
