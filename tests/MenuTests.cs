@@ -125,5 +125,17 @@ namespace Tests
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("\"language\": \"en\"", File.ReadAllText(Path.Combine(data, "settings.json")));
         }
+
+        [Fact]
+        public void AppliedResolutionAndWindowModeShowWhenTheOptionsReopenButAreNotSaved()
+        {
+            string output = StartMenu(out string data, null, English, "#click Options", "#click ScreenSizePrev", "#click WindowModeNext",
+                "#click ApplyResolution", "#click OptionsBack", "#click Options", "#ui");
+
+            string reopened = output.Substring(output.LastIndexOf("HorizontalSelectorPanel 'ScreenSize'"));
+            Assert.StartsWith("HorizontalSelectorPanel 'ScreenSize' \"1600x900\"", reopened);
+            Assert.Contains("HorizontalSelectorPanel 'WindowMode' \"Windowed\"", reopened);
+            Assert.DoesNotContain("1600", File.ReadAllText(Path.Combine(data, "settings.json")));
+        }
     }
 }
