@@ -137,5 +137,14 @@ namespace Tests
             Assert.Contains("HorizontalSelectorPanel 'WindowMode' \"Windowed\"", reopened);
             Assert.DoesNotContain("1600", File.ReadAllText(Path.Combine(data, "settings.json")));
         }
+
+        [Fact]
+        public void ExitQuitsTheGame()
+        {
+            string output = StartMenu(null, "#click Exit", "#ui", "cheats 1");
+
+            Assert.DoesNotContain("Canvas 'MenuCanvas'", output);
+            Assert.DoesNotContain("> cheats 1", output);
+        }
     }
 }
