@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -15,6 +16,12 @@ namespace Tests
             // The backquote alone does nothing while UImGui is off; then F12, the backquote, a typed command and Enter.
             string first = GameProcess.Run(data, "#key Backquote", "#type cheats 1", "#key Enter",
                 "#key F12", "#key Backquote", "#type cheats 1", "#key Enter", "enum_help GameLevel", "#ui");
+            // ImGui's native library ships for linux-x64 only: elsewhere the window never opens and cheats stay off.
+            if (!(RuntimeInformation.IsOSPlatform(OSPlatform.Linux) && RuntimeInformation.ProcessArchitecture == Architecture.X64))
+            {
+                Assert.DoesNotContain("MainlandVersus - 11", first);
+                return;
+            }
             Assert.Contains("MainlandVersus - 11", first);
             Assert.DoesNotContain("DEBUG_PANEL", first);
             Assert.Contains("[\\\"cheats 1\\\"]", File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")));
