@@ -69,7 +69,7 @@ public class Inventory : MonoBehaviour
         {
             allItems[i].gameObject.SetActive(false);
         }
-        // One array entry per InventorySlot value below MAX, indexed by casting the slot to int.
+        // One array entry per InventorySlot value below Count, indexed by casting the slot to int.
         carriedItems = new Item[(int)InventorySlot.Count];
         for (int i = 0; i < _startingItems.Length; i++)
         {
