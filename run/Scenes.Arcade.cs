@@ -170,13 +170,6 @@ namespace Run
             Text(UI(name, enemy.transform, typeof(Canvas)).transform, name + "Label", enemy.name);
         }
 
-        static PostProcessVolume Volume(Transform parent, string name)
-        {
-            var volume = Obj(name, parent, typeof(PostProcessVolume)).GetComponent<PostProcessVolume>();
-            volume.weight = 0f;
-            return volume;
-        }
-
         static PoPropHuntGhost ArcadePo()
         {
             var go = Obj("Po", null);
@@ -199,7 +192,6 @@ namespace Run
             Set(po, "_spawnEffectVolume", Volume(go.transform, "PoSpawnVolume"));
             Set(po, "_areaEffectVolume", Volume(go.transform, "PoAreaVolume"));
             Set(po, "_alertAreaEase", new EaseCurve(EaseCurveType.Linear));
-            Set(po, "_hackPickup", new UnityEngine.Events.UnityEvent());
             Tag(go, "PoTag");
             return po;
         }
@@ -227,7 +219,7 @@ namespace Run
                 ("m_PlayerDetectRadius", 5f), ("m_DetectParameter", new HashedString("Detect")),
                 ("m_ActivityTimeRange", new Vector2(10f, 20f)), ("m_DespawnTimeRange", new Vector2(10f, 20f)),
                 ("m_DetectSound", EventReference.Find("event:/LaaLaa/Detect")), ("m_CrySound", EventReference.Find("event:/LaaLaa/Cry")),
-                ("m_GetBunnySoundRef", EventReference.Find("event:/LaaLaa/GetBunny")), ("m_OnTeleport", new UnityEngine.Events.UnityEvent()),
+                ("m_GetBunnySoundRef", EventReference.Find("event:/LaaLaa/GetBunny")),
             })
                 Set(laaLaa, field, value);
             Tag(go, "LaaLaaTag");

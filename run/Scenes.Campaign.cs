@@ -36,15 +36,6 @@ namespace Run
             AddScene("MainlandVersus", BuildVersusQuest);
         }
 
-        /// <summary>
-        /// A point at arm's length around the spawn: yaw degrees clockwise from +z, at eye height.
-        /// </summary>
-        static Vector3 Reach(float yaw, float distance = 1.5f, float height = 1.7f)
-        {
-            float r = yaw * Mathf.Deg2Rad;
-            return new Vector3(Mathf.Sin(r) * distance, height, Mathf.Cos(r) * distance);
-        }
-
         static T QuestProp<T>(string name, Vector3 position, bool trigger = false) where T : Component
         {
             var go = Obj(name, null, typeof(BoxCollider));
@@ -52,23 +43,15 @@ namespace Run
             var box = go.GetComponent<BoxCollider>();
             box.size = new Vector3(0.6f, 0.6f, 0.6f);
             box.isTrigger = trigger;
-            var component = go.AddComponent<T>();
-            if (component is Interactable)
-            {
-                foreach (string evt in new[] { "m_OnInteractionStart", "m_OnInteractionStartFail", "m_OnInteractionEnd" })
-                    Set(component, evt, new UnityEvent());
-            }
-            return component;
+            return go.AddComponent<T>();
         }
 
         static ExcelElement Dlg(string id) => Localization.FindElement(id) ?? ExcelElement.Make(id);
 
-        static EventReference QuestSound(string path) => EventReference.Find(path);
-
         static void EnsureObjectives()
         {
             if (!Object.FindObjectOfType<Objectives>(true))
-                Obj("Objectives", null).AddComponent<Objectives>()._objectiveUpdateSoundRef = QuestSound("event:/UI/Objective");
+                Obj("Objectives", null).AddComponent<Objectives>()._objectiveUpdateSoundRef = EventReference.Find("event:/UI/Objective");
         }
 
         static T FindAny<T>() where T : Object => Object.FindObjectOfType<T>(true);
@@ -96,8 +79,8 @@ namespace Run
             var cutscene = go.AddComponent<Cutscene>();
             cutscene.m_Director = director;
             cutscene.m_Flags = Cutscene.CutsceneFlags.AllowSkip | (playOnAwake ? Cutscene.CutsceneFlags.PlayOnAwake : 0);
-            cutscene.m_OnStart = new UnityEvent();
-            cutscene.m_OnEnd = onEnd ?? new UnityEvent();
+            if (onEnd != null)
+                cutscene.m_OnEnd = onEnd;
             return cutscene;
         }
 
@@ -108,13 +91,13 @@ namespace Run
             EnsureObjectives();
             var manager = Obj("HideoutManager", null).AddComponent<HideoutManager>();
             // Ahead White's diary (Day), behind the basement key (Dusk).
-            var diary = QuestProp<UberInteractable>("WhitesDiary", Reach(0f));
+            var diary = QuestProp<UberInteractable>("WhitesDiary", Around(0f));
             diary.m_Description = ExcelElement.Make("Take diary");
             diary.m_InteractType = UberInteractable.Type.Event;
             diary.m_InvokeEvents = Wire(manager.CompleteDayObjective);
             manager.m_WhitesDiary = diary.gameObject;
             manager.m_WhitesNotes = Obj("WhitesNotes", null);
-            var key = QuestProp<UberInteractable>("HideoutKey", Reach(180f));
+            var key = QuestProp<UberInteractable>("HideoutKey", Around(180f));
             key.m_Description = ExcelElement.Make("Take basement key");
             key.m_InteractType = UberInteractable.Type.Event;
             key.m_InvokeEvents = Wire(manager.CompleteKeyObjective);
@@ -132,7 +115,7 @@ namespace Run
         static AnnoyWhite BuildWhitesDoorQuest(Vector3 position)
         {
             var door = QuestProp<AnnoyWhite>("WhitesDoor", position);
-            door._DoorBangSound = QuestSound("event:/Props/DoorBang");
+            door._DoorBangSound = EventReference.Find("event:/Props/DoorBang");
             door.m_Description = ExcelElement.Make("Knock");
             door._dayDialog = Dlg("DLG_WHITE_DAY");
             door._duskDialog = Dlg("DLG_WHITE_DUSK");
@@ -163,18 +146,18 @@ namespace Run
             quest._searchLoop = ExcelElement.Make("Search the loop");
             quest._goBack = ExcelElement.Make("Go back to the hideout");
 
-            var hatch = QuestProp<EscapeHatch>("EscapeHatch", Reach(0f));
+            var hatch = QuestProp<EscapeHatch>("EscapeHatch", Around(0f));
             hatch._description = ExcelElement.Make("Escape hatch");
-            hatch._interactSoundRef = QuestSound("event:/Props/Hatch");
+            hatch._interactSoundRef = EventReference.Find("event:/Props/Hatch");
             hatch._targetScene = GameLevel.HideoutDusk;
             hatch.m_IsUsable = false;
             quest._escape = hatch;
 
             void Note(string name, float yaw, DayObjective objective)
             {
-                var note = QuestProp<NoteCollectible>(name, Reach(yaw));
+                var note = QuestProp<NoteCollectible>(name, Around(yaw));
                 note._description = ExcelElement.Make("Take note");
-                note._collectSound = QuestSound("event:/Props/Note");
+                note._collectSound = EventReference.Find("event:/Props/Note");
                 note._quest = quest;
                 note._objectiveToComplete = objective;
                 note._spawnTinky = objective != DayObjective.SEARCH_CAVES;
@@ -183,9 +166,9 @@ namespace Run
             Note("DomeNote", 90f, DayObjective.SEARCH_DOME);
             Note("LoopNote", 135f, DayObjective.SEARCH_LOOP);
             Note("CaveNote", 180f, DayObjective.SEARCH_CAVES);
-            BuildWhitesDoorQuest(Reach(225f));
+            BuildWhitesDoorQuest(Around(225f));
 
-            var box = QuestProp<ElectricBoxDay>("ElectricBoxDay", Reach(270f));
+            var box = QuestProp<ElectricBoxDay>("ElectricBoxDay", Around(270f));
             box._description = ExcelElement.Make("Electric box");
             box._quest = quest;
             box._dialogue = Dlg("DLG_ELECTRIC_DAY");
@@ -202,9 +185,9 @@ namespace Run
             door._description = ExcelElement.Make(name);
             door._noKeyElement = Dlg("DLG_NO_KEY");
             door._noPartsElement = Dlg("DLG_NO_PARTS");
-            door._loopInteractionRef = QuestSound("event:/Props/DoorUnlockLoop");
-            door._failedInteractionRef = QuestSound("event:/Props/DoorLocked");
-            door._successInteractionRef = QuestSound("event:/Props/DoorUnlock");
+            door._loopInteractionRef = EventReference.Find("event:/Props/DoorUnlockLoop");
+            door._failedInteractionRef = EventReference.Find("event:/Props/DoorLocked");
+            door._successInteractionRef = EventReference.Find("event:/Props/DoorUnlock");
             return door;
         }
 
@@ -212,12 +195,12 @@ namespace Run
         {
             EnsureObjectives();
             var tinky = FindAny<Tinky>();
-            var door = LockedDoor("Basement door", Reach(0f), GameLevel.StorageBasementDusk);
+            var door = LockedDoor("Basement door", Around(0f), GameLevel.StorageBasementDusk);
 
-            var key = QuestProp<TinkyKey>("TinkyKey", Reach(90f));
+            var key = QuestProp<TinkyKey>("TinkyKey", Around(90f));
             key._description = ExcelElement.Make("Take key");
             key._tinky = tinky;
-            key._pickUpSound = QuestSound("event:/Props/Key");
+            key._pickUpSound = EventReference.Find("event:/Props/Key");
 
             var quest = Obj("DuskQuestLine", null).AddComponent<DuskQuestLine>();
             quest._tinky = tinky;
@@ -231,7 +214,7 @@ namespace Run
             quest._difficultyLevelAfterFirstChase = 1;
             quest._difficultyLevelAfterKeyTake = 2;
             Obj("DuskTinkySpawn", null).AddComponent<DuskTinkySpawn>();
-            BuildWhitesDoorQuest(Reach(225f));
+            BuildWhitesDoorQuest(Around(225f));
         }
 
         static ShadowAI InactiveShadow()
@@ -248,8 +231,8 @@ namespace Run
             var shadow = FindAny<ShadowAI>() ?? InactiveShadow();
             Set(quest, "_shadow", shadow);
             Set(quest, "_poTriggerEffects", Obj("PoTriggerEffects", null).AddComponent<PostProcessVolume>());
-            Set(quest, "_poEffectsSoundRef", QuestSound("event:/Basement/Warning"));
-            Set(quest, "_deathSoundRef", QuestSound("event:/Basement/Death"));
+            Set(quest, "_poEffectsSoundRef", EventReference.Find("event:/Basement/Warning"));
+            Set(quest, "_deathSoundRef", EventReference.Find("event:/Basement/Death"));
             Set(quest, "_findPartsObjective", ExcelElement.Make("Find the parts"));
             Set(quest, "_leaveObjective", ExcelElement.Make("Leave the basement"));
             Set(quest, "_bunny", Obj("BasementBunny", null));
@@ -259,14 +242,13 @@ namespace Run
             // Tinky's spawn trigger lies behind the start.
             var checkpoint = QuestProp<BasementCheckpoint>("Checkpoint1", new Vector3(0f, 0.5f, 1f), true);
             checkpoint.GetComponent<BoxCollider>().size = new Vector3(6f, 1f, 0.2f);
-            checkpoint._onEnter = new UnityEvent();
             var exit = LockedDoor("Exit door", new Vector3(0f, 1.7f, 2.9f), GameLevel.HideoutNight);
             exit.GetComponent<BoxCollider>().size = new Vector3(2f, 3.4f, 0.2f);
 
             var fuse = QuestProp<Fuse>("Fuse", new Vector3(0f, 0.4f, 1.8f));
             fuse._description = ExcelElement.Make("Take fuse");
             fuse._door = exit;
-            fuse._pickUpSound = QuestSound("event:/Props/Fuse");
+            fuse._pickUpSound = EventReference.Find("event:/Props/Fuse");
             Set(fuse, "m_OnInteractionEnd", Wire(quest.FoundParts));
 
             var spawn = QuestProp<BasementTinkySpawn>("TinkySpawnTrigger", new Vector3(0f, 1f, -8f), true);
@@ -286,13 +268,13 @@ namespace Run
             family._targetLight = Obj("HideoutLight", null).AddComponent<Light>();
             family._KnockOutCutscene = MakeCutscene("KnockOutCutscene", 3, true, Wire(family.ToMiniGame)).gameObject;
 
-            var box = QuestProp<ElectricBox>("ElectricBox", Reach(0f));
+            var box = QuestProp<ElectricBox>("ElectricBox", Around(0f));
             box.m_Description = "Electric box";
             box.m_AffectedObjects = new AffectedObject[0];
             box.m_NightSubtitles = ScriptableObject.CreateInstance<Subtitle>();
             box.m_NightSubtitles.Textos = new[] { new Subtitle.Texts { Text = "The power is back.", Character = "You", CharacterColor = Color.white, DelayBeforeContinue = 1f } };
             box.m_InvokeEvents = Wire(quest.CompleteNightObjective, family.StartSequence);
-            BuildWhitesDoorQuest(Reach(225f));
+            BuildWhitesDoorQuest(Around(225f));
         }
 
         // ---- F: minigames ----
@@ -300,11 +282,11 @@ namespace Run
         static void BuildRedLightQuest()
         {
             var game = Obj("RedLightGreenLight", null).AddComponent<RedLightGreenLight>();
-            game.m_MusicReference = QuestSound("event:/Nightmare/LaaLaaDreamMusic");
-            game.m_WheelsReference = QuestSound("event:/Nightmare/Wheels");
-            game.m_AmbientReference = QuestSound("event:/Nightmare/Ambient");
-            game.m_LaaLaaWhiningReference = QuestSound("event:/Nightmare/LaaLaaWhining");
-            game.m_MusicStopReference = QuestSound("event:/Nightmare/MusicStop");
+            game.m_MusicReference = EventReference.Find("event:/Nightmare/LaaLaaDreamMusic");
+            game.m_WheelsReference = EventReference.Find("event:/Nightmare/Wheels");
+            game.m_AmbientReference = EventReference.Find("event:/Nightmare/Ambient");
+            game.m_LaaLaaWhiningReference = EventReference.Find("event:/Nightmare/LaaLaaWhining");
+            game.m_MusicStopReference = EventReference.Find("event:/Nightmare/MusicStop");
             var screen = Obj("LaaLaaEyes", null, typeof(VideoPlayer));
             screen.transform.position = new Vector3(0f, 5f, 0f);
             game.m_VideoPlayer = screen.GetComponent<VideoPlayer>();
@@ -322,8 +304,6 @@ namespace Run
             start.transform.position = new Vector3(0f, 0.5f, 1f);
             Trigger(start.gameObject);
             start.GetComponent<BoxCollider>().size = new Vector3(6f, 1f, 0.2f);
-            start.m_OnTriggerEnter = new UnityEvent<Collider>();
-            start.m_OnTriggerExit = new UnityEvent<Collider>();
             start.m_OnTriggerEnter.AddListener(c => { if (c.CompareTag("Player")) game.StartGame(); });
 
             var whiteScreen = UI("WhiteScreenCanvas", null, typeof(Canvas)).AddComponent<WhiteScreen>();
@@ -347,9 +327,7 @@ namespace Run
         {
             var custard = QuestProp<Custard>(name, position);
             custard.m_Description = ExcelElement.Make("Take custard");
-            custard.m_InteractSound = QuestSound("event:/Props/Custard");
-            custard._specialEventBegin = new UnityEvent();
-            custard._specialEvent = new UnityEvent();
+            custard.m_InteractSound = EventReference.Find("event:/Props/Custard");
             return custard;
         }
 
@@ -366,7 +344,7 @@ namespace Run
                 new CollectQuestLine.CustardCollectEvent { name = "Faster", custardCount = 2, flags = CollectQuestLine.CustardCollectEvent.Flags.ChangePursuitLevel, tinkyDifficultyLevel = 2, @event = new UnityEvent() },
             };
             for (int i = 0; i < 3; i++)
-                QuestCustard("Custard" + (i + 1), Reach(i * 90f));
+                QuestCustard("Custard" + (i + 1), Around(i * 90f));
         }
 
         static MagicOrb MakeOrb(string name, Vector3 position, MagicOrb.OrbType type)
@@ -378,9 +356,9 @@ namespace Run
             var orb = go.AddComponent<MagicOrb>();
             orb._orbType = type;
             orb._visual = Obj("Visual", go.transform).transform;
-            orb._orbSpawnRef = QuestSound("event:/Nightmare/OrbSpawn");
-            orb._orbLoopRef = QuestSound("event:/Nightmare/OrbLoop");
-            orb._orbPickupRef = QuestSound("event:/Nightmare/OrbPickup");
+            orb._orbSpawnRef = EventReference.Find("event:/Nightmare/OrbSpawn");
+            orb._orbLoopRef = EventReference.Find("event:/Nightmare/OrbLoop");
+            orb._orbPickupRef = EventReference.Find("event:/Nightmare/OrbPickup");
             orb._floatUpTime = 1f;
             orb._floatUpDistance = 0.5f;
             orb._fadeOutTime = 6f;
@@ -394,7 +372,7 @@ namespace Run
             orb._finalEffect.enabled = false;
             orb._finalRenderer = Obj("FinalRenderer", go.transform);
             orb._finalRenderer.SetActive(false);
-            orb._finalEffectSound = QuestSound("event:/Nightmare/FinalOrb");
+            orb._finalEffectSound = EventReference.Find("event:/Nightmare/FinalOrb");
             return orb;
         }
 
@@ -403,16 +381,14 @@ namespace Run
             var quest = Obj("CollectMinigameQuest", null).AddComponent<CollectMinigameQuest>();
             quest._shadow = (FindAny<ShadowAI>() ?? InactiveShadow()).gameObject;
             quest._startCutscene = MakeCutscene("OrbStartCutscene", 1, false);
-            quest._musicRef = QuestSound("event:/Music/Nightmare");
-            quest._finalScreamerSoundRef = QuestSound("event:/Nightmare/FinalScreamer");
+            quest._musicRef = EventReference.Find("event:/Music/Nightmare");
+            quest._finalScreamerSoundRef = EventReference.Find("event:/Nightmare/FinalScreamer");
             // Ahead (+z): the first orb at 3 m, then two at 6 m, then the final orb at 9 m.
             var first = MakeOrb("Orb1", new Vector3(0f, 1f, 3f), MagicOrb.OrbType.Normal);
             var second = MakeOrb("Orb2", new Vector3(-0.3f, 1f, 6f), MagicOrb.OrbType.Normal);
             var third = MakeOrb("Orb3", new Vector3(0.3f, 1f, 6f), MagicOrb.OrbType.Normal);
             var final = MakeOrb("FinalOrb", new Vector3(0f, 1f, 9f), MagicOrb.OrbType.Final);
             var end = final.gameObject.AddComponent<TriggerEventSender>();
-            end.m_OnTriggerEnter = new UnityEvent<Collider>();
-            end.m_OnTriggerExit = new UnityEvent<Collider>();
             end.m_OnTriggerEnter.AddListener(c => { if (c.CompareTag("Player")) { quest.evt_EndDeath(); quest.evt_BeginVersus(); } });
 
             var flags = CollectMinigameQuest.OrbMoment.Flags.Save | CollectMinigameQuest.OrbMoment.Flags.RestoreStamina;
@@ -432,8 +408,8 @@ namespace Run
             quest._custardCollectedLabel = ExcelElement.Make("Custards taken: {}");
             quest._killHimLabel = ExcelElement.Make("KILL HIM");
             quest._killHimRepetition = 3;
-            quest._musicRef = QuestSound("event:/Music/Versus");
-            quest._versusSoundSnapshotRef = QuestSound("snapshot:/Versus");
+            quest._musicRef = EventReference.Find("event:/Music/Versus");
+            quest._versusSoundSnapshotRef = EventReference.Find("snapshot:/Versus");
             quest._nextLevel = GameLevel.Epilogue;
             for (int i = 0; i < 3; i++)
                 QuestCustard("Custard" + (i + 1), new Vector3(-10f + 10f * i, 0.3f, 15f));
@@ -448,7 +424,7 @@ namespace Run
                 abilities._tinkyIndicator = Obj("TinkyIndicator", null).transform;
                 abilities._tinkyDistanceRange = new FloatRange(5f, 40f);
                 abilities._tinkyDistanceCurve = EaseCurveType.Linear;
-                abilities._abilitySoundRef = QuestSound("event:/Player/VersusAbility");
+                abilities._abilitySoundRef = EventReference.Find("event:/Player/VersusAbility");
                 abilities._abilityTime = 3f;
                 abilities._tinkyIndicatorDistance = 2f;
             }

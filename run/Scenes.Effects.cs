@@ -107,7 +107,6 @@ namespace Run
             var screamer = Obj("ScreamerTrigger", null, typeof(BoxCollider)).AddComponent<TriggerEventSender>();
             screamer.transform.position = new Vector3(-12f, 1f, 0f);
             Trigger(screamer.gameObject);
-            screamer.m_OnTriggerEnter = new UnityEngine.Events.UnityEvent<Collider>();
             screamer.m_OnTriggerEnter.AddListener(_ => ScreamerManager.Instance.PlayScreamer(0));
 
             var subtitle = ScriptableObject.CreateInstance<Subtitle>();
@@ -121,7 +120,6 @@ namespace Run
             subtitles.transform.position = new Vector3(0f, 1f, -10f);
             Trigger(subtitles.gameObject);
             subtitles.GetComponent<BoxCollider>().size = new Vector3(8f, 2f, 1f);
-            subtitles.m_OnTriggerEnter = new UnityEngine.Events.UnityEvent<Collider>();
             subtitles.m_OnTriggerEnter.AddListener(_ => SubtitleManager.Instance.PlaySubtitle(subtitle));
         }
 

@@ -8,7 +8,6 @@ using STR.AI2;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Animations.Rigging;
-using UnityEngine.Events;
 using Object = UnityEngine.Object;
 
 namespace Run
@@ -136,7 +135,7 @@ namespace Run
         {
             var go = Obj("SpawnedBunny", null, typeof(BoxCollider));
             go.GetComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
-            var bunny = EnemyEvents(go.AddComponent<Bunny>());
+            var bunny = go.AddComponent<Bunny>();
             bunny.m_HoldDuration = 1f;
             bunny._description = ExcelElement.Make("Bunny");
             bunny._nightDescription = ExcelElement.Make("Bunny");

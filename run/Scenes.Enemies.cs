@@ -46,7 +46,7 @@ namespace Run
         {
             var go = Obj("Trap", null, typeof(BoxCollider), typeof(Animator), typeof(NavMeshObstacle));
             go.GetComponent<BoxCollider>().size = new Vector3(0.6f, 0.2f, 0.6f);
-            var trap = EnemyEvents(go.AddComponent<Trap>());
+            var trap = go.AddComponent<Trap>();
             trap.state = TrapState.Armed;
             trap.CaughtBunny = Obj("CaughtBunny", go.transform);
             trap.TrapPartsParticle = Obj("TrapParts", go.transform);
@@ -60,27 +60,12 @@ namespace Run
             var go = Obj(name, null, typeof(BoxCollider));
             go.transform.position = position;
             go.GetComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.6f);
-            var custard = EnemyEvents(go.AddComponent<Custard>());
-            custard._specialEventBegin = new UnityEngine.Events.UnityEvent();
-            custard._specialEvent = new UnityEngine.Events.UnityEvent();
+            var custard = go.AddComponent<Custard>();
             custard._normalInteractTime = 0f;
             custard._possesedInteractTime = 1f;
             custard.m_InteractSound = EventReference.Find("event:/Items/Custard");
             custard.m_Description = ExcelElement.Make("Custard");
             return custard;
-        }
-
-        static ExcelElement EnemyLine(string id)
-        {
-            Localization.Load();
-            return Localization.FindElement(id);
-        }
-
-        static T EnemyEvents<T>(T interactable) where T : Interactable
-        {
-            foreach (string e in new[] { "m_OnInteractionStart", "m_OnInteractionStartFail", "m_OnInteractionEnd" })
-                Set(interactable, e, new UnityEngine.Events.UnityEvent());
-            return interactable;
         }
 
         static GameSessionSettings SessionSettings(GameModes mode)
@@ -217,13 +202,6 @@ namespace Run
             return go;
         }
     
-        static PostProcessVolume EnemyVolume(string name, Transform parent)
-        {
-            var volume = Obj(name, parent, typeof(PostProcessVolume)).GetComponent<PostProcessVolume>();
-            volume.weight = 0f;
-            return volume;
-        }
-
         /// <summary>
         /// The collecting AI ("Whinky") 30 m ahead, facing the player, and the white screen it flashes.
         /// </summary>
@@ -248,7 +226,7 @@ namespace Run
             ai.m_Eyes = Obj("Eyes", go.transform).transform;
             ai.m_Eyes.localPosition = new Vector3(0f, 1.9f, 0.6f);
             ai.m_DetectionMask = -1;
-            ai.m_InViewVolume = EnemyVolume("InViewVolume", go.transform);
+            ai.m_InViewVolume = Volume(go.transform, "InViewVolume");
             ai.m_StartPickUpStateName = "StartPickUp";
             ai.m_EndPickUpStateName = "EndPickUp";
             ai.m_CollectSound = EventReference.Find("event:/Tinky/Collect");
@@ -271,8 +249,6 @@ namespace Run
         {
             var sender = go.AddComponent<TriggerEventSender>();
             sender.AnyTag = false;
-            sender.m_OnTriggerEnter = new UnityEngine.Events.UnityEvent<Collider>();
-            sender.m_OnTriggerExit = new UnityEngine.Events.UnityEvent<Collider>();
             if (enter != null)
                 sender.m_OnTriggerEnter.AddListener(_ => enter());
             return sender;
@@ -298,9 +274,9 @@ namespace Run
             foreach (var (field, path) in new[] { ("_poAlertSoundRef", "Alert"), ("_poAreaHintSoundRef", "AreaHint"), ("_poSpawnSoundRef", "Spawn"), ("_poKillSoundRef", "Kill") })
                 Set(po, field, EventReference.Find("event:/Enemies/Po/" + path));
             Set(po, "_timeToKill", 2f);
-            Set(po, "_killEffectVolume", EnemyVolume("PoKillVolume", go.transform));
-            Set(po, "_spawnEffectVolume", EnemyVolume("PoSpawnVolume", go.transform));
-            Set(po, "_areaEffectVolume", EnemyVolume("PoAreaVolume", go.transform));
+            Set(po, "_killEffectVolume", Volume(go.transform, "PoKillVolume"));
+            Set(po, "_spawnEffectVolume", Volume(go.transform, "PoSpawnVolume"));
+            Set(po, "_areaEffectVolume", Volume(go.transform, "PoAreaVolume"));
             Set(po, "_alertAreaEase", new EaseCurve(EaseCurveType.Linear));
             Set(po, "_alertAreaRange", new FloatRange(2f, 10f));
             go.AddComponent<HijackPose>();
@@ -351,7 +327,7 @@ namespace Run
             Set(laalaa, "m_DetectSound", EventReference.Find("event:/Enemies/LaaLaa/Detect"));
             Set(laalaa, "m_CrySound", EventReference.Find("event:/Enemies/LaaLaa/Cry"));
             Set(laalaa, "m_GetBunnySoundRef", EventReference.Find("event:/Enemies/LaaLaa/GetBunny"));
-            var give = EnemyEvents(body.AddComponent<LaaLaaInteraction>());
+            var give = body.AddComponent<LaaLaaInteraction>();
             give._LaaLaaDescription = ExcelElement.Make("LaaLaa");
             give._giveDescription = ExcelElement.Make("Give the bunny");
             give._laaLaa = laalaa;
@@ -371,7 +347,7 @@ namespace Run
             var dipsyGo = Box("Dipsy", spawn.position, new Vector3(1f, 2f, 1f));
             dipsyGo.SetActive(false);
             dipsyGo.AddComponent<Animator>();
-            var dipsy = EnemyEvents(dipsyGo.AddComponent<DipsyAI>());
+            var dipsy = dipsyGo.AddComponent<DipsyAI>();
             Set(dipsy, "_dipsyDescription", ExcelElement.Make("Dipsy"));
             Set(dipsy, "_giveDescription", ExcelElement.Make("Give the bunny"));
             Set(dipsy, "_animator", dipsyGo.GetComponent<Animator>());
@@ -410,9 +386,9 @@ namespace Run
             noonoo._nooNooSoundRef = EventReference.Find("event:/NooNoo/Ride");
             noonoo._breakSoundRef = EventReference.Find("event:/NooNoo/Brake");
             noonoo._nooNooSpeedSoundParam = "Speed";
-            noonoo._bunnyHint = EnemyLine("DLG_NOONOO_BUNNY");
+            noonoo._bunnyHint = Element("DLG_NOONOO_BUNNY");
             PlayerTrigger(Box("NooNooZone", new Vector3(6f, 1f, 0f), new Vector3(1f, 2f, 6f), true), noonoo.WalkedToNooNoo);
-            var corpse = EnemyEvents(Box("DipsyBody", new Vector3(8f, 1.7f, 0f), new Vector3(0.6f, 0.6f, 0.6f)).AddComponent<DipsyCorpse>());
+            var corpse = Box("DipsyBody", new Vector3(8f, 1.7f, 0f), new Vector3(0.6f, 0.6f, 0.6f)).AddComponent<DipsyCorpse>();
             corpse._description = ExcelElement.Make("Dipsy's body");
             corpse._placedBunny = Obj("PlacedBunny", corpse.transform);
             corpse._placedBunny.SetActive(false);
@@ -424,9 +400,9 @@ namespace Run
         /// </summary>
         static void BuildPhil()
         {
-            var phil = EnemyEvents(Box("Phil", new Vector3(1.06f, 1.7f, -1.06f), new Vector3(0.6f, 0.6f, 0.6f)).AddComponent<Phil>());
-            phil._dialogue = EnemyLine("DLG_PHIL_HELLO");
-            phil._dialogue2 = EnemyLine("DLG_PHIL_BYE");
+            var phil = Box("Phil", new Vector3(1.06f, 1.7f, -1.06f), new Vector3(0.6f, 0.6f, 0.6f)).AddComponent<Phil>();
+            phil._dialogue = Element("DLG_PHIL_HELLO");
+            phil._dialogue2 = Element("DLG_PHIL_BYE");
         }
 
         /// <summary>
@@ -489,7 +465,7 @@ namespace Run
             Set(ghost, "_stateCount", 2);
             Set(ghost, "_disappearSpeed", 1f);
             Set(ghost, "_deathSoundRef", EventReference.Find("event:/Enemies/Clawy/Death"));
-            Set(ghost, "_killEffectVolume", EnemyVolume("GhostKillVolume", ghostGo.transform));
+            Set(ghost, "_killEffectVolume", Volume(ghostGo.transform, "GhostKillVolume"));
             ghostGo.SetActive(true);
 
             var spawn = Obj("ClawySpawn", null).transform;
@@ -525,7 +501,7 @@ namespace Run
             po.m_LaughingSounds = EventReference.Find("event:/Enemies/Po/Laugh");
             po.EyesMaterial = new Material(Shader.Find("PoEyes")) { name = "PoEyes" };
             po.FullMaterial = new Material(Shader.Find("PoFull")) { name = "PoFull" };
-            po.PostProcessingVolume = EnemyVolume("PoVolume", go.transform);
+            po.PostProcessingVolume = Volume(go.transform, "PoVolume");
             go.SetActive(true);
             Box("PoThreatZone", new Vector3(0f, 1f, -20f), new Vector3(10f, 4f, 10f), true).AddComponent<PoThreatTrigger>();
         }

@@ -9,7 +9,6 @@ using STR;
 using SysaNex;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -190,7 +189,7 @@ namespace Run
         {
             var go = Obj("Trap", null, typeof(Animator), typeof(UnityEngine.AI.NavMeshObstacle), typeof(BoxCollider));
             go.GetComponent<BoxCollider>().size = new Vector3(0.6f, 0.2f, 0.6f);
-            var trap = Events(go.AddComponent<Trap>());
+            var trap = go.AddComponent<Trap>();
             trap.state = TrapState.ArmedByPlayer;
             trap.Description = Words("Bear trap");
             trap.CaughtBunny = Obj("CaughtBunny", go.transform);
@@ -198,13 +197,6 @@ namespace Run
             trap.BeartrapSounds = FMODUnity.EventReference.Find("event:/Items/Beartrap");
             trap.NoUseDialogues = new ExcelElement[0];
             return go;
-        }
-
-        static T Events<T>(T interactable) where T : Interactable
-        {
-            foreach (string e in new[] { "m_OnInteractionStart", "m_OnInteractionStartFail", "m_OnInteractionEnd" })
-                Set(interactable, e, new UnityEvent());
-            return interactable;
         }
 
         /// <summary>
@@ -215,7 +207,7 @@ namespace Run
             var go = Obj(name, null, typeof(BoxCollider));
             go.transform.position = position;
             go.GetComponent<BoxCollider>().size = size;
-            return Events(go.AddComponent<T>());
+            return go.AddComponent<T>();
         }
 
         static readonly Vector3 s_Small = new Vector3(0.5f, 0.5f, 0.5f);
@@ -223,12 +215,6 @@ namespace Run
         /// <summary>
         /// A point around the start (the origin, facing +z): yaw degrees clockwise from +z, at a distance and height.
         /// </summary>
-        static Vector3 Around(float yaw, float distance, float height)
-        {
-            float r = yaw * Mathf.Deg2Rad;
-            return new Vector3(Mathf.Sin(r) * distance, height, Mathf.Cos(r) * distance);
-        }
-
         /// <summary>
         /// Beside the campaign's diary (ahead) and key (behind): right the ladder, back-right the TV with its PC, left
         /// the corkboard with a note; 4 m ahead-right a zone that hints the flashlight.
@@ -283,7 +269,6 @@ namespace Run
             var canvas = UI("PCOverlay", null, typeof(Canvas));
             tv.m_PCOverlay = canvas.GetComponent<Canvas>();
             var pc = canvas.AddComponent<PCOverlay>();
-            pc.m_OnDisableEvent = new UnityEvent();
             pc.m_LetterContent = Text(canvas.transform, "LetterContent", "");
             pc.m_ChatContent = Text(canvas.transform, "ChatContent", "");
             pc.m_ChatElement = Words("");
@@ -331,7 +316,7 @@ namespace Run
             var caught = trap.CaughtBunny;
             caught.transform.localPosition = new Vector3(0f, 0.15f, 0f);
             caught.AddComponent<BoxCollider>().size = s_Small;
-            var bunny = Events(caught.AddComponent<Bunny>());
+            var bunny = caught.AddComponent<Bunny>();
             bunny.name = "Bunny";
             bunny.m_HoldDuration = 1f;
             bunny._description = Words("Bunny");
@@ -362,7 +347,6 @@ namespace Run
             var panel = Obj("DoorPanel", door.transform, typeof(BoxCollider));
             panel.transform.localPosition = new Vector3(-0.5f, 0.5f, 0f);
             panel.GetComponent<BoxCollider>().size = new Vector3(1f, 3f, 0.1f);
-            Events(door);
             door.m_OpeningDuration = 1f;
             door.m_OpeningCurve = EaseCurveType.Linear;
             door.m_LockRigidbody = door.GetComponent<Rigidbody>();

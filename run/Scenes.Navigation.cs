@@ -27,8 +27,6 @@ namespace Run
             }
         }
 
-        static EventReference Fmod(string path) => EventReference.Find(path);
-
         /// <summary>
         /// Tinky, left inactive as a scene's spare Tinky would be (the level's own is switched on by its builder).
         /// </summary>
@@ -68,19 +66,17 @@ namespace Run
             axeBox.isTrigger = true;
             axeBox.size = new Vector3(1.5f, 2f, 2.4f);
             axe.SetActive(false);
-            Listen(axe);
             var attacks = go.AddComponent<TinkyAttacksController>();
             attacks._axeHead = axe;
             Set(attacks, "m_AvailableAttacks", new[]
             {
-                new AttackDescription { Name = "Swing", Trigger = axe.GetComponent<TriggerEventSender>(), AttackSounds = Fmod("event:/Tinky/Attack"), AttackDirectionTransform = go.transform },
+                new AttackDescription { Name = "Swing", Trigger = axe.GetComponent<TriggerEventSender>(), AttackSounds = EventReference.Find("event:/Tinky/Attack"), AttackDirectionTransform = go.transform },
             });
 
             var vision = Obj("Vision", head, typeof(BoxCollider), typeof(TriggerEventSender));
             vision.GetComponent<BoxCollider>().isTrigger = true;
             vision.GetComponent<BoxCollider>().size = new Vector3(10f, 4f, 20f);
             vision.GetComponent<BoxCollider>().center = new Vector3(0f, 0f, 10f);
-            Listen(vision);
             var sight = vision.AddComponent<TinkyVision>();
             Set(sight, "m_ViewCone", vision.GetComponent<TriggerEventSender>());
             Set(sight, "m_DetectionCurve", Line(2f, 0.5f));
@@ -91,7 +87,7 @@ namespace Run
             steps.m_LayerMask = -1;
             steps.m_DefaultSoundID = Sounds.Concrete;
             steps.m_SurfacesObject = Surfaces();
-            steps.m_FootstepSounds = Fmod("event:/Tinky/Footsteps");
+            steps.m_FootstepSounds = EventReference.Find("event:/Tinky/Footsteps");
 
             var tinky = go.AddComponent<Tinky>();
             tinky._head = head;
@@ -128,7 +124,7 @@ namespace Run
                 ("_breathingSoundRef", "Breathing"), ("_dipsyTimerRef", "DipsyTimer"), ("_crouchAttackCueRef", "CrouchCue"),
                 ("_spookyTeleportSoundRef", "SpookyTeleport"),
             })
-                Set(tinky, field, Fmod("event:/Tinky/" + path));
+                Set(tinky, field, EventReference.Find("event:/Tinky/" + path));
             Set(tinky, "_spookyTeleportBack", new HashedString("Spooky_Back"));
             Set(tinky, "_spookyTeleportFront", new HashedString("Spooky_Front"));
             Set(tinky, "_teleports", new TeleportInfo[0]);
@@ -161,14 +157,6 @@ namespace Run
             tinky._debug_text = Text(canvas.transform, "TinkyDebugText", "");
             canvas.SetActive(false);
             return tinky;
-        }
-
-        // A scene's trigger senders come with their (empty) inspector events.
-        static void Listen(GameObject go)
-        {
-            var sender = go.GetComponent<TriggerEventSender>();
-            sender.m_OnTriggerEnter = new UnityEngine.Events.UnityEvent<Collider>();
-            sender.m_OnTriggerExit = new UnityEngine.Events.UnityEvent<Collider>();
         }
 
         static RuntimeAnimatorController TinkyAnimator()

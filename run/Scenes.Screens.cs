@@ -139,7 +139,6 @@ namespace Run
             exit.m_Method = UberEvents.InvokeMethod.ButtonPress;
             exit.m_Keys = UberEvents.Keys.Space;
             exit.m_OneTimeUseOnly = true;
-            exit.m_InvokeEvents = new UnityEngine.Events.UnityEvent();
             exit.m_InvokeEvents.AddListener(() => exit.ChangeScene(GameLevel.Menu.ToString()));
         }
 
