@@ -11,9 +11,7 @@ namespace Tests
         /// </summary>
         static string Start(out string data, string save, params string[] lines)
         {
-            data = GameProcess.NewDataFolder();
-            File.WriteAllText(Path.Combine(data, "settings.json"), "{\"language\":\"en\"}");
-            File.WriteAllText(Path.Combine(data, "save.json"), save);
+            data = GameProcess.DataFolder("{\"language\":\"en\"}", save);
             var all = new string[lines.Length + 1];
             all[0] = "#wait 70";
             lines.CopyTo(all, 1);

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -18,8 +17,7 @@ namespace Tests
         [Fact]
         public void DialogueTypesRowsInTheLanguageWithFallbacksStopsOnLoadAndRefusesAMissingOne()
         {
-            string data = GameProcess.NewDataFolder();
-            File.WriteAllText(Path.Combine(data, "settings.json"), "{\"language\":\"ru\"}");
+            string data = GameProcess.DataFolder("{\"language\":\"ru\"}");
 
             string output = RunHideout(data, "#key LeftBracket", "#wait 20", "#ui", "#wait 70", "#ui", "#wait 90", "#ui",
                 "#wait 60", "#ui", "#wait 50", "#ui", "#wait 60", "#ui",

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -136,9 +135,8 @@ namespace Tests
             At(s[1], "BASEMENT: Restoring checkpoint");
 
             // Arcade with every enemy off brings Sergei from 50 m behind; faced, he drains stamina, then kills.
-            string data = GameProcess.NewDataFolder();
-            File.WriteAllText(Path.Combine(data, "settings.json"), "{\"language\":\"en\"}");
-            File.WriteAllText(Path.Combine(data, "save.json"), "{\"unlockExtras\":true,\"arcade\":{\"custardCount\":3,\"tinkyDifficulty\":0,\"poDifficulty\":0,\"laaLaaDifficulty\":0,\"timeOfDay\":2}}");
+            string data = GameProcess.DataFolder("{\"language\":\"en\"}",
+                "{\"unlockExtras\":true,\"arcade\":{\"custardCount\":3,\"tinkyDifficulty\":0,\"poDifficulty\":0,\"laaLaaDifficulty\":0,\"timeOfDay\":2}}");
             s = GameProcess.Run(data, "#wait 70", "#click Arcade", "#click Begin", "#wait 200", "#mouse 900 0", "#wait 600", Mark, "#ui",
                 "#wait 420", Mark, "#ui", "#wait 420", Mark, "#ui").Split("> " + Mark);
             Assert.DoesNotContain("StaminaGUI' alpha=1", s[1]);

@@ -17,6 +17,18 @@ namespace Tests
             return dir;
         }
 
+        /// <summary>
+        /// A data folder as a later start finds it: settings.json (so no setup slides) and, if given, save.json.
+        /// </summary>
+        public static string DataFolder(string settings, string save = null)
+        {
+            string dir = NewDataFolder();
+            File.WriteAllText(Path.Combine(dir, "settings.json"), settings);
+            if (save != null)
+                File.WriteAllText(Path.Combine(dir, "save.json"), save);
+            return dir;
+        }
+
         public static string Run(string dataFolder, params string[] lines)
         {
             return Run(new string[0], dataFolder, lines);

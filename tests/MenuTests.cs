@@ -11,10 +11,7 @@ namespace Tests
         /// </summary>
         static string StartMenu(out string data, string save, string settings, params string[] lines)
         {
-            data = GameProcess.NewDataFolder();
-            File.WriteAllText(Path.Combine(data, "settings.json"), settings);
-            if (save != null)
-                File.WriteAllText(Path.Combine(data, "save.json"), save);
+            data = GameProcess.DataFolder(settings, save);
             var all = new string[lines.Length + 1];
             all[0] = "#wait 70";
             lines.CopyTo(all, 1);

@@ -18,8 +18,7 @@ namespace Tests
         [Fact]
         public void OptionSlidersShowTheirValuesJumpToAClickAndEachPanelTakesTheFocus()
         {
-            string data = GameProcess.NewDataFolder();
-            File.WriteAllText(Path.Combine(data, "settings.json"), "{\"language\":\"en\",\"masterVolume\":0.8}");
+            string data = GameProcess.DataFolder("{\"language\":\"en\",\"masterVolume\":0.8}");
             string[] s = Play(data, "#wait 70", "cheats 1", "#click Options", Look, "#set MasterVolume 0.37", Look,
                 "#click MasterVolume", Look, "#click OptionsBack", Look);
 

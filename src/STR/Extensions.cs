@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using System.Text;
 using SysaNex.CoreAI;
 using Unity.Collections;
 using UnityEngine;
@@ -50,14 +49,7 @@ namespace STR
         /// </summary>
         public static string ToElementString<T>(this IEnumerable<T> elements)
         {
-            var builder = new StringBuilder();
-            foreach (T element in elements)
-            {
-                if (builder.Length > 0)
-                    builder.Append(", ");
-                builder.Append(element);
-            }
-            return builder.ToString();
+            return string.Join(", ", elements);
         }
 
         /// <summary>

@@ -38,10 +38,13 @@ namespace STR
             return new Vector3(v.x, 0f, v.z);
         }
 
+        /// <summary>
+        /// The same as SysaNex.VectorUtils.ToV3, under the name the navigation code uses.
+        /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static Vector3 X0Z(this Vector2 v)
         {
-            return new Vector3(v.x, 0f, v.y);
+            return SysaNex.VectorUtils.ToV3(v);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
