@@ -7,7 +7,6 @@ namespace Unity.Burst
     {
         Default = 0,
         Strict = 1,
-        Deterministic = 2,
         Fast = 3
     }
 
@@ -15,9 +14,7 @@ namespace Unity.Burst
     {
         Default = 0,
         Performance = 1,
-        Size = 2,
-        FastCompilation = 3,
-        Balanced = 4
+        Size = 2
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Method | AttributeTargets.Assembly)]

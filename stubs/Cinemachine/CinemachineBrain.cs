@@ -13,37 +13,10 @@ namespace Cinemachine
             ManualUpdate
         }
 
-        public enum BrainUpdateMethod
-        {
-            FixedUpdate,
-            LateUpdate
-        }
-
-        public bool m_ShowDebugText = false;
-        public bool m_ShowCameraFrustum = true;
-        public bool m_IgnoreTimeScale = false;
-        public UnityEngine.Transform m_WorldUpOverride;
         public UpdateMethod m_UpdateMethod = UpdateMethod.SmartUpdate;
-        public BrainUpdateMethod m_BlendUpdateMethod = BrainUpdateMethod.LateUpdate;
         public CinemachineBlendDefinition m_DefaultBlend = new CinemachineBlendDefinition(CinemachineBlendDefinition.Style.EaseInOut, 2f);
 
-        private UnityEngine.Camera m_OutputCamera;
-
-        public UnityEngine.Camera OutputCamera
-        {
-            get
-            {
-                if (m_OutputCamera == null)
-                {
-                    m_OutputCamera = GetComponent<UnityEngine.Camera>();
-                }
-                return m_OutputCamera;
-            }
-        }
-
         public ICinemachineCamera ActiveVirtualCamera => CinemachineVirtualCameraBase.FindLive();
-        public bool IsBlending => false;
-        public UnityEngine.Vector3 DefaultWorldUp => m_WorldUpOverride != null ? m_WorldUpOverride.up : UnityEngine.Vector3.up;
 
         public bool IsLive(ICinemachineCamera vcam) => vcam != null && ReferenceEquals(vcam, ActiveVirtualCamera);
 
@@ -84,15 +57,11 @@ namespace Cinemachine
 
         public Style m_Style;
         public float m_Time;
-        public UnityEngine.AnimationCurve m_CustomCurve;
 
         public CinemachineBlendDefinition(Style style, float time)
         {
             m_Style = style;
             m_Time = time;
-            m_CustomCurve = null;
         }
-
-        public float BlendTime => m_Style == Style.Cut ? 0f : m_Time;
     }
 }

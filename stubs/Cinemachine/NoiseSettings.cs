@@ -39,9 +39,6 @@ namespace Cinemachine
         }
 
         public TransformNoiseParams[] PositionNoise = new TransformNoiseParams[0];
-        public TransformNoiseParams[] OrientationNoise = new TransformNoiseParams[0];
-
-        public float SignalDuration => 0f;
 
         /// <summary>The sum of all layers at the given time.</summary>
         public static Vector3 GetCombinedFilterResults(TransformNoiseParams[] noiseParams, float time, Vector3 timeOffsets)
@@ -58,13 +55,6 @@ namespace Cinemachine
                 }
             }
             return new Vector3(x, y, z);
-        }
-
-        public void GetSignal(float timeSinceSignalStart, out Vector3 pos, out Quaternion rot)
-        {
-            pos = GetCombinedFilterResults(PositionNoise, timeSinceSignalStart, Vector3.zero);
-            Vector3 r = GetCombinedFilterResults(OrientationNoise, timeSinceSignalStart, Vector3.zero);
-            rot = Quaternion.Euler(r.x, r.y, r.z);
         }
     }
 }

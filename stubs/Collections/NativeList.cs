@@ -37,16 +37,11 @@ namespace Unity.Collections
 
         public ref T ElementAt(int index) => ref m_ListData->ElementAt(index);
 
-        /// <summary>Same as ElementAt; the game's modified Collections package named it At.</summary>
-        public ref T At(int index) => ref m_ListData->ElementAt(index);
-
         public void Add(in T value) => m_ListData->Add(in value);
 
         public void AddRange(NativeArray<T> array) => m_ListData->AddRange(array.m_Buffer, array.Length);
 
         public void RemoveAt(int index) => m_ListData->RemoveAt(index);
-
-        public void RemoveAtSwapBack(int index) => m_ListData->RemoveAtSwapBack(index);
 
         public void Clear() => m_ListData->Clear();
 

@@ -139,13 +139,6 @@ namespace Unity.Collections.LowLevel.Unsafe
             m_length--;
         }
 
-        public void RemoveAtSwapBack(int index)
-        {
-            CheckIndex(index);
-            Ptr[index] = Ptr[m_length - 1];
-            m_length--;
-        }
-
         public void Clear()
         {
             m_length = 0;

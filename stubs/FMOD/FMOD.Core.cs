@@ -1,4 +1,4 @@
-// Stand-in for the FMOD core API types (FMOD for Unity): RESULT, VECTOR, ATTRIBUTES_3D, GUID, StringWrapper, System, ChannelGroup.
+// Stand-in for the FMOD core API types (FMOD for Unity): RESULT, VECTOR, ATTRIBUTES_3D, GUID, StringWrapper, System.
 using System;
 using System.Runtime.InteropServices;
 
@@ -7,87 +7,7 @@ namespace FMOD
     public enum RESULT : int
     {
         OK,
-        ERR_BADCOMMAND,
-        ERR_CHANNEL_ALLOC,
-        ERR_CHANNEL_STOLEN,
-        ERR_DMA,
-        ERR_DSP_CONNECTION,
-        ERR_DSP_DONTPROCESS,
-        ERR_DSP_FORMAT,
-        ERR_DSP_INUSE,
-        ERR_DSP_NOTFOUND,
-        ERR_DSP_RESERVED,
-        ERR_DSP_SILENCE,
-        ERR_DSP_TYPE,
-        ERR_FILE_BAD,
-        ERR_FILE_COULDNOTSEEK,
-        ERR_FILE_DISKEJECTED,
-        ERR_FILE_EOF,
-        ERR_FILE_ENDOFDATA,
-        ERR_FILE_NOTFOUND,
-        ERR_FORMAT,
-        ERR_HEADER_MISMATCH,
-        ERR_HTTP,
-        ERR_HTTP_ACCESS,
-        ERR_HTTP_PROXY_AUTH,
-        ERR_HTTP_SERVER_ERROR,
-        ERR_HTTP_TIMEOUT,
-        ERR_INITIALIZATION,
-        ERR_INITIALIZED,
-        ERR_INTERNAL,
-        ERR_INVALID_FLOAT,
-        ERR_INVALID_HANDLE,
-        ERR_INVALID_PARAM,
-        ERR_INVALID_POSITION,
-        ERR_INVALID_SPEAKER,
-        ERR_INVALID_SYNCPOINT,
-        ERR_INVALID_THREAD,
-        ERR_INVALID_VECTOR,
-        ERR_MAXAUDIBLE,
-        ERR_MEMORY,
-        ERR_MEMORY_CANTPOINT,
-        ERR_NEEDS3D,
-        ERR_NEEDSHARDWARE,
-        ERR_NET_CONNECT,
-        ERR_NET_SOCKET_ERROR,
-        ERR_NET_URL,
-        ERR_NET_WOULD_BLOCK,
-        ERR_NOTREADY,
-        ERR_OUTPUT_ALLOCATED,
-        ERR_OUTPUT_CREATEBUFFER,
-        ERR_OUTPUT_DRIVERCALL,
-        ERR_OUTPUT_FORMAT,
-        ERR_OUTPUT_INIT,
-        ERR_OUTPUT_NODRIVERS,
-        ERR_PLUGIN,
-        ERR_PLUGIN_MISSING,
-        ERR_PLUGIN_RESOURCE,
-        ERR_PLUGIN_VERSION,
-        ERR_RECORD,
-        ERR_REVERB_CHANNELGROUP,
-        ERR_REVERB_INSTANCE,
-        ERR_SUBSOUNDS,
-        ERR_SUBSOUND_ALLOCATED,
-        ERR_SUBSOUND_CANTMOVE,
-        ERR_TAGNOTFOUND,
-        ERR_TOOMANYCHANNELS,
-        ERR_TRUNCATED,
-        ERR_UNIMPLEMENTED,
-        ERR_UNINITIALIZED,
-        ERR_UNSUPPORTED,
-        ERR_VERSION,
-        ERR_EVENT_ALREADY_LOADED,
-        ERR_EVENT_LIVEUPDATE_BUSY,
-        ERR_EVENT_LIVEUPDATE_MISMATCH,
-        ERR_EVENT_LIVEUPDATE_TIMEOUT,
-        ERR_EVENT_NOTFOUND,
-        ERR_STUDIO_UNINITIALIZED,
-        ERR_STUDIO_NOT_LOADED,
-        ERR_INVALID_STRING,
-        ERR_ALREADY_LOCKED,
-        ERR_NOT_LOCKED,
-        ERR_RECORD_DISCONNECTED,
-        ERR_TOOMANYSAMPLES,
+        ERR_INVALID_HANDLE = 30,
     }
 
     [StructLayout(LayoutKind.Sequential)]
@@ -172,19 +92,6 @@ namespace FMOD
         public override string ToString() => this;
     }
 
-    public enum SPEAKERMODE
-    {
-        DEFAULT,
-        RAW,
-        MONO,
-        STEREO,
-        QUAD,
-        SURROUND,
-        _5POINT1,
-        _7POINT1,
-        _7POINT1POINT4,
-    }
-
     // The FMOD core system: plain.
     public struct System
     {
@@ -201,81 +108,6 @@ namespace FMOD
 
         public bool isValid() => hasHandle();
 
-        public RESULT mixerSuspend() => RESULT.OK;
-
-        public RESULT mixerResume() => RESULT.OK;
-
         public RESULT update() => RESULT.OK;
-
-        public RESULT getMasterChannelGroup(out ChannelGroup channelgroup)
-        {
-            channelgroup = new ChannelGroup(new IntPtr(1));
-            return RESULT.OK;
-        }
-
-        public RESULT getSoftwareFormat(out int samplerate, out SPEAKERMODE speakermode, out int numrawspeakers)
-        {
-            samplerate = 48000;
-            speakermode = SPEAKERMODE.STEREO;
-            numrawspeakers = 2;
-            return RESULT.OK;
-        }
-
-        public RESULT getDriver(out int driver)
-        {
-            driver = 0;
-            return RESULT.OK;
-        }
-
-        public RESULT setDriver(int driver) => RESULT.OK;
-
-        public RESULT getNumDrivers(out int numdrivers)
-        {
-            numdrivers = 1;
-            return RESULT.OK;
-        }
-    }
-
-    // A mixer group: plain.
-    public struct ChannelGroup
-    {
-        public IntPtr handle;
-
-        public ChannelGroup(IntPtr ptr)
-        {
-            handle = ptr;
-        }
-
-        public bool hasHandle() => handle != IntPtr.Zero;
-
-        public void clearHandle() => handle = IntPtr.Zero;
-
-        public bool isValid() => hasHandle();
-
-        public RESULT stop() => RESULT.OK;
-
-        public RESULT setVolume(float volume) => RESULT.OK;
-
-        public RESULT getVolume(out float volume)
-        {
-            volume = 1f;
-            return RESULT.OK;
-        }
-
-        public RESULT setPaused(bool paused) => RESULT.OK;
-
-        public RESULT getPaused(out bool paused)
-        {
-            paused = false;
-            return RESULT.OK;
-        }
-
-        public RESULT setMute(bool mute) => RESULT.OK;
-
-        public RESULT getMute(out bool mute)
-        {
-            mute = false;
-            return RESULT.OK;
-        }
     }
 }

@@ -14,8 +14,6 @@ namespace FMOD.Studio
 
         private InstanceState S => StudioState.Get<InstanceState>(handle);
 
-        public bool hasHandle() => handle != IntPtr.Zero;
-
         public void clearHandle() => handle = IntPtr.Zero;
 
         public bool isValid() => S != null;
@@ -83,141 +81,19 @@ namespace FMOD.Studio
             return s == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
-        public RESULT keyOff() => S == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-
-        public RESULT getPaused(out bool paused)
-        {
-            InstanceState s = S;
-            paused = s?.paused ?? false;
-            return s == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
         public RESULT setPaused(bool paused) => Set(s => s.paused = paused);
-
-        public RESULT getVolume(out float volume)
-        {
-            InstanceState s = S;
-            volume = s?.volume ?? 0f;
-            return s == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
-        public RESULT getVolume(out float volume, out float finalvolume)
-        {
-            RESULT r = getVolume(out volume);
-            finalvolume = volume;
-            return r;
-        }
 
         public RESULT setVolume(float volume) => Set(s => s.volume = volume);
 
-        public RESULT getPitch(out float pitch)
-        {
-            InstanceState s = S;
-            pitch = s?.pitch ?? 0f;
-            return s == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
-        public RESULT getPitch(out float pitch, out float finalpitch)
-        {
-            RESULT r = getPitch(out pitch);
-            finalpitch = pitch;
-            return r;
-        }
-
-        public RESULT setPitch(float pitch) => Set(s => s.pitch = pitch);
-
-        public RESULT get3DAttributes(out ATTRIBUTES_3D attributes)
-        {
-            InstanceState s = S;
-            if (s == null)
-            {
-                attributes = default;
-                return RESULT.ERR_INVALID_HANDLE;
-            }
-            attributes = s.attachedTo != null ? FMODUnity.RuntimeUtils.To3DAttributes(s.attachedTo) : s.attributes;
-            return RESULT.OK;
-        }
-
         public RESULT set3DAttributes(ATTRIBUTES_3D attributes) => Set(s => s.attributes = attributes);
 
-        public RESULT getListenerMask(out uint mask)
-        {
-            InstanceState s = S;
-            mask = s?.listenerMask ?? 0;
-            return s == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
-        public RESULT setListenerMask(uint mask) => Set(s => s.listenerMask = mask);
-
-        public RESULT getProperty(EVENT_PROPERTY index, out float value)
-        {
-            InstanceState s = S;
-            value = -1f;
-            if (s == null)
-            {
-                return RESULT.ERR_INVALID_HANDLE;
-            }
-            s.properties.TryGetValue(index, out value);
-            return RESULT.OK;
-        }
-
-        public RESULT setProperty(EVENT_PROPERTY index, float value) => Set(s => s.properties[index] = value);
-
-        public RESULT getReverbLevel(int index, out float level)
-        {
-            InstanceState s = S;
-            level = s?.reverbLevel ?? 0f;
-            return s == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
-        public RESULT setReverbLevel(int index, float level) => Set(s => s.reverbLevel = level);
-
-        public RESULT getTimelinePosition(out int position)
-        {
-            InstanceState s = S;
-            position = (int)(s?.timelinePosition ?? 0);
-            return s == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
         public RESULT setTimelinePosition(int position) => Set(s => s.timelinePosition = position);
-
-        public RESULT getChannelGroup(out ChannelGroup group)
-        {
-            group = new ChannelGroup(handle);
-            return S == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
 
         public RESULT getMinMaxDistance(out float min, out float max)
         {
             min = 1f;
             max = 20f;
             return S == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
-        public RESULT isVirtual(out bool virtualstate)
-        {
-            virtualstate = false;
-            return S == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-        }
-
-        public RESULT getParameterByName(string name, out float value)
-        {
-            return getParameterByName(name, out value, out _);
-        }
-
-        public RESULT getParameterByName(string name, out float value, out float finalvalue)
-        {
-            InstanceState s = S;
-            value = 0f;
-            if (s != null)
-            {
-                lock (StudioState.sync)
-                {
-                    s.parameters.TryGetValue(name, out value);
-                }
-            }
-            finalvalue = value;
-            return s == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false)
@@ -229,49 +105,6 @@ namespace FMOD.Studio
                     s.parameters[name] = value;
                 }
             });
-        }
-
-        public RESULT setParameterByNameWithLabel(string name, string label, bool ignoreseekspeed = false)
-        {
-            return Set(s =>
-            {
-                lock (StudioState.sync)
-                {
-                    s.parameters[name] = label == null ? 0f : (float)label.GetHashCode();
-                }
-            });
-        }
-
-        public RESULT getParameterByID(PARAMETER_ID id, out float value)
-        {
-            return getParameterByID(id, out value, out _);
-        }
-
-        public RESULT getParameterByID(PARAMETER_ID id, out float value, out float finalvalue)
-        {
-            string name = StudioState.ParameterName(id);
-            if (name == null)
-            {
-                value = 0f;
-                finalvalue = 0f;
-                return RESULT.ERR_EVENT_NOTFOUND;
-            }
-            return getParameterByName(name, out value, out finalvalue);
-        }
-
-        public RESULT setParameterByID(PARAMETER_ID id, float value, bool ignoreseekspeed = false)
-        {
-            string name = StudioState.ParameterName(id);
-            return name == null ? RESULT.ERR_EVENT_NOTFOUND : setParameterByName(name, value, ignoreseekspeed);
-        }
-
-        public RESULT setParametersByIDs(PARAMETER_ID[] ids, float[] values, int count, bool ignoreseekspeed = false)
-        {
-            for (int i = 0; i < count; i++)
-            {
-                setParameterByID(ids[i], values[i], ignoreseekspeed);
-            }
-            return S == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
 
         // STARTED (RESTARTED) on start(), STOPPED on stop() or at the end, and TIMELINE_MARKER as the time passes reach the callback.
@@ -293,16 +126,7 @@ namespace FMOD.Studio
 
         public RESULT setUserData(IntPtr userdata) => Set(s => s.userData = userdata);
 
-        private RESULT Set(Action<InstanceState> change)
-        {
-            InstanceState s = S;
-            if (s == null)
-            {
-                return RESULT.ERR_INVALID_HANDLE;
-            }
-            change(s);
-            return RESULT.OK;
-        }
+        private RESULT Set(Action<InstanceState> change) => StudioState.Set(handle, change);
 
         internal void Attach(UnityEngine.Transform transform)
         {

@@ -10,7 +10,6 @@ namespace FMOD.Studio
     {
         public IntPtr handle;
         public string path;
-        public GUID id;
         public IntPtr userData;
         public EVENT_CALLBACK callback;
         public EVENT_CALLBACK_TYPE callbackMask;
@@ -34,22 +33,17 @@ namespace FMOD.Studio
         public bool released;
         public bool paused;
         public float volume = 1f;
-        public float pitch = 1f;
         public ATTRIBUTES_3D attributes;
         public UnityEngine.Transform attachedTo;
         public IntPtr userData;
         public EVENT_CALLBACK callback;
         public EVENT_CALLBACK_TYPE callbackMask;
         public double timelinePosition;
-        public float reverbLevel;
-        public uint listenerMask = 0xFFFFFFFF;
-        public readonly Dictionary<EVENT_PROPERTY, float> properties = new Dictionary<EVENT_PROPERTY, float>();
     }
 
     internal sealed class BusState
     {
         public IntPtr handle;
-        public string path;
         public float volume = 1f;
         public bool paused;
         public bool mute;
@@ -64,7 +58,6 @@ namespace FMOD.Studio
         private static readonly Dictionary<string, DescriptionState> s_Descriptions = new Dictionary<string, DescriptionState>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<string, BusState> s_Buses = new Dictionary<string, BusState>(StringComparer.OrdinalIgnoreCase);
         public static readonly Dictionary<string, float> globalParameters = new Dictionary<string, float>(StringComparer.OrdinalIgnoreCase);
-        private static readonly Dictionary<PARAMETER_ID, string> s_ParameterNames = new Dictionary<PARAMETER_ID, string>();
         private static readonly Dictionary<string, StringWrapper> s_Strings = new Dictionary<string, StringWrapper>();
         private static Dictionary<string, EventData> s_Bank;
 
@@ -139,6 +132,18 @@ namespace FMOD.Studio
             }
         }
 
+        // Applies a change to the object behind a handle, or returns ERR_INVALID_HANDLE when there is none.
+        public static RESULT Set<T>(IntPtr handle, Action<T> change) where T : class
+        {
+            T s = Get<T>(handle);
+            if (s == null)
+            {
+                return RESULT.ERR_INVALID_HANDLE;
+            }
+            change(s);
+            return RESULT.OK;
+        }
+
         public static void Remove(IntPtr handle)
         {
             lock (sync)
@@ -169,7 +174,7 @@ namespace FMOD.Studio
             {
                 if (!s_Descriptions.TryGetValue(key, out DescriptionState d))
                 {
-                    d = new DescriptionState { handle = NewHandle(), id = id, path = path ?? string.Empty, data = Data(path) };
+                    d = new DescriptionState { handle = NewHandle(), path = path ?? string.Empty, data = Data(path) };
                     s_Descriptions[key] = d;
                     s_Objects[d.handle] = d;
                 }
@@ -216,30 +221,11 @@ namespace FMOD.Studio
             {
                 if (!s_Buses.TryGetValue(path, out BusState bus))
                 {
-                    bus = new BusState { handle = NewHandle(), path = path };
+                    bus = new BusState { handle = NewHandle() };
                     s_Buses[path] = bus;
                     s_Objects[bus.handle] = bus;
                 }
                 return bus;
-            }
-        }
-
-        public static PARAMETER_ID ParameterId(string name)
-        {
-            GUID g = PathToGuid("parameter:/" + name);
-            var id = new PARAMETER_ID { data1 = (uint)g.Data1, data2 = (uint)g.Data2 };
-            lock (sync)
-            {
-                s_ParameterNames[id] = name;
-            }
-            return id;
-        }
-
-        public static string ParameterName(PARAMETER_ID id)
-        {
-            lock (sync)
-            {
-                return s_ParameterNames.TryGetValue(id, out string name) ? name : null;
             }
         }
 
@@ -254,20 +240,6 @@ namespace FMOD.Studio
                 }
                 return w;
             }
-        }
-
-        public static PARAMETER_DESCRIPTION ParameterDescription(string name, bool global)
-        {
-            return new PARAMETER_DESCRIPTION
-            {
-                name = String(name),
-                id = ParameterId(name),
-                minimum = 0f,
-                maximum = 1f,
-                defaultvalue = 0f,
-                type = PARAMETER_TYPE.GAME_CONTROLLED,
-                flags = global ? PARAMETER_FLAGS.GLOBAL : 0,
-            };
         }
 
         // Calls the instance's callback (or else its description's) when the mask asks for this type.

@@ -1,4 +1,4 @@
-// Stand-in for FMODUnity (FMOD for Unity integration): EventReference, RuntimeManager, RuntimeUtils and the emitter/listener components.
+// Stand-in for FMODUnity (FMOD for Unity integration): EventReference, RuntimeManager, RuntimeUtils and the emitter component.
 using System;
 using FMOD;
 using FMOD.Studio;
@@ -23,48 +23,16 @@ namespace FMODUnity
         public override string ToString() => Guid + " " + Path;
     }
 
-    public class EventNotFoundException : Exception
-    {
-        public FMOD.GUID Guid;
-        public string Path;
-
-        public EventNotFoundException(string path) : base("[FMOD] Event not found: " + path)
-        {
-            Path = path;
-        }
-
-        public EventNotFoundException(FMOD.GUID guid) : base("[FMOD] Event not found: " + guid)
-        {
-            Guid = guid;
-        }
-
-        public EventNotFoundException(EventReference eventReference) : base("[FMOD] Event not found: " + eventReference)
-        {
-            Guid = eventReference.Guid;
-            Path = eventReference.Path;
-        }
-    }
-
     // Every event exists: creating an instance of any reference (even a null one) succeeds.
     public static class RuntimeManager
     {
         private static readonly FMOD.Studio.System s_StudioSystem = new FMOD.Studio.System(new IntPtr(1));
         private static readonly FMOD.System s_CoreSystem = new FMOD.System(new IntPtr(1));
-        private static bool s_Muted;
-
         public static bool IsInitialized => true;
-
-        public static bool HaveAllBanksLoaded => true;
-
-        public static bool HaveMasterBanksLoaded => true;
-
-        public static bool IsMuted => s_Muted;
 
         public static FMOD.Studio.System StudioSystem => s_StudioSystem;
 
         public static FMOD.System CoreSystem => s_CoreSystem;
-
-        public static int numListeners => 1;
 
         public static EventDescription GetEventDescription(EventReference eventReference)
         {
@@ -151,72 +119,16 @@ namespace FMODUnity
             instance.Attach(gameObject != null ? gameObject.transform : null);
         }
 
-        public static void DetachInstanceFromGameObject(EventInstance instance)
-        {
-            instance.Attach(null);
-        }
-
         public static Bus GetBus(string path)
         {
             s_StudioSystem.getBus(path, out Bus bus);
             return bus;
-        }
-
-        public static VCA GetVCA(string path)
-        {
-            s_StudioSystem.getVCA(path, out VCA vca);
-            return vca;
-        }
-
-        public static FMOD.GUID PathToGUID(string path) => StudioState.PathToGuid(path);
-
-        public static EventReference PathToEventReference(string path) => EventReference.Find(path);
-
-        public static void LoadBank(string bankName, bool loadSamples = false)
-        {
-        }
-
-        public static void UnloadBank(string bankName)
-        {
-        }
-
-        public static bool HasBankLoaded(string loadedBank) => true;
-
-        public static bool AnySampleDataLoading() => false;
-
-        public static void WaitForAllSampleLoading()
-        {
-        }
-
-        public static void MuteAllEvents(bool muted)
-        {
-            s_Muted = muted;
-        }
-
-        public static void PauseAllEvents(bool paused)
-        {
-            GetBus("bus:/").setPaused(paused);
-        }
-
-        public static void SetListenerLocation(GameObject gameObject, GameObject attenuationObject = null)
-        {
-            SetListenerLocation(0, gameObject, attenuationObject);
-        }
-
-        public static void SetListenerLocation(int listenerIndex, GameObject gameObject, GameObject attenuationObject = null)
-        {
-            if (gameObject != null)
-            {
-                s_StudioSystem.setListenerAttributes(listenerIndex, RuntimeUtils.To3DAttributes(gameObject));
-            }
         }
     }
 
     public static class RuntimeUtils
     {
         public static VECTOR ToFMODVector(this Vector3 vec) => new VECTOR { x = vec.x, y = vec.y, z = vec.z };
-
-        public static Vector3 ToUnityVector(this VECTOR vec) => new Vector3(vec.x, vec.y, vec.z);
 
         public static ATTRIBUTES_3D To3DAttributes(this Vector3 pos)
         {
@@ -258,24 +170,8 @@ namespace FMODUnity
         None,
         ObjectStart,
         ObjectDestroy,
-        TriggerEnter,
-        TriggerExit,
-        TriggerEnter2D,
-        TriggerExit2D,
-        CollisionEnter,
-        CollisionExit,
-        CollisionEnter2D,
-        CollisionExit2D,
-        ObjectEnable,
-        ObjectDisable,
-        ObjectMouseEnter,
-        ObjectMouseExit,
-        ObjectMouseDown,
-        ObjectMouseUp,
-        UIMouseEnter,
-        UIMouseExit,
-        UIMouseDown,
-        UIMouseUp,
+        ObjectEnable = 11,
+        ObjectDisable = 12,
     }
 
     [Serializable]
@@ -293,16 +189,9 @@ namespace FMODUnity
         public EventReference EventReference;
         public EmitterGameEvent PlayEvent = EmitterGameEvent.None;
         public EmitterGameEvent StopEvent = EmitterGameEvent.None;
-        public string CollisionTag = "";
         public bool AllowFadeout = true;
         public bool TriggerOnce;
-        public bool Preload;
-        public bool AllowNonRigidbodyDoppler;
         public ParamRef[] Params = new ParamRef[0];
-        public bool OverrideAttenuation;
-        public float OverrideMinDistance = -1f;
-        public float OverrideMaxDistance = -1f;
-
         private EventInstance m_Instance;
         private bool m_HasTriggered;
 
@@ -379,22 +268,6 @@ namespace FMODUnity
             }
         }
 
-        public void SetParameter(string name, float value, bool ignoreseekspeed = false)
-        {
-            if (m_Instance.isValid())
-            {
-                m_Instance.setParameterByName(name, value, ignoreseekspeed);
-            }
-        }
-
-        public void SetParameter(PARAMETER_ID id, float value, bool ignoreseekspeed = false)
-        {
-            if (m_Instance.isValid())
-            {
-                m_Instance.setParameterByID(id, value, ignoreseekspeed);
-            }
-        }
-
         public bool IsPlaying()
         {
             if (!m_Instance.isValid())
@@ -403,22 +276,6 @@ namespace FMODUnity
             }
             m_Instance.getPlaybackState(out PLAYBACK_STATE state);
             return state != PLAYBACK_STATE.STOPPED;
-        }
-
-        public void Lookup()
-        {
-        }
-    }
-
-    [AddComponentMenu("FMOD Studio/FMOD Studio Listener")]
-    public class StudioListener : MonoBehaviour
-    {
-        public GameObject attenuationObject;
-        public int ListenerNumber;
-
-        private void LateUpdate()
-        {
-            RuntimeManager.SetListenerLocation(ListenerNumber, gameObject, attenuationObject);
         }
     }
 }

@@ -109,18 +109,5 @@ namespace UnityEngine.InputSystem
                 InputSystem.keyboard.QueueText(text);
             }
         }
-
-        // Lifts every key and button.
-        public static void ReleaseAll()
-        {
-            foreach (InputControl control in InputSystem.keyboard.allKeys)
-            {
-                ((ButtonControl)control).SetTarget(false);
-            }
-            for (int i = 0; i < 5; i++)
-            {
-                SetMouseButton(i, false);
-            }
-        }
     }
 }

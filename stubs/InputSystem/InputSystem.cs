@@ -34,12 +34,6 @@ namespace UnityEngine.InputSystem
 
         public static ReadOnlyArray<InputDevice> devices => new ReadOnlyArray<InputDevice>(new InputDevice[] { s_Keyboard, s_Mouse });
 
-        public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
-
-        public static event Action onBeforeUpdate;
-
-        public static event Action onAfterUpdate;
-
         internal static Keyboard keyboard => s_Keyboard;
 
         internal static Mouse mouse => s_Mouse;
@@ -52,7 +46,6 @@ namespace UnityEngine.InputSystem
         // Runs at the start of every frame (EngineHost.onEarlyUpdate), before FixedUpdate and Update.
         public static void Update()
         {
-            onBeforeUpdate?.Invoke();
             updateCount++;
             if (!s_MousePlaced)
             {
@@ -61,8 +54,6 @@ namespace UnityEngine.InputSystem
             }
             s_Keyboard.Advance();
             s_Mouse.Advance();
-            s_Keyboard.lastUpdateTime = time;
-            s_Mouse.lastUpdateTime = time;
             InputAction[] actions;
             lock (s_EnabledActions)
             {
@@ -76,7 +67,6 @@ namespace UnityEngine.InputSystem
                 }
             }
             s_Keyboard.FlushText();
-            onAfterUpdate?.Invoke();
         }
 
         internal static void Register(InputAction action, bool enabled)
@@ -143,30 +133,6 @@ namespace UnityEngine.InputSystem
             }
         }
 
-        public static InputDevice GetDevice(string nameOrLayout)
-        {
-            foreach (InputDevice device in devices)
-            {
-                if (string.Equals(device.name, nameOrLayout, StringComparison.OrdinalIgnoreCase))
-                {
-                    return device;
-                }
-            }
-            return null;
-        }
-
-        public static TDevice GetDevice<TDevice>() where TDevice : InputDevice
-        {
-            foreach (InputDevice device in devices)
-            {
-                if (device is TDevice d)
-                {
-                    return d;
-                }
-            }
-            return null;
-        }
-
         public static void PauseHaptics()
         {
         }
@@ -174,34 +140,9 @@ namespace UnityEngine.InputSystem
         public static void ResumeHaptics()
         {
         }
-
-        public static void ResetHaptics()
-        {
-        }
-
-        public static void EnableDevice(InputDevice device)
-        {
-        }
-
-        public static void DisableDevice(InputDevice device, bool keepSendingEvents = false)
-        {
-        }
-
-        public static void FlushDisabledEvents()
-        {
-        }
-
-        internal static void RaiseDeviceChange(InputDevice device, InputDeviceChange change)
-        {
-            onDeviceChange?.Invoke(device, change);
-        }
     }
 
     public class InputSettings : ScriptableObject
     {
-        public float defaultButtonPressPoint = 0.5f;
-        public float buttonReleaseThreshold = 0.75f;
-        public float defaultDeadzoneMin = 0.125f;
-        public float defaultDeadzoneMax = 0.925f;
     }
 }

@@ -8,12 +8,7 @@ public struct CharacterTransientGroundingReport
 {
     public bool FoundAnyGround;
     public bool IsStableOnGround;
-    public bool SnappingPrevented;
     public Vector3 GroundNormal;
-    public Vector3 InnerGroundNormal;
-    public Vector3 OuterGroundNormal;
-    public Collider GroundCollider;
-    public Vector3 GroundPoint;
 
     // The modified KCC's name for FoundAnyGround.
     public bool HasAnyGround

@@ -83,14 +83,6 @@ namespace KinematicCharacterController
         }
 
         public Vector3 Velocity { get { return BaseVelocity + AttachedRigidbodyVelocity; } }
-        public Vector3 TransientPosition { get; private set; }
-        public Quaternion TransientRotation { get; private set; } = Quaternion.identity;
-        public Vector3 InitialSimulationPosition { get; private set; }
-        public Quaternion InitialSimulationRotation { get; private set; } = Quaternion.identity;
-        public Vector3 InitialTickPosition { get { return InitialSimulationPosition; } }
-        public Vector3 CharacterUp { get { return TransientRotation * Vector3.up; } }
-        public Vector3 CharacterForward { get { return TransientRotation * Vector3.forward; } }
-        public Vector3 CharacterRight { get { return TransientRotation * Vector3.right; } }
         public bool MustUnground() { return m_MustUnground || m_MustUngroundTime > 0f; }
 
         public void Awake()
@@ -102,11 +94,7 @@ namespace KinematicCharacterController
                 CapsuleHeight = capsule.height;
                 CapsuleYOffset = capsule.center.y;
             }
-            TransientPosition = transform.position;
-            TransientRotation = transform.rotation;
-            InitialSimulationPosition = TransientPosition;
-            InitialSimulationRotation = TransientRotation;
-            m_FloorY = TransientPosition.y;
+            m_FloorY = transform.position.y;
             m_Initialized = true;
         }
 
@@ -115,8 +103,6 @@ namespace KinematicCharacterController
         public void SetPosition(Vector3 position, bool bypassInterpolation = true)
         {
             transform.position = position;
-            TransientPosition = position;
-            InitialSimulationPosition = position;
             m_FloorY = position.y;
             m_SawGround = false;
         }
@@ -124,8 +110,6 @@ namespace KinematicCharacterController
         public void SetRotation(Quaternion rotation, bool bypassInterpolation = true)
         {
             transform.rotation = rotation;
-            TransientRotation = rotation;
-            InitialSimulationRotation = rotation;
         }
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation, bool bypassInterpolation = true)
@@ -133,9 +117,6 @@ namespace KinematicCharacterController
             SetPosition(position, bypassInterpolation);
             SetRotation(rotation, bypassInterpolation);
         }
-
-        public void MoveCharacter(Vector3 toPosition) { SetPosition(toPosition); }
-        public void RotateCharacter(Quaternion toRotation) { SetRotation(toRotation); }
 
         public void SetCapsuleDimensions(float radius, float height, float yOffset)
         {
@@ -235,13 +216,9 @@ namespace KinematicCharacterController
                 Awake();
             m_Calls?.BeforeCharacterUpdate(m_Controller, deltaTime);
             Vector3 pos = transform.position;
-            InitialSimulationPosition = pos;
-            InitialSimulationRotation = transform.rotation;
             LastGroundingStatus.CopyFrom(GroundingStatus);
             GroundingStatus = default;
             GroundingStatus.GroundNormal = Vector3.up;
-            GroundingStatus.InnerGroundNormal = Vector3.up;
-            GroundingStatus.OuterGroundNormal = Vector3.up;
 
             if (m_MustUngroundTime > 0f)
                 m_MustUngroundTime -= deltaTime;
@@ -280,8 +257,6 @@ namespace KinematicCharacterController
             }
 
             transform.SetPositionAndRotation(pos, rot);
-            TransientPosition = pos;
-            TransientRotation = rot;
             m_Calls?.AfterCharacterUpdate(m_Controller, deltaTime);
         }
 
@@ -292,10 +267,6 @@ namespace KinematicCharacterController
             GroundingStatus.FoundAnyGround = true;
             GroundingStatus.IsStableOnGround = stable;
             GroundingStatus.GroundNormal = normal;
-            GroundingStatus.InnerGroundNormal = normal;
-            GroundingStatus.OuterGroundNormal = normal;
-            GroundingStatus.GroundCollider = col;
-            GroundingStatus.GroundPoint = point;
             if (stable)
             {
                 pos.y = groundY + CollisionOffset;
@@ -343,13 +314,17 @@ namespace KinematicCharacterController
         internal void PostGroundingUpdate(object target, float deltaTime) { if (m_PostGrounding != null) Call(m_PostGrounding, target, new object[] { deltaTime }); }
         internal void AfterCharacterUpdate(object target, float deltaTime) { if (m_After != null) Call(m_After, target, new object[] { deltaTime }); }
 
-        internal void UpdateRotation(object target, ref Quaternion rotation, float deltaTime)
+        internal void UpdateRotation(object target, ref Quaternion rotation, float deltaTime) { rotation = CallRef(m_UpdateRotation, target, rotation, deltaTime); }
+        internal void UpdateVelocity(object target, ref Vector3 velocity, float deltaTime) { velocity = CallRef(m_UpdateVelocity, target, velocity, deltaTime); }
+
+        // UpdateRotation/UpdateVelocity(ref value, deltaTime): the value as the controller left it (unchanged without the method).
+        static T CallRef<T>(MethodInfo m, object target, T value, float deltaTime)
         {
-            if (m_UpdateRotation == null)
-                return;
-            var args = new object[] { rotation, deltaTime };
-            Call(m_UpdateRotation, target, args);
-            rotation = (Quaternion)args[0];
+            if (m == null)
+                return value;
+            var args = new object[] { value, deltaTime };
+            Call(m, target, args);
+            return (T)args[0];
         }
 
         static object Call(MethodInfo m, object target, object[] args)
@@ -363,15 +338,6 @@ namespace KinematicCharacterController
                 Debug.LogException(e.InnerException ?? e);
                 return null;
             }
-        }
-
-        internal void UpdateVelocity(object target, ref Vector3 velocity, float deltaTime)
-        {
-            if (m_UpdateVelocity == null)
-                return;
-            var args = new object[] { velocity, deltaTime };
-            Call(m_UpdateVelocity, target, args);
-            velocity = (Vector3)args[0];
         }
 
         internal bool IsColliderValid(object target, Collider c)

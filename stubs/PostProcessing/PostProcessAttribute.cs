@@ -5,8 +5,6 @@ namespace UnityEngine.Rendering.PostProcessing
 {
     public enum PostProcessEvent
     {
-        BeforeTransparent = 0,
-        BeforeStack = 1,
         AfterStack = 2
     }
 
@@ -16,14 +14,12 @@ namespace UnityEngine.Rendering.PostProcessing
         public readonly Type renderer;
         public readonly PostProcessEvent eventType;
         public readonly string menuItem;
-        public readonly bool allowInSceneView;
 
         public PostProcessAttribute(Type renderer, PostProcessEvent eventType, string menuItem, bool allowInSceneView = true)
         {
             this.renderer = renderer;
             this.eventType = eventType;
             this.menuItem = menuItem;
-            this.allowInSceneView = allowInSceneView;
         }
     }
 }

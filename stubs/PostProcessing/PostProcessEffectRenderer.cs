@@ -6,18 +6,13 @@ namespace UnityEngine.Rendering.PostProcessing
         protected bool m_ResetHistory = true;
 
         public virtual void Init() { }
-        public virtual DepthTextureMode GetCameraFlags() => DepthTextureMode.None;
         public virtual void ResetHistory() => m_ResetHistory = true;
         public virtual void Release() => ResetHistory();
         public abstract void Render(PostProcessRenderContext context);
-
-        internal abstract void SetSettings(PostProcessEffectSettings settings);
     }
 
     public abstract class PostProcessEffectRenderer<T> : PostProcessEffectRenderer where T : PostProcessEffectSettings
     {
         public T settings { get; internal set; }
-
-        internal override void SetSettings(PostProcessEffectSettings settings) => this.settings = (T)settings;
     }
 }

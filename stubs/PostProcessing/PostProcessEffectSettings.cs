@@ -35,28 +35,9 @@ namespace UnityEngine.Rendering.PostProcessing
             }
         }
 
-        public void SetAllOverridesTo(bool state, bool excludeEnabled = true)
+        public virtual bool IsEnabledAndSupported(PostProcessRenderContext context)
         {
-            foreach (ParameterOverride p in parameters)
-            {
-                if (excludeEnabled && p == enabled)
-                {
-                    continue;
-                }
-                p.overrideState = state;
-            }
-        }
-
-        public virtual bool IsEnabledAndSupported(PostProcessRenderContext context) => enabled.value;
-
-        public int GetHash()
-        {
-            int hash = 17;
-            foreach (ParameterOverride p in parameters)
-            {
-                hash = hash * 23 + p.GetHash();
-            }
-            return hash;
+            return enabled.value;
         }
     }
 }

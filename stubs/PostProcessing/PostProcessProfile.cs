@@ -39,21 +39,6 @@ namespace UnityEngine.Rendering.PostProcessing
             return effect;
         }
 
-        public void RemoveSettings<T>() where T : PostProcessEffectSettings => RemoveSettings(typeof(T));
-
-        public void RemoveSettings(Type type)
-        {
-            int index = settings.FindIndex(s => s != null && s.GetType() == type);
-            if (index < 0)
-            {
-                throw new InvalidOperationException("Effect doesn't exist in the profile");
-            }
-            settings.RemoveAt(index);
-            isDirty = true;
-        }
-
-        public bool HasSettings<T>() where T : PostProcessEffectSettings => HasSettings(typeof(T));
-
         public bool HasSettings(Type type) => settings.Exists(s => s != null && s.GetType() == type);
 
         public T GetSetting<T>() where T : PostProcessEffectSettings

@@ -18,8 +18,6 @@ namespace UnityEngine.Rendering.PostProcessing
                 {
                     width = value.pixelWidth;
                     height = value.pixelHeight;
-                    screenWidth = width;
-                    screenHeight = height;
                 }
             }
         }
@@ -27,20 +25,11 @@ namespace UnityEngine.Rendering.PostProcessing
         public CommandBuffer command { get; set; }
         public RenderTargetIdentifier source { get; set; }
         public RenderTargetIdentifier destination { get; set; }
-        public RenderTextureFormat sourceFormat { get; set; } = RenderTextureFormat.Default;
-        public bool flip { get; set; }
         public PropertySheetFactory propertySheets { get; internal set; } = new PropertySheetFactory();
         public Dictionary<string, object> userData { get; private set; } = new Dictionary<string, object>();
         public int width { get; private set; }
         public int height { get; private set; }
-        public int screenWidth { get; private set; }
-        public int screenHeight { get; private set; }
-        public bool stereoActive => false;
-        public int xrActiveEye => 0;
-        public int numberOfEyes => 1;
-        public bool isSceneView { get; internal set; }
         public PostProcessLayer.Antialiasing antialiasing { get; internal set; }
-        public TemporalAntialiasing temporalAntialiasing { get; internal set; }
 
         public void Reset()
         {
@@ -50,24 +39,7 @@ namespace UnityEngine.Rendering.PostProcessing
             command = null;
             source = default;
             destination = default;
-            flip = false;
-            isSceneView = false;
             userData.Clear();
-        }
-
-        public bool IsTemporalAntialiasingActive() => antialiasing == PostProcessLayer.Antialiasing.TemporalAntialiasing && !isSceneView;
-
-        public RenderTextureDescriptor GetDescriptor(int depthBufferBits = 0, RenderTextureFormat colorFormat = RenderTextureFormat.Default,
-            RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default)
-        {
-            return new RenderTextureDescriptor(width, height, colorFormat, depthBufferBits);
-        }
-
-        public void GetScreenSpaceTemporaryRT(CommandBuffer cmd, int nameID, int depthBufferBits = 0,
-            RenderTextureFormat colorFormat = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default,
-            FilterMode filter = FilterMode.Bilinear, int widthOverride = 0, int heightOverride = 0)
-        {
-            cmd.GetTemporaryRT(nameID, widthOverride > 0 ? widthOverride : width, heightOverride > 0 ? heightOverride : height, depthBufferBits, filter, colorFormat);
         }
     }
 
@@ -82,7 +54,6 @@ namespace UnityEngine.Rendering.PostProcessing
             properties = new MaterialPropertyBlock();
         }
 
-        public void ClearKeywords() => material.shaderKeywords = new string[0];
         public void EnableKeyword(string keyword) => material.EnableKeyword(keyword);
         public void DisableKeyword(string keyword) => material.DisableKeyword(keyword);
 

@@ -7,7 +7,6 @@ namespace UnityEngine.Rendering.PostProcessing
     {
         public PostProcessProfile sharedProfile;
         public bool isGlobal = false;
-        public float blendDistance = 0f;
         public float weight = 1f;
 
         [SerializeField]
@@ -44,9 +43,5 @@ namespace UnityEngine.Rendering.PostProcessing
             }
             set => m_InternalProfile = value;
         }
-
-        internal PostProcessProfile profileRef => m_InternalProfile == null ? sharedProfile : m_InternalProfile;
-
-        public bool HasInstantiatedProfile() => m_InternalProfile != null;
     }
 }

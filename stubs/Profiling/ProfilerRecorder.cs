@@ -9,11 +9,8 @@ namespace Unity.Profiling
     {
         None = 0,
         StartImmediately = 1 << 0,
-        KeepAliveDuringDomainReload = 1 << 1,
-        CollectOnlyOnCurrentThread = 1 << 2,
         WrapAroundWhenCapacityReached = 1 << 3,
         SumAllSamplesInFrame = 1 << 4,
-        GpuRecorder = 1 << 6,
         Default = WrapAroundWhenCapacityReached | SumAllSamplesInFrame | StartImmediately
     }
 

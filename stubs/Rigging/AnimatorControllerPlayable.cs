@@ -6,9 +6,7 @@ namespace UnityEngine.Animations
         public static AnimatorControllerPlayable Null { get { return default; } }
 
         public bool IsValid() { return false; }
-        public int GetLayerCount() { return 0; }
         public float GetFloat(int id) { return 0f; }
-        public bool GetBool(int id) { return false; }
         public int GetInteger(int id) { return 0; }
     }
 }

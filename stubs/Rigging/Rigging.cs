@@ -129,11 +129,6 @@ namespace UnityEngine.Animations.Rigging
         public void CopyTo(WeightedTransform[] array, int arrayIndex) { Array.Copy(Items, 0, array, arrayIndex, m_Length); }
         void ICollection.CopyTo(Array array, int index) { Array.Copy(Items, 0, array, index, m_Length); }
 
-        public Transform GetTransform(int index) { return this[index].transform; }
-        public void SetTransform(int index, Transform transform) { Check(index); Items[index].transform = transform; }
-        public float GetWeight(int index) { return this[index].weight; }
-        public void SetWeight(int index, float weight) { Check(index); Items[index].weight = weight; }
-
         public IEnumerator<WeightedTransform> GetEnumerator()
         {
             for (int i = 0; i < m_Length; i++)
@@ -209,28 +204,9 @@ namespace UnityEngine.Animations.Rigging
     [Serializable]
     public struct MultiAimConstraintData
     {
-        public enum WorldUpType
-        {
-            None,
-            SceneUp,
-            ObjectUp,
-            ObjectRotationUp,
-            Vector
-        }
-
-        public Transform constrainedObject;
         public WeightedTransformArray sourceObjects;
-        public bool maintainOffset;
         public Vector3 offset;
         public Vector2 limits;
-        public Axis aimAxis;
-        public Axis upAxis;
-        public WorldUpType worldUpType;
-        public Transform worldUpObject;
-        public Axis worldUpAxis;
-        public bool constrainedXAxis;
-        public bool constrainedYAxis;
-        public bool constrainedZAxis;
     }
 
     [Serializable]
@@ -238,14 +214,8 @@ namespace UnityEngine.Animations.Rigging
     {
         public Transform root;
         public Transform mid;
-        public Transform tip;
         public Transform target;
         public Transform hint;
-        public float targetPositionWeight;
-        public float targetRotationWeight;
-        public float hintWeight;
-        public bool maintainTargetPositionOffset;
-        public bool maintainTargetRotationOffset;
     }
 
     public class MultiAimConstraint : RigConstraint<MultiAimConstraintData>

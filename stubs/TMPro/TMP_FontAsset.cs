@@ -7,9 +7,7 @@ namespace TMPro
     public abstract class TMP_Asset : ScriptableObject
     {
         public int instanceID { get { return GetInstanceID(); } }
-        public int hashCode;
         public Material material;
-        public int materialHashCode;
     }
 
     public class TMP_FontAsset : TMP_Asset
@@ -18,8 +16,6 @@ namespace TMPro
 
         // Stand-in only: when set, the characters this font has; empty means every character.
         public string characterSet;
-
-        public bool isMultiAtlasTexturesEnabled { get; set; }
 
         public bool HasCharacter(char character)
         {
@@ -68,16 +64,5 @@ namespace TMPro
             missingCharacters = missing.ToArray();
             return missing.Count == 0;
         }
-
-        public bool TryAddCharacters(string characters) { return HasCharacters(characters); }
-        public bool TryAddCharacters(string characters, out string missingCharacters)
-        {
-            bool ok = HasCharacters(characters, out List<char> missing);
-            missingCharacters = new string(missing.ToArray());
-            return ok;
-        }
-
-        public void ReadFontAssetDefinition() { }
-        public void ClearFontAssetData(bool setAtlasSizeToZero = false) { }
     }
 }

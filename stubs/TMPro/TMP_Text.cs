@@ -14,34 +14,16 @@ namespace TMPro
         [SerializeField] protected TMP_FontAsset m_fontAsset;
         [SerializeField] protected Material m_sharedMaterial;
         [SerializeField] protected Color m_fontColor = Color.white;
-        [SerializeField] protected Color32 m_faceColor = new Color32(255, 255, 255, 255);
         [SerializeField] protected Color32 m_outlineColor = new Color32(0, 0, 0, 255);
-        [SerializeField] protected float m_outlineWidth;
         [SerializeField] protected float m_fontSize = 36f;
-        [SerializeField] protected float m_fontSizeMin;
-        [SerializeField] protected float m_fontSizeMax = 72f;
-        [SerializeField] protected bool m_enableAutoSizing;
         [SerializeField] protected FontStyles m_fontStyle = FontStyles.Normal;
-        [SerializeField] protected FontWeight m_fontWeight = FontWeight.Regular;
         [SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
         [SerializeField] protected float m_characterSpacing;
-        [SerializeField] protected float m_wordSpacing;
-        [SerializeField] protected float m_lineSpacing;
-        [SerializeField] protected float m_paragraphSpacing;
-        [SerializeField] protected TextWrappingModes m_TextWrappingMode = TextWrappingModes.Normal;
-        [SerializeField] protected TextOverflowModes m_overflowMode = TextOverflowModes.Overflow;
         [SerializeField] protected bool m_isRichText = true;
         [SerializeField] protected bool m_parseCtrlCharacters = true;
-        [SerializeField] protected bool m_isRightToLeft;
         [SerializeField] protected Vector4 m_margin;
         [SerializeField] protected int m_maxVisibleCharacters = 99999;
-        [SerializeField] protected int m_maxVisibleWords = 99999;
-        [SerializeField] protected int m_maxVisibleLines = 99999;
         [SerializeField] protected int m_firstVisibleCharacter;
-        [SerializeField] protected int m_pageToDisplay = 1;
-        [SerializeField] protected bool m_enableKerning = true;
-        [SerializeField] protected bool m_enableExtraPadding;
-        [SerializeField] protected bool m_isOrthographic;
 
         [NonSerialized] protected bool m_havePropertiesChanged;
         [NonSerialized] private Material m_fontMaterial;
@@ -82,8 +64,6 @@ namespace TMPro
         public void SetText(StringBuilder sourceText) { text = sourceText != null ? sourceText.ToString() : string.Empty; }
         public void SetText(char[] sourceText) { text = sourceText != null ? new string(sourceText) : string.Empty; }
         public void SetText(char[] sourceText, int start, int length) { text = sourceText != null ? new string(sourceText, start, length) : string.Empty; }
-        public void SetCharArray(char[] sourceText) { SetText(sourceText); }
-        public void SetCharArray(char[] sourceText, int start, int length) { SetText(sourceText, start, length); }
 
         // TMP's number formatting: {i} or {i:N} (N decimals) or {i:00.0} (integer padding and decimals).
         private static string Format(string format, params float[] args)
@@ -154,9 +134,7 @@ namespace TMPro
             }
         }
 
-        public Color32 faceColor { get { return m_faceColor; } set { m_faceColor = value; m_havePropertiesChanged = true; } }
         public Color32 outlineColor { get { return m_outlineColor; } set { m_outlineColor = value; m_havePropertiesChanged = true; } }
-        public float outlineWidth { get { return m_outlineWidth; } set { m_outlineWidth = value; m_havePropertiesChanged = true; } }
 
         public TMP_FontAsset font
         {
@@ -184,12 +162,6 @@ namespace TMPro
             }
         }
 
-        public virtual Material[] fontSharedMaterials
-        {
-            get { return new[] { fontSharedMaterial }; }
-            set { if (value != null && value.Length > 0) fontSharedMaterial = value[0]; }
-        }
-
         // An instance of the shared material, made on first use as in TMP.
         public Material fontMaterial
         {
@@ -210,12 +182,6 @@ namespace TMPro
             }
         }
 
-        public virtual Material[] fontMaterials
-        {
-            get { return new[] { fontMaterial }; }
-            set { if (value != null && value.Length > 0) fontMaterial = value[0]; }
-        }
-
         public override Material material
         {
             get { return fontSharedMaterial; }
@@ -223,77 +189,13 @@ namespace TMPro
         }
 
         public float fontSize { get { return m_fontSize; } set { m_fontSize = value; m_havePropertiesChanged = true; SetLayoutDirty(); } }
-        public float fontSizeMin { get { return m_fontSizeMin; } set { m_fontSizeMin = value; } }
-        public float fontSizeMax { get { return m_fontSizeMax; } set { m_fontSizeMax = value; } }
-        public bool enableAutoSizing { get { return m_enableAutoSizing; } set { m_enableAutoSizing = value; m_havePropertiesChanged = true; } }
-        public FontStyles fontStyle { get { return m_fontStyle; } set { m_fontStyle = value; m_havePropertiesChanged = true; } }
-        public FontWeight fontWeight { get { return m_fontWeight; } set { m_fontWeight = value; m_havePropertiesChanged = true; } }
-        public bool isUsingBold { get { return (m_fontStyle & FontStyles.Bold) != 0; } }
         public TextAlignmentOptions alignment { get { return m_textAlignment; } set { m_textAlignment = value; m_havePropertiesChanged = true; } }
 
-        public HorizontalAlignmentOptions horizontalAlignment
-        {
-            get { return (HorizontalAlignmentOptions)((int)m_textAlignment & 0xFF); }
-            set { m_textAlignment = (TextAlignmentOptions)(((int)m_textAlignment & 0xFF00) | (int)value); }
-        }
-
-        public VerticalAlignmentOptions verticalAlignment
-        {
-            get { return (VerticalAlignmentOptions)((int)m_textAlignment & 0xFF00); }
-            set { m_textAlignment = (TextAlignmentOptions)(((int)m_textAlignment & 0xFF) | (int)value); }
-        }
-
         public float characterSpacing { get { return m_characterSpacing; } set { m_characterSpacing = value; m_havePropertiesChanged = true; } }
-        public float wordSpacing { get { return m_wordSpacing; } set { m_wordSpacing = value; m_havePropertiesChanged = true; } }
-        public float lineSpacing { get { return m_lineSpacing; } set { m_lineSpacing = value; m_havePropertiesChanged = true; } }
-        public float lineSpacingAdjustment { get; set; }
-        public float paragraphSpacing { get { return m_paragraphSpacing; } set { m_paragraphSpacing = value; m_havePropertiesChanged = true; } }
-        public TextWrappingModes textWrappingMode { get { return m_TextWrappingMode; } set { m_TextWrappingMode = value; m_havePropertiesChanged = true; } }
 
-        public bool enableWordWrapping
-        {
-            get { return m_TextWrappingMode == TextWrappingModes.Normal || m_TextWrappingMode == TextWrappingModes.PreserveWhitespace; }
-            set { textWrappingMode = value ? TextWrappingModes.Normal : TextWrappingModes.NoWrap; }
-        }
-
-        public float wordWrappingRatios { get; set; } = 0.4f;
-        public TextOverflowModes overflowMode { get { return m_overflowMode; } set { m_overflowMode = value; m_havePropertiesChanged = true; } }
-        public bool isTextOverflowing { get { return false; } }
-        public bool isTextTruncated { get { return false; } }
-        public bool richText { get { return m_isRichText; } set { m_isRichText = value; m_havePropertiesChanged = true; } }
-        public bool parseCtrlCharacters { get { return m_parseCtrlCharacters; } set { m_parseCtrlCharacters = value; m_havePropertiesChanged = true; } }
-        public bool isRightToLeftText { get { return m_isRightToLeft; } set { m_isRightToLeft = value; m_havePropertiesChanged = true; } }
-        public bool enableKerning { get { return m_enableKerning; } set { m_enableKerning = value; } }
-        public bool extraPadding { get { return m_enableExtraPadding; } set { m_enableExtraPadding = value; } }
-        public bool isOrthographic { get { return m_isOrthographic; } set { m_isOrthographic = value; } }
-        public bool isVolumetricText { get; set; }
-        public bool autoSizeTextContainer { get; set; }
-        public bool ignoreVisibility { get; set; }
-        public bool enableVertexGradient { get; set; }
-        public bool overrideColorTags { get; set; }
-        public bool tintAllSprites { get; set; }
-        public bool useMaxVisibleDescender { get; set; } = true;
-        public bool isLinkedTextComponent { get; set; }
-        public TMP_Text linkedTextComponent { get; set; }
-        public TextureMappingOptions horizontalMapping { get; set; }
-        public TextureMappingOptions verticalMapping { get; set; }
         public Vector4 margin { get { return m_margin; } set { m_margin = value; m_havePropertiesChanged = true; } }
         public int maxVisibleCharacters { get { return m_maxVisibleCharacters; } set { m_maxVisibleCharacters = value; m_havePropertiesChanged = true; } }
-        public int maxVisibleWords { get { return m_maxVisibleWords; } set { m_maxVisibleWords = value; m_havePropertiesChanged = true; } }
-        public int maxVisibleLines { get { return m_maxVisibleLines; } set { m_maxVisibleLines = value; m_havePropertiesChanged = true; } }
         public int firstVisibleCharacter { get { return m_firstVisibleCharacter; } set { m_firstVisibleCharacter = value; m_havePropertiesChanged = true; } }
-        public int pageToDisplay { get { return m_pageToDisplay; } set { m_pageToDisplay = value; m_havePropertiesChanged = true; } }
-
-        public bool havePropertiesChanged
-        {
-            get { return m_havePropertiesChanged; }
-            set
-            {
-                m_havePropertiesChanged = value;
-                if (value)
-                    SetAllDirty();
-            }
-        }
 
         public TMP_TextInfo textInfo
         {
@@ -306,18 +208,6 @@ namespace TMPro
 
         public int characterCount { get { return textInfo.characterCount; } }
 
-        public virtual float preferredWidth { get { return GetPreferredValues().x; } }
-        public virtual float preferredHeight { get { return GetPreferredValues().y; } }
-        public virtual float renderedWidth { get { return preferredWidth; } }
-        public virtual float renderedHeight { get { return preferredHeight; } }
-        public virtual float flexibleWidth { get { return -1f; } }
-        public virtual float flexibleHeight { get { return -1f; } }
-        public virtual float minWidth { get { return 0f; } }
-        public virtual float minHeight { get { return 0f; } }
-        public virtual float maxWidth { get { return float.MaxValue; } }
-        public virtual float maxHeight { get { return float.MaxValue; } }
-        public virtual int layoutPriority { get { return 0; } }
-
         public Bounds bounds
         {
             get
@@ -326,8 +216,6 @@ namespace TMPro
                 return new Bounds(Vector3.zero, new Vector3(size.x, size.y, 0f));
             }
         }
-
-        public Bounds textBounds { get { return bounds; } }
 
         // A rough estimate: half an em per character of the longest line, 1.2 em per line.
         public Vector2 GetPreferredValues()
@@ -349,9 +237,6 @@ namespace TMPro
         {
             return GetPreferredValues(text);
         }
-
-        public Vector2 GetRenderedValues() { return GetPreferredValues(); }
-        public Vector2 GetRenderedValues(bool onlyVisibleCharacters) { return GetPreferredValues(); }
 
         private Vector2 Measure(string s)
         {
@@ -377,13 +262,6 @@ namespace TMPro
             EnsureParsed();
             m_havePropertiesChanged = false;
         }
-
-        public virtual void UpdateMeshPadding() { }
-        public virtual void UpdateVertexData() { }
-        public virtual void UpdateGeometry(Mesh mesh, int index) { }
-        public virtual void ComputeMarginSize() { }
-        public void ClearMesh() { }
-        public void ClearMesh(bool uploadGeometry) { }
 
         public override void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
         {
@@ -453,8 +331,6 @@ namespace TMPro
                 return;
             }
             bool noparse = false;
-            int line = 0;
-            bool inWord = false;
             int i = 0;
             while (i < source.Length)
             {
@@ -486,7 +362,6 @@ namespace TMPro
                             {
                                 c = '\uE000';
                                 type = TMP_TextElementType.Sprite;
-                                info.spriteCount++;
                             }
                             else
                             {
@@ -513,30 +388,12 @@ namespace TMPro
                 {
                     character = c,
                     index = start,
-                    stringLength = length,
-                    elementType = type,
-                    fontAsset = m_fontAsset,
-                    pointSize = m_fontSize,
-                    lineNumber = line,
-                    pageNumber = 0,
-                    vertexIndex = info.characterCount * 4,
                     color = m_fontColor,
                     style = m_fontStyle,
                     isVisible = visible
                 });
                 sb.Append(c);
-                if (c == ' ' || c == '\t')
-                    info.spaceCount++;
-                bool letter = char.IsLetterOrDigit(c) || c == '\'' && inWord;
-                if (letter && !inWord)
-                    info.wordCount++;
-                inWord = letter;
-                if (c == '\n')
-                    line++;
             }
-            info.lineCount = info.characterCount > 0 ? line + 1 : 0;
-            info.pageCount = info.characterCount > 0 ? 1 : 0;
-            info.materialCount = 1;
             parsed = sb.ToString();
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Playables (Unity engine): PlayableDirector advances its time while playing and raises
-// played/paused/stopped (stopped at the end when its wrap mode is None, the default here); graphs are plain handles.
+// played/paused/stopped (stopped at the end when its wrap mode is None, the default here).
 using System;
 using System.Collections.Generic;
 
@@ -8,8 +8,7 @@ namespace UnityEngine.Playables
     public enum PlayState
     {
         Paused,
-        Playing,
-        Delayed
+        Playing
     }
 
     public enum DirectorWrapMode
@@ -27,14 +26,6 @@ namespace UnityEngine.Playables
         Manual
     }
 
-    public enum DataStreamType
-    {
-        Animation,
-        Audio,
-        Texture,
-        None
-    }
-
     public struct PlayableBinding
     {
         public static readonly PlayableBinding[] None = new PlayableBinding[0];
@@ -45,68 +36,19 @@ namespace UnityEngine.Playables
         public Type outputTargetType { get; set; }
     }
 
-    public struct PlayableGraph
-    {
-        internal PlayableDirector m_Director;
-
-        public bool IsValid() { return m_Director != null; }
-        public bool IsPlaying() { return m_Director != null && m_Director.state == PlayState.Playing; }
-        public bool IsDone() { return m_Director == null || m_Director.state != PlayState.Playing; }
-        public void Play() { m_Director?.Play(); }
-        public void Stop() { m_Director?.Stop(); }
-        public void Evaluate(float deltaTime = 0f) { }
-        public void Destroy() { }
-        public int GetRootPlayableCount() { return 0; }
-        public Playable GetRootPlayable(int index) { return Playable.Null; }
-        public int GetOutputCount() { return 0; }
-        public string GetEditorName() { return m_Director != null ? m_Director.name : ""; }
-    }
-
-    public struct Playable
-    {
-        public static Playable Null { get { return default; } }
-
-        internal double m_Time;
-        internal double m_Speed;
-
-        public bool IsValid() { return false; }
-        public double GetTime() { return m_Time; }
-        public void SetTime(double value) { m_Time = value; }
-        public double GetDuration() { return 0.0; }
-        public double GetSpeed() { return m_Speed; }
-        public void SetSpeed(double value) { m_Speed = value; }
-        public PlayableGraph GetGraph() { return default; }
-    }
-
-    public interface IPlayableAsset
-    {
-        double duration { get; }
-        IEnumerable<PlayableBinding> outputs { get; }
-        Playable CreatePlayable(PlayableGraph graph, GameObject owner);
-    }
-
-    public interface IExposedPropertyTable
-    {
-        void SetReferenceValue(PropertyName id, Object value);
-        Object GetReferenceValue(PropertyName id, out bool idValid);
-        void ClearReferenceValue(PropertyName id);
-    }
-
-    public abstract class PlayableAsset : ScriptableObject, IPlayableAsset
+    public abstract class PlayableAsset : ScriptableObject
     {
         public virtual double duration { get { return PlayableBinding.DefaultDuration; } }
         public virtual IEnumerable<PlayableBinding> outputs { get { return PlayableBinding.None; } }
-        public abstract Playable CreatePlayable(PlayableGraph graph, GameObject owner);
     }
 
-    public class PlayableDirector : Behaviour, IExposedPropertyTable, IEngineTicked
+    public class PlayableDirector : Behaviour, IEngineTicked
     {
         PlayableAsset m_Asset;
         [NonSerialized] double m_Time;
         [NonSerialized] PlayState m_State = PlayState.Paused;
         [NonSerialized] bool m_Started;
         readonly Dictionary<Object, Object> m_Bindings = new Dictionary<Object, Object>();
-        readonly Dictionary<PropertyName, Object> m_References = new Dictionary<PropertyName, Object>();
 
         public event Action<PlayableDirector> played;
         public event Action<PlayableDirector> paused;
@@ -123,9 +65,7 @@ namespace UnityEngine.Playables
             set { m_Asset = value; }
         }
 
-        public ScriptableObject serializedAsset { get { return m_Asset; } }
         public PlayState state { get { return m_State; } }
-        public PlayableGraph playableGraph { get { return m_Started ? new PlayableGraph { m_Director = this } : default; } }
 
         public double duration
         {
@@ -219,35 +159,12 @@ namespace UnityEngine.Playables
         }
 
         public void Evaluate() { }
-        public void DeferredEvaluate() { }
-        public void RebuildGraph() { m_Started = m_Asset != null; }
 
         public void SetGenericBinding(Object key, Object value)
         {
             if (key != null)
                 m_Bindings[key] = value;
         }
-
-        public Object GetGenericBinding(Object key)
-        {
-            return key != null && m_Bindings.TryGetValue(key, out Object v) ? v : null;
-        }
-
-        public void ClearGenericBinding(Object key)
-        {
-            if (key != null)
-                m_Bindings.Remove(key);
-        }
-
-        public void SetReferenceValue(PropertyName id, Object value) { m_References[id] = value; }
-
-        public Object GetReferenceValue(PropertyName id, out bool idValid)
-        {
-            idValid = m_References.TryGetValue(id, out Object v);
-            return v;
-        }
-
-        public void ClearReferenceValue(PropertyName id) { m_References.Remove(id); }
 
         void IEngineTicked.EngineTick(float deltaTime, float unscaledDeltaTime)
         {

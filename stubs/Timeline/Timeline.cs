@@ -21,8 +21,6 @@ namespace UnityEngine.Timeline
         internal readonly List<TimelineClip> m_Clips = new List<TimelineClip>();
         public Type outputType { get; protected set; }
 
-        public IEnumerable<TimelineClip> GetClips() { return m_Clips; }
-        public bool hasClips { get { return m_Clips.Count > 0; } }
         public double end
         {
             get
@@ -48,22 +46,11 @@ namespace UnityEngine.Timeline
         {
             get { yield return new PlayableBinding { streamName = name, sourceObject = this, outputTargetType = outputType }; }
         }
-
-        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner) { return Playable.Null; }
     }
 
     public class AnimationTrack : TrackAsset
     {
         public AnimationTrack() { outputType = typeof(Animator); }
-    }
-
-    public class ActivationTrack : TrackAsset
-    {
-        public ActivationTrack() { outputType = typeof(GameObject); }
-    }
-
-    public class SignalTrack : TrackAsset
-    {
     }
 
     public class SignalAsset : ScriptableObject
@@ -98,13 +85,6 @@ namespace UnityEngine.Timeline
             }
         }
 
-        public int outputTrackCount { get { return tracks.Count; } }
-        public int rootTrackCount { get { return tracks.Count; } }
-        public TrackAsset GetOutputTrack(int index) { return tracks[index]; }
-        public TrackAsset GetRootTrack(int index) { return tracks[index]; }
-        public IEnumerable<TrackAsset> GetOutputTracks() { return tracks; }
-        public IEnumerable<TrackAsset> GetRootTracks() { return tracks; }
-
         public T CreateTrack<T>(string name) where T : TrackAsset, new()
         {
             var t = ScriptableObject.CreateInstance<T>();
@@ -126,7 +106,5 @@ namespace UnityEngine.Timeline
                 }
             }
         }
-
-        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner) { return Playable.Null; }
     }
 }

@@ -17,16 +17,6 @@ namespace UImGui
 
         public static UImGui Instance { get { return s_Instance; } }
 
-        // Whether the native library loaded and an ImGui context exists (any failure to start ImGui means no).
-        public static bool IsAvailable
-        {
-            get
-            {
-                EnsureContext();
-                return s_Available;
-            }
-        }
-
         public static event Action Layout
         {
             add

@@ -1,7 +1,6 @@
-// Stand-in for Cysharp.Threading.Tasks.CompilerServices (UniTask): async method builders for async UniTask, UniTask<T> and UniTaskVoid.
+// Stand-in for Cysharp.Threading.Tasks.CompilerServices (UniTask): async method builders for async UniTask and UniTask<T>.
 using System;
 using System.Runtime.CompilerServices;
-using UnityEngine;
 
 namespace Cysharp.Threading.Tasks.CompilerServices
 {
@@ -11,6 +10,28 @@ namespace Cysharp.Threading.Tasks.CompilerServices
         public TStateMachine stateMachine;
 
         public void Run() => stateMachine.MoveNext();
+    }
+
+    internal static class StateMachineBox
+    {
+        // The first await of something not yet complete makes the promise, then boxes the state machine: in that order,
+        // so that the boxed copy (whose builder these refs point into) carries both.
+        public static Action MoveNext<TPromise, TStateMachine>(ref TPromise promise, ref Action moveNext, ref TStateMachine stateMachine)
+            where TPromise : UniTaskPromise, new()
+            where TStateMachine : IAsyncStateMachine
+        {
+            if (moveNext == null)
+            {
+                if (promise == null)
+                {
+                    promise = new TPromise();
+                }
+                var box = new StateMachineBox<TStateMachine>();
+                moveNext = box.Run;
+                box.stateMachine = stateMachine;
+            }
+            return moveNext;
+        }
     }
 
     public struct AsyncUniTaskMethodBuilder
@@ -52,17 +73,7 @@ namespace Cysharp.Threading.Tasks.CompilerServices
 
         private Action GetMoveNext<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine
         {
-            if (m_MoveNext == null)
-            {
-                if (m_Promise == null)
-                {
-                    m_Promise = new UniTaskPromise();
-                }
-                var box = new StateMachineBox<TStateMachine>();
-                m_MoveNext = box.Run;
-                box.stateMachine = stateMachine;
-            }
-            return m_MoveNext;
+            return StateMachineBox.MoveNext(ref m_Promise, ref m_MoveNext, ref stateMachine);
         }
 
         public void Start<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine
@@ -122,73 +133,7 @@ namespace Cysharp.Threading.Tasks.CompilerServices
 
         private Action GetMoveNext<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine
         {
-            if (m_MoveNext == null)
-            {
-                if (m_Promise == null)
-                {
-                    m_Promise = new UniTaskPromise<T>();
-                }
-                var box = new StateMachineBox<TStateMachine>();
-                m_MoveNext = box.Run;
-                box.stateMachine = stateMachine;
-            }
-            return m_MoveNext;
-        }
-
-        public void Start<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine
-        {
-            stateMachine.MoveNext();
-        }
-
-        public void SetStateMachine(IAsyncStateMachine stateMachine)
-        {
-        }
-    }
-
-    // Fire-and-forget: an exception other than cancellation is logged.
-    public struct AsyncUniTaskVoidMethodBuilder
-    {
-        private Action m_MoveNext;
-
-        public static AsyncUniTaskVoidMethodBuilder Create() => default;
-
-        public UniTaskVoid Task => default;
-
-        public void SetException(Exception exception)
-        {
-            if (!(exception is OperationCanceledException))
-            {
-                Debug.LogException(exception);
-            }
-        }
-
-        public void SetResult()
-        {
-        }
-
-        public void AwaitOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-            where TAwaiter : INotifyCompletion
-            where TStateMachine : IAsyncStateMachine
-        {
-            awaiter.OnCompleted(GetMoveNext(ref stateMachine));
-        }
-
-        public void AwaitUnsafeOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-            where TAwaiter : ICriticalNotifyCompletion
-            where TStateMachine : IAsyncStateMachine
-        {
-            awaiter.UnsafeOnCompleted(GetMoveNext(ref stateMachine));
-        }
-
-        private Action GetMoveNext<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine
-        {
-            if (m_MoveNext == null)
-            {
-                var box = new StateMachineBox<TStateMachine>();
-                m_MoveNext = box.Run;
-                box.stateMachine = stateMachine;
-            }
-            return m_MoveNext;
+            return StateMachineBox.MoveNext(ref m_Promise, ref m_MoveNext, ref stateMachine);
         }
 
         public void Start<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine

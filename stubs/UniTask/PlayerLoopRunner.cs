@@ -8,14 +8,7 @@ namespace Cysharp.Threading.Tasks
 {
     public enum PlayerLoopTiming
     {
-        Initialization = 0,
-        LastInitialization = 1,
-        EarlyUpdate = 2,
-        LastEarlyUpdate = 3,
         FixedUpdate = 4,
-        LastFixedUpdate = 5,
-        PreUpdate = 6,
-        LastPreUpdate = 7,
         Update = 8,
         LastUpdate = 9,
         PreLateUpdate = 10,

@@ -3,7 +3,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
-using System.Threading.Tasks;
 using Cysharp.Threading.Tasks.CompilerServices;
 
 namespace Cysharp.Threading.Tasks
@@ -19,9 +18,6 @@ namespace Cysharp.Threading.Tasks
     public static class UniTaskStatusExtensions
     {
         public static bool IsCompleted(this UniTaskStatus status) => status != UniTaskStatus.Pending;
-        public static bool IsCompletedSuccessfully(this UniTaskStatus status) => status == UniTaskStatus.Succeeded;
-        public static bool IsCanceled(this UniTaskStatus status) => status == UniTaskStatus.Canceled;
-        public static bool IsFaulted(this UniTaskStatus status) => status == UniTaskStatus.Faulted;
     }
 
     // The shared state behind a pending UniTask. Continuations run on the thread that completes it.
@@ -92,6 +88,19 @@ namespace Cysharp.Threading.Tasks
             continuation();
         }
 
+        // A task without a promise is already complete: the continuation runs at once.
+        public static void Continue(UniTaskPromise promise, Action continuation)
+        {
+            if (promise == null)
+            {
+                continuation();
+            }
+            else
+            {
+                promise.OnCompleted(continuation);
+            }
+        }
+
         public void ThrowIfNotSucceeded()
         {
             switch (m_Status)
@@ -147,49 +156,9 @@ namespace Cysharp.Threading.Tasks
 
         public UniTaskStatus Status => m_Promise == null ? UniTaskStatus.Succeeded : m_Promise.Status;
 
-        internal UniTaskPromise Promise => m_Promise;
-
         public Awaiter GetAwaiter() => new Awaiter(this);
 
-        public UniTask<bool> SuppressCancellationThrow() => SuppressCore(this);
-
-        private static async UniTask<bool> SuppressCore(UniTask task)
-        {
-            try
-            {
-                await task;
-                return false;
-            }
-            catch (OperationCanceledException)
-            {
-                return true;
-            }
-        }
-
         public UniTask Preserve() => this;
-
-        public Task AsTask()
-        {
-            var tcs = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-            Awaiter awaiter = GetAwaiter();
-            awaiter.OnCompleted(() =>
-            {
-                try
-                {
-                    awaiter.GetResult();
-                    tcs.TrySetResult(true);
-                }
-                catch (OperationCanceledException)
-                {
-                    tcs.TrySetCanceled();
-                }
-                catch (Exception e)
-                {
-                    tcs.TrySetException(e);
-                }
-            });
-            return tcs.Task;
-        }
 
         public override string ToString() => "(" + Status + ")";
 
@@ -209,17 +178,7 @@ namespace Cysharp.Threading.Tasks
                 m_Task.m_Promise?.ThrowIfNotSucceeded();
             }
 
-            public void OnCompleted(Action continuation)
-            {
-                if (m_Task.m_Promise == null)
-                {
-                    continuation();
-                }
-                else
-                {
-                    m_Task.m_Promise.OnCompleted(continuation);
-                }
-            }
+            public void OnCompleted(Action continuation) => UniTaskPromise.Continue(m_Task.m_Promise, continuation);
 
             public void UnsafeOnCompleted(Action continuation) => OnCompleted(continuation);
         }
@@ -252,45 +211,7 @@ namespace Cysharp.Threading.Tasks
             return task.m_Promise == null ? UniTask.CompletedTask : new UniTask(task.m_Promise);
         }
 
-        public UniTask AsUniTask() => this;
-
-        public UniTask<(bool IsCanceled, T Result)> SuppressCancellationThrow() => SuppressCore(this);
-
-        private static async UniTask<(bool IsCanceled, T Result)> SuppressCore(UniTask<T> task)
-        {
-            try
-            {
-                return (false, await task);
-            }
-            catch (OperationCanceledException)
-            {
-                return (true, default);
-            }
-        }
-
         public UniTask<T> Preserve() => this;
-
-        public Task<T> AsTask()
-        {
-            var tcs = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-            Awaiter awaiter = GetAwaiter();
-            awaiter.OnCompleted(() =>
-            {
-                try
-                {
-                    tcs.TrySetResult(awaiter.GetResult());
-                }
-                catch (OperationCanceledException)
-                {
-                    tcs.TrySetCanceled();
-                }
-                catch (Exception e)
-                {
-                    tcs.TrySetException(e);
-                }
-            });
-            return tcs.Task;
-        }
 
         public override string ToString() => m_Promise == null ? "(" + m_Result + ")" : "(" + Status + ")";
 
@@ -307,17 +228,7 @@ namespace Cysharp.Threading.Tasks
 
             public T GetResult() => m_Task.m_Promise == null ? m_Task.m_Result : m_Task.m_Promise.GetResult();
 
-            public void OnCompleted(Action continuation)
-            {
-                if (m_Task.m_Promise == null)
-                {
-                    continuation();
-                }
-                else
-                {
-                    m_Task.m_Promise.OnCompleted(continuation);
-                }
-            }
+            public void OnCompleted(Action continuation) => UniTaskPromise.Continue(m_Task.m_Promise, continuation);
 
             public void UnsafeOnCompleted(Action continuation) => OnCompleted(continuation);
         }

@@ -1,8 +1,6 @@
-// Stand-in for Cysharp.Threading.Tasks extensions (UniTask): Forget, cancellation helpers, Task and AsyncOperation bridges.
+// Stand-in for Cysharp.Threading.Tasks extensions (UniTask): Forget, AttachExternalCancellation and the AsyncOperation bridge.
 using System;
-using System.Runtime.CompilerServices;
 using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 
 namespace Cysharp.Threading.Tasks
@@ -111,96 +109,12 @@ namespace Cysharp.Threading.Tasks
             });
             return new UniTask<T>(p);
         }
-
-        public static UniTask WithCancellation(this UniTask task, CancellationToken cancellationToken) => task.AttachExternalCancellation(cancellationToken);
-
-        public static UniTask<T> WithCancellation<T>(this UniTask<T> task, CancellationToken cancellationToken) => task.AttachExternalCancellation(cancellationToken);
-
-        public static UniTask AsUniTask(this Task task, bool useCurrentSynchronizationContext = true)
-        {
-            var p = new UniTaskPromise();
-            SynchronizationContext context = useCurrentSynchronizationContext ? SynchronizationContext.Current : null;
-            task.ContinueWith(t =>
-            {
-                Action complete = () =>
-                {
-                    if (t.IsCanceled)
-                    {
-                        p.TrySetCanceled();
-                    }
-                    else if (t.IsFaulted)
-                    {
-                        p.TrySetException(t.Exception.InnerExceptions.Count == 1 ? t.Exception.InnerException : t.Exception);
-                    }
-                    else
-                    {
-                        p.TrySetResult();
-                    }
-                };
-                if (context != null)
-                {
-                    context.Post(_ => complete(), null);
-                }
-                else
-                {
-                    complete();
-                }
-            }, TaskContinuationOptions.ExecuteSynchronously);
-            return new UniTask(p);
-        }
-
-        public static UniTask<T> AsUniTask<T>(this Task<T> task, bool useCurrentSynchronizationContext = true)
-        {
-            var p = new UniTaskPromise<T>();
-            SynchronizationContext context = useCurrentSynchronizationContext ? SynchronizationContext.Current : null;
-            task.ContinueWith(t =>
-            {
-                Action complete = () =>
-                {
-                    if (t.IsCanceled)
-                    {
-                        p.TrySetCanceled();
-                    }
-                    else if (t.IsFaulted)
-                    {
-                        p.TrySetException(t.Exception.InnerExceptions.Count == 1 ? t.Exception.InnerException : t.Exception);
-                    }
-                    else
-                    {
-                        p.TrySetResult(t.Result);
-                    }
-                };
-                if (context != null)
-                {
-                    context.Post(_ => complete(), null);
-                }
-                else
-                {
-                    complete();
-                }
-            }, TaskContinuationOptions.ExecuteSynchronously);
-            return new UniTask<T>(p);
-        }
-
-        public static UniTask AsUniTask<T>(this UniTask<T> task) => task;
-
-        public static async UniTask Unwrap(this UniTask<UniTask> task)
-        {
-            await await task;
-        }
-
-        public static async UniTask<T> Unwrap<T>(this UniTask<UniTask<T>> task)
-        {
-            return await await task;
-        }
     }
 
     // AsyncOperation (the core's) as a UniTask: isDone is polled each frame.
     public static class UnityAsyncExtensions
     {
         public static UniTask.Awaiter GetAwaiter(this AsyncOperation asyncOperation) => asyncOperation.ToUniTask().GetAwaiter();
-
-        public static UniTask WithCancellation(this AsyncOperation asyncOperation, CancellationToken cancellationToken) => asyncOperation.ToUniTask(null, PlayerLoopTiming.Update, cancellationToken);
 
         public static UniTask ToUniTask(this AsyncOperation asyncOperation, IProgress<float> progress = null, PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default, bool cancelImmediately = false)
         {
@@ -233,64 +147,6 @@ namespace Cysharp.Threading.Tasks
                 return false;
             });
             return new UniTask(p);
-        }
-    }
-
-    // A token canceled once the object is destroyed (polled each frame through Unity's fake null).
-    public static class CancellationTokenSourceExtensions
-    {
-        private static readonly ConditionalWeakTable<UnityEngine.Object, CancellationTokenSource> s_OnDestroy = new ConditionalWeakTable<UnityEngine.Object, CancellationTokenSource>();
-
-        public static CancellationToken GetCancellationTokenOnDestroy(this GameObject gameObject) => OnDestroy(gameObject);
-
-        public static CancellationToken GetCancellationTokenOnDestroy(this Component component) => OnDestroy(component);
-
-        private static CancellationToken OnDestroy(UnityEngine.Object obj)
-        {
-            if (obj == null)
-            {
-                return new CancellationToken(true);
-            }
-            lock (s_OnDestroy)
-            {
-                if (!s_OnDestroy.TryGetValue(obj, out CancellationTokenSource cts))
-                {
-                    cts = new CancellationTokenSource();
-                    s_OnDestroy.Add(obj, cts);
-                    PlayerLoopRunner.Add(PlayerLoopTiming.Update, 0, () =>
-                    {
-                        if (obj != null)
-                        {
-                            return true;
-                        }
-                        cts.Cancel();
-                        return false;
-                    });
-                }
-                return cts.Token;
-            }
-        }
-
-        public static void CancelAfterSlim(this CancellationTokenSource cts, int millisecondsDelay, DelayType delayType = DelayType.DeltaTime, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update)
-        {
-            CancelAfterSlim(cts, TimeSpan.FromMilliseconds(millisecondsDelay), delayType, delayTiming);
-        }
-
-        public static void CancelAfterSlim(this CancellationTokenSource cts, TimeSpan delayTimeSpan, DelayType delayType = DelayType.DeltaTime, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update)
-        {
-            UniTask.Delay(delayTimeSpan, delayType, delayTiming, cts.Token).GetAwaiter().OnCompleted(() =>
-            {
-                if (!cts.IsCancellationRequested)
-                {
-                    cts.Cancel();
-                }
-            });
-        }
-
-        public static UniTask CancelAsUniTask(this CancellationTokenSource cts)
-        {
-            cts.Cancel();
-            return UniTask.CompletedTask;
         }
     }
 }

@@ -24,56 +24,14 @@ namespace Unity.Mathematics
             y = v;
         }
 
-        public float this[int index]
-        {
-            get { if ((uint)index >= 2) throw new ArgumentException("index must be between[0...1]"); return Unsafe.Add(ref x, index); }
-            set { if ((uint)index >= 2) throw new ArgumentException("index must be between[0...1]"); Unsafe.Add(ref x, index) = value; }
-        }
-
-        public float2 xy { readonly get => new float2(x, y); set { x = value.x; y = value.y; } }
-        public float2 yx { readonly get => new float2(y, x); set { y = value.x; x = value.y; } }
-
         public static float2 operator +(float2 lhs, float2 rhs) => new float2(lhs.x + rhs.x, lhs.y + rhs.y);
-        public static float2 operator +(float2 lhs, float rhs) => new float2(lhs.x + rhs, lhs.y + rhs);
-        public static float2 operator +(float lhs, float2 rhs) => new float2(lhs + rhs.x, lhs + rhs.y);
         public static float2 operator -(float2 lhs, float2 rhs) => new float2(lhs.x - rhs.x, lhs.y - rhs.y);
-        public static float2 operator -(float2 lhs, float rhs) => new float2(lhs.x - rhs, lhs.y - rhs);
-        public static float2 operator -(float lhs, float2 rhs) => new float2(lhs - rhs.x, lhs - rhs.y);
         public static float2 operator *(float2 lhs, float2 rhs) => new float2(lhs.x * rhs.x, lhs.y * rhs.y);
         public static float2 operator *(float2 lhs, float rhs) => new float2(lhs.x * rhs, lhs.y * rhs);
         public static float2 operator *(float lhs, float2 rhs) => new float2(lhs * rhs.x, lhs * rhs.y);
         public static float2 operator /(float2 lhs, float2 rhs) => new float2(lhs.x / rhs.x, lhs.y / rhs.y);
-        public static float2 operator /(float2 lhs, float rhs) => new float2(lhs.x / rhs, lhs.y / rhs);
-        public static float2 operator /(float lhs, float2 rhs) => new float2(lhs / rhs.x, lhs / rhs.y);
-        public static float2 operator %(float2 lhs, float2 rhs) => new float2(lhs.x % rhs.x, lhs.y % rhs.y);
-        public static float2 operator %(float2 lhs, float rhs) => new float2(lhs.x % rhs, lhs.y % rhs);
-        public static float2 operator %(float lhs, float2 rhs) => new float2(lhs % rhs.x, lhs % rhs.y);
-        public static float2 operator -(float2 val) => new float2(-val.x, -val.y);
-        public static float2 operator +(float2 val) => val;
-        public static float2 operator ++(float2 val) => val + 1f;
-        public static float2 operator --(float2 val) => val - 1f;
-        public static bool2 operator <(float2 lhs, float2 rhs) => new bool2(lhs.x < rhs.x, lhs.y < rhs.y);
-        public static bool2 operator <(float2 lhs, float rhs) => new bool2(lhs.x < rhs, lhs.y < rhs);
-        public static bool2 operator <(float lhs, float2 rhs) => new bool2(lhs < rhs.x, lhs < rhs.y);
-        public static bool2 operator <=(float2 lhs, float2 rhs) => new bool2(lhs.x <= rhs.x, lhs.y <= rhs.y);
-        public static bool2 operator <=(float2 lhs, float rhs) => new bool2(lhs.x <= rhs, lhs.y <= rhs);
-        public static bool2 operator <=(float lhs, float2 rhs) => new bool2(lhs <= rhs.x, lhs <= rhs.y);
-        public static bool2 operator >(float2 lhs, float2 rhs) => new bool2(lhs.x > rhs.x, lhs.y > rhs.y);
-        public static bool2 operator >(float2 lhs, float rhs) => new bool2(lhs.x > rhs, lhs.y > rhs);
-        public static bool2 operator >(float lhs, float2 rhs) => new bool2(lhs > rhs.x, lhs > rhs.y);
-        public static bool2 operator >=(float2 lhs, float2 rhs) => new bool2(lhs.x >= rhs.x, lhs.y >= rhs.y);
-        public static bool2 operator >=(float2 lhs, float rhs) => new bool2(lhs.x >= rhs, lhs.y >= rhs);
-        public static bool2 operator >=(float lhs, float2 rhs) => new bool2(lhs >= rhs.x, lhs >= rhs.y);
-        public static bool2 operator ==(float2 lhs, float2 rhs) => new bool2(lhs.x == rhs.x, lhs.y == rhs.y);
-        public static bool2 operator ==(float2 lhs, float rhs) => new bool2(lhs.x == rhs, lhs.y == rhs);
-        public static bool2 operator ==(float lhs, float2 rhs) => new bool2(lhs == rhs.x, lhs == rhs.y);
-        public static bool2 operator !=(float2 lhs, float2 rhs) => new bool2(lhs.x != rhs.x, lhs.y != rhs.y);
-        public static bool2 operator !=(float2 lhs, float rhs) => new bool2(lhs.x != rhs, lhs.y != rhs);
-        public static bool2 operator !=(float lhs, float2 rhs) => new bool2(lhs != rhs.x, lhs != rhs.y);
 
         public static implicit operator float2(float v) => new float2(v);
-        public static explicit operator float2(double v) => new float2((float)v);
-        public static implicit operator float2(half v) => new float2((float)v);
         public static implicit operator float2(UnityEngine.Vector2 v) => new float2(v.x, v.y);
         public static implicit operator UnityEngine.Vector2(float2 v) => new UnityEngine.Vector2(v.x, v.y);
 

@@ -23,12 +23,7 @@ namespace Unity.Mathematics
             value = BitConverter.HalfToUInt16Bits((Half)v);
         }
 
-        public static explicit operator half(float v) => new half(v);
-        public static explicit operator half(double v) => new half((float)v);
         public static implicit operator float(half d) => (float)BitConverter.UInt16BitsToHalf(d.value);
-        public static implicit operator double(half d) => (float)BitConverter.UInt16BitsToHalf(d.value);
-        public static bool operator ==(half lhs, half rhs) => (float)lhs == (float)rhs;
-        public static bool operator !=(half lhs, half rhs) => !(lhs == rhs);
 
         public bool Equals(half rhs) => value == rhs.value;
         public override bool Equals(object o) => o is half h && Equals(h);

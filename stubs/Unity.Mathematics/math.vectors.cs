@@ -11,48 +11,24 @@ namespace Unity.Mathematics
         // float2
         public static float2 abs(float2 x) => new float2(abs(x.x), abs(x.y));
         public static float2 sqrt(float2 x) => new float2(sqrt(x.x), sqrt(x.y));
-        public static float2 rsqrt(float2 x) => new float2(rsqrt(x.x), rsqrt(x.y));
-        public static float2 exp(float2 x) => new float2(exp(x.x), exp(x.y));
-        public static float2 exp2(float2 x) => new float2(exp2(x.x), exp2(x.y));
         public static float2 log(float2 x) => new float2(log(x.x), log(x.y));
-        public static float2 log2(float2 x) => new float2(log2(x.x), log2(x.y));
-        public static float2 log10(float2 x) => new float2(log10(x.x), log10(x.y));
         public static float2 sin(float2 x) => new float2(sin(x.x), sin(x.y));
         public static float2 cos(float2 x) => new float2(cos(x.x), cos(x.y));
-        public static float2 tan(float2 x) => new float2(tan(x.x), tan(x.y));
-        public static float2 asin(float2 x) => new float2(asin(x.x), asin(x.y));
-        public static float2 acos(float2 x) => new float2(acos(x.x), acos(x.y));
-        public static float2 atan(float2 x) => new float2(atan(x.x), atan(x.y));
-        public static float2 sinh(float2 x) => new float2(sinh(x.x), sinh(x.y));
-        public static float2 cosh(float2 x) => new float2(cosh(x.x), cosh(x.y));
-        public static float2 tanh(float2 x) => new float2(tanh(x.x), tanh(x.y));
         public static float2 floor(float2 x) => new float2(floor(x.x), floor(x.y));
-        public static float2 ceil(float2 x) => new float2(ceil(x.x), ceil(x.y));
         public static float2 round(float2 x) => new float2(round(x.x), round(x.y));
-        public static float2 trunc(float2 x) => new float2(trunc(x.x), trunc(x.y));
         public static float2 frac(float2 x) => new float2(frac(x.x), frac(x.y));
         public static float2 sign(float2 x) => new float2(sign(x.x), sign(x.y));
         public static float2 saturate(float2 x) => new float2(saturate(x.x), saturate(x.y));
         public static float2 radians(float2 x) => new float2(radians(x.x), radians(x.y));
         public static float2 degrees(float2 x) => new float2(degrees(x.x), degrees(x.y));
-        public static float2 rcp(float2 x) => new float2(rcp(x.x), rcp(x.y));
         public static float2 min(float2 x, float2 y) => new float2(min(x.x, y.x), min(x.y, y.y));
         public static float2 max(float2 x, float2 y) => new float2(max(x.x, y.x), max(x.y, y.y));
         public static float2 pow(float2 x, float2 y) => new float2(pow(x.x, y.x), pow(x.y, y.y));
-        public static float2 atan2(float2 x, float2 y) => new float2(atan2(x.x, y.x), atan2(x.y, y.y));
         public static float2 step(float2 x, float2 y) => new float2(step(x.x, y.x), step(x.y, y.y));
-        public static float2 fmod(float2 x, float2 y) => new float2(fmod(x.x, y.x), fmod(x.y, y.y));
         public static float2 clamp(float2 x, float2 a, float2 b) => max(a, min(b, x));
         public static float2 lerp(float2 x, float2 y, float s) => x + s * (y - x);
         public static float2 lerp(float2 x, float2 y, float2 s) => x + s * (y - x);
         public static float2 unlerp(float2 a, float2 b, float2 x) => (x - a) / (b - a);
-        public static float2 remap(float2 a, float2 b, float2 c, float2 d, float2 x) => lerp(c, d, unlerp(a, b, x));
-        public static float2 smoothstep(float2 a, float2 b, float2 x)
-        {
-            var t = saturate((x - a) / (b - a));
-            return t * t * (3f - 2f * t);
-        }
-        public static float2 mad(float2 a, float2 b, float2 c) => a * b + c;
         public static float2 select(float2 a, float2 b, bool c) => c ? b : a;
         public static float2 select(float2 a, float2 b, bool2 c) => new float2(c.x ? b.x : a.x, c.y ? b.y : a.y);
         public static float dot(float2 x, float2 y) => x.x * y.x + x.y * y.y;
@@ -60,20 +36,8 @@ namespace Unity.Mathematics
         public static float lengthsq(float2 x) => dot(x, x);
         public static float distance(float2 x, float2 y) => length(y - x);
         public static float distancesq(float2 x, float2 y) => lengthsq(y - x);
-        public static float2 normalize(float2 x) => rsqrt(dot(x, x)) * x;
-        public static float2 normalizesafe(float2 x, float2 defaultvalue = new float2())
-        {
-            float len = dot(x, x);
-            return len > FLT_MIN_NORMAL ? x * rsqrt(len) : defaultvalue;
-        }
-        public static float2 reflect(float2 i, float2 n) => i - 2f * n * dot(i, n);
         public static float2 project(float2 a, float2 ontoB) => dot(a, ontoB) / dot(ontoB, ontoB) * ontoB;
-        public static float csum(float2 x) => x.x + x.y;
         public static float cmin(float2 x) => min(x.x, x.y);
-        public static float cmax(float2 x) => max(x.x, x.y);
-        public static bool2 isnan(float2 x) => new bool2(float.IsNaN(x.x), float.IsNaN(x.y));
-        public static bool2 isfinite(float2 x) => new bool2(float.IsFinite(x.x), float.IsFinite(x.y));
-        public static bool2 isinf(float2 x) => new bool2(float.IsInfinity(x.x), float.IsInfinity(x.y));
         public static bool any(bool2 x) => x.x || x.y;
         public static bool all(bool2 x) => x.x && x.y;
         public static uint hash(float2 v) => (asuint(v.x) * 0x6E624EB7u) ^ (asuint(v.y) * 0x7383ED49u) ^ 0x91D3A3Cu;
@@ -81,54 +45,28 @@ namespace Unity.Mathematics
         public static float2 float2(float v) => new float2(v);
         public static float2 float2(float x, float y) => new float2(x, y);
         public static float2 float2(float2 v) => v;
-        public static bool2 bool2(bool v) => new bool2(v);
-        public static bool2 bool2(bool x, bool y) => new bool2(x, y);
 
         // float3
         public static float3 abs(float3 x) => new float3(abs(x.x), abs(x.y), abs(x.z));
         public static float3 sqrt(float3 x) => new float3(sqrt(x.x), sqrt(x.y), sqrt(x.z));
-        public static float3 rsqrt(float3 x) => new float3(rsqrt(x.x), rsqrt(x.y), rsqrt(x.z));
-        public static float3 exp(float3 x) => new float3(exp(x.x), exp(x.y), exp(x.z));
-        public static float3 exp2(float3 x) => new float3(exp2(x.x), exp2(x.y), exp2(x.z));
         public static float3 log(float3 x) => new float3(log(x.x), log(x.y), log(x.z));
-        public static float3 log2(float3 x) => new float3(log2(x.x), log2(x.y), log2(x.z));
-        public static float3 log10(float3 x) => new float3(log10(x.x), log10(x.y), log10(x.z));
         public static float3 sin(float3 x) => new float3(sin(x.x), sin(x.y), sin(x.z));
         public static float3 cos(float3 x) => new float3(cos(x.x), cos(x.y), cos(x.z));
-        public static float3 tan(float3 x) => new float3(tan(x.x), tan(x.y), tan(x.z));
-        public static float3 asin(float3 x) => new float3(asin(x.x), asin(x.y), asin(x.z));
-        public static float3 acos(float3 x) => new float3(acos(x.x), acos(x.y), acos(x.z));
-        public static float3 atan(float3 x) => new float3(atan(x.x), atan(x.y), atan(x.z));
-        public static float3 sinh(float3 x) => new float3(sinh(x.x), sinh(x.y), sinh(x.z));
-        public static float3 cosh(float3 x) => new float3(cosh(x.x), cosh(x.y), cosh(x.z));
-        public static float3 tanh(float3 x) => new float3(tanh(x.x), tanh(x.y), tanh(x.z));
         public static float3 floor(float3 x) => new float3(floor(x.x), floor(x.y), floor(x.z));
-        public static float3 ceil(float3 x) => new float3(ceil(x.x), ceil(x.y), ceil(x.z));
         public static float3 round(float3 x) => new float3(round(x.x), round(x.y), round(x.z));
-        public static float3 trunc(float3 x) => new float3(trunc(x.x), trunc(x.y), trunc(x.z));
         public static float3 frac(float3 x) => new float3(frac(x.x), frac(x.y), frac(x.z));
         public static float3 sign(float3 x) => new float3(sign(x.x), sign(x.y), sign(x.z));
         public static float3 saturate(float3 x) => new float3(saturate(x.x), saturate(x.y), saturate(x.z));
         public static float3 radians(float3 x) => new float3(radians(x.x), radians(x.y), radians(x.z));
         public static float3 degrees(float3 x) => new float3(degrees(x.x), degrees(x.y), degrees(x.z));
-        public static float3 rcp(float3 x) => new float3(rcp(x.x), rcp(x.y), rcp(x.z));
         public static float3 min(float3 x, float3 y) => new float3(min(x.x, y.x), min(x.y, y.y), min(x.z, y.z));
         public static float3 max(float3 x, float3 y) => new float3(max(x.x, y.x), max(x.y, y.y), max(x.z, y.z));
         public static float3 pow(float3 x, float3 y) => new float3(pow(x.x, y.x), pow(x.y, y.y), pow(x.z, y.z));
-        public static float3 atan2(float3 x, float3 y) => new float3(atan2(x.x, y.x), atan2(x.y, y.y), atan2(x.z, y.z));
         public static float3 step(float3 x, float3 y) => new float3(step(x.x, y.x), step(x.y, y.y), step(x.z, y.z));
-        public static float3 fmod(float3 x, float3 y) => new float3(fmod(x.x, y.x), fmod(x.y, y.y), fmod(x.z, y.z));
         public static float3 clamp(float3 x, float3 a, float3 b) => max(a, min(b, x));
         public static float3 lerp(float3 x, float3 y, float s) => x + s * (y - x);
         public static float3 lerp(float3 x, float3 y, float3 s) => x + s * (y - x);
         public static float3 unlerp(float3 a, float3 b, float3 x) => (x - a) / (b - a);
-        public static float3 remap(float3 a, float3 b, float3 c, float3 d, float3 x) => lerp(c, d, unlerp(a, b, x));
-        public static float3 smoothstep(float3 a, float3 b, float3 x)
-        {
-            var t = saturate((x - a) / (b - a));
-            return t * t * (3f - 2f * t);
-        }
-        public static float3 mad(float3 a, float3 b, float3 c) => a * b + c;
         public static float3 select(float3 a, float3 b, bool c) => c ? b : a;
         public static float3 select(float3 a, float3 b, bool3 c) => new float3(c.x ? b.x : a.x, c.y ? b.y : a.y, c.z ? b.z : a.z);
         public static float dot(float3 x, float3 y) => x.x * y.x + x.y * y.y + x.z * y.z;
@@ -137,19 +75,8 @@ namespace Unity.Mathematics
         public static float distance(float3 x, float3 y) => length(y - x);
         public static float distancesq(float3 x, float3 y) => lengthsq(y - x);
         public static float3 normalize(float3 x) => rsqrt(dot(x, x)) * x;
-        public static float3 normalizesafe(float3 x, float3 defaultvalue = new float3())
-        {
-            float len = dot(x, x);
-            return len > FLT_MIN_NORMAL ? x * rsqrt(len) : defaultvalue;
-        }
-        public static float3 reflect(float3 i, float3 n) => i - 2f * n * dot(i, n);
         public static float3 project(float3 a, float3 ontoB) => dot(a, ontoB) / dot(ontoB, ontoB) * ontoB;
-        public static float csum(float3 x) => x.x + x.y + x.z;
         public static float cmin(float3 x) => min(min(x.x, x.y), x.z);
-        public static float cmax(float3 x) => max(max(x.x, x.y), x.z);
-        public static bool3 isnan(float3 x) => new bool3(float.IsNaN(x.x), float.IsNaN(x.y), float.IsNaN(x.z));
-        public static bool3 isfinite(float3 x) => new bool3(float.IsFinite(x.x), float.IsFinite(x.y), float.IsFinite(x.z));
-        public static bool3 isinf(float3 x) => new bool3(float.IsInfinity(x.x), float.IsInfinity(x.y), float.IsInfinity(x.z));
         public static bool any(bool3 x) => x.x || x.y || x.z;
         public static bool all(bool3 x) => x.x && x.y && x.z;
         public static uint hash(float3 v) => (asuint(v.x) * 0x6E624EB7u) ^ (asuint(v.y) * 0x7383ED49u) ^ (asuint(v.z) * 0xDD49C23Bu) ^ 0x91D3A3Cu;
@@ -159,54 +86,28 @@ namespace Unity.Mathematics
         public static float3 float3(float3 v) => v;
         public static float3 float3(float2 xy, float z) => new float3(xy, z);
         public static float3 float3(float x, float2 yz) => new float3(x, yz);
-        public static bool3 bool3(bool v) => new bool3(v);
-        public static bool3 bool3(bool x, bool y, bool z) => new bool3(x, y, z);
 
         // float4
         public static float4 abs(float4 x) => new float4(abs(x.x), abs(x.y), abs(x.z), abs(x.w));
         public static float4 sqrt(float4 x) => new float4(sqrt(x.x), sqrt(x.y), sqrt(x.z), sqrt(x.w));
-        public static float4 rsqrt(float4 x) => new float4(rsqrt(x.x), rsqrt(x.y), rsqrt(x.z), rsqrt(x.w));
-        public static float4 exp(float4 x) => new float4(exp(x.x), exp(x.y), exp(x.z), exp(x.w));
-        public static float4 exp2(float4 x) => new float4(exp2(x.x), exp2(x.y), exp2(x.z), exp2(x.w));
         public static float4 log(float4 x) => new float4(log(x.x), log(x.y), log(x.z), log(x.w));
-        public static float4 log2(float4 x) => new float4(log2(x.x), log2(x.y), log2(x.z), log2(x.w));
-        public static float4 log10(float4 x) => new float4(log10(x.x), log10(x.y), log10(x.z), log10(x.w));
         public static float4 sin(float4 x) => new float4(sin(x.x), sin(x.y), sin(x.z), sin(x.w));
         public static float4 cos(float4 x) => new float4(cos(x.x), cos(x.y), cos(x.z), cos(x.w));
-        public static float4 tan(float4 x) => new float4(tan(x.x), tan(x.y), tan(x.z), tan(x.w));
-        public static float4 asin(float4 x) => new float4(asin(x.x), asin(x.y), asin(x.z), asin(x.w));
-        public static float4 acos(float4 x) => new float4(acos(x.x), acos(x.y), acos(x.z), acos(x.w));
-        public static float4 atan(float4 x) => new float4(atan(x.x), atan(x.y), atan(x.z), atan(x.w));
-        public static float4 sinh(float4 x) => new float4(sinh(x.x), sinh(x.y), sinh(x.z), sinh(x.w));
-        public static float4 cosh(float4 x) => new float4(cosh(x.x), cosh(x.y), cosh(x.z), cosh(x.w));
-        public static float4 tanh(float4 x) => new float4(tanh(x.x), tanh(x.y), tanh(x.z), tanh(x.w));
         public static float4 floor(float4 x) => new float4(floor(x.x), floor(x.y), floor(x.z), floor(x.w));
-        public static float4 ceil(float4 x) => new float4(ceil(x.x), ceil(x.y), ceil(x.z), ceil(x.w));
         public static float4 round(float4 x) => new float4(round(x.x), round(x.y), round(x.z), round(x.w));
-        public static float4 trunc(float4 x) => new float4(trunc(x.x), trunc(x.y), trunc(x.z), trunc(x.w));
         public static float4 frac(float4 x) => new float4(frac(x.x), frac(x.y), frac(x.z), frac(x.w));
         public static float4 sign(float4 x) => new float4(sign(x.x), sign(x.y), sign(x.z), sign(x.w));
         public static float4 saturate(float4 x) => new float4(saturate(x.x), saturate(x.y), saturate(x.z), saturate(x.w));
         public static float4 radians(float4 x) => new float4(radians(x.x), radians(x.y), radians(x.z), radians(x.w));
         public static float4 degrees(float4 x) => new float4(degrees(x.x), degrees(x.y), degrees(x.z), degrees(x.w));
-        public static float4 rcp(float4 x) => new float4(rcp(x.x), rcp(x.y), rcp(x.z), rcp(x.w));
         public static float4 min(float4 x, float4 y) => new float4(min(x.x, y.x), min(x.y, y.y), min(x.z, y.z), min(x.w, y.w));
         public static float4 max(float4 x, float4 y) => new float4(max(x.x, y.x), max(x.y, y.y), max(x.z, y.z), max(x.w, y.w));
         public static float4 pow(float4 x, float4 y) => new float4(pow(x.x, y.x), pow(x.y, y.y), pow(x.z, y.z), pow(x.w, y.w));
-        public static float4 atan2(float4 x, float4 y) => new float4(atan2(x.x, y.x), atan2(x.y, y.y), atan2(x.z, y.z), atan2(x.w, y.w));
         public static float4 step(float4 x, float4 y) => new float4(step(x.x, y.x), step(x.y, y.y), step(x.z, y.z), step(x.w, y.w));
-        public static float4 fmod(float4 x, float4 y) => new float4(fmod(x.x, y.x), fmod(x.y, y.y), fmod(x.z, y.z), fmod(x.w, y.w));
         public static float4 clamp(float4 x, float4 a, float4 b) => max(a, min(b, x));
         public static float4 lerp(float4 x, float4 y, float s) => x + s * (y - x);
         public static float4 lerp(float4 x, float4 y, float4 s) => x + s * (y - x);
         public static float4 unlerp(float4 a, float4 b, float4 x) => (x - a) / (b - a);
-        public static float4 remap(float4 a, float4 b, float4 c, float4 d, float4 x) => lerp(c, d, unlerp(a, b, x));
-        public static float4 smoothstep(float4 a, float4 b, float4 x)
-        {
-            var t = saturate((x - a) / (b - a));
-            return t * t * (3f - 2f * t);
-        }
-        public static float4 mad(float4 a, float4 b, float4 c) => a * b + c;
         public static float4 select(float4 a, float4 b, bool c) => c ? b : a;
         public static float4 select(float4 a, float4 b, bool4 c) => new float4(c.x ? b.x : a.x, c.y ? b.y : a.y, c.z ? b.z : a.z, c.w ? b.w : a.w);
         public static float dot(float4 x, float4 y) => x.x * y.x + x.y * y.y + x.z * y.z + x.w * y.w;
@@ -215,19 +116,8 @@ namespace Unity.Mathematics
         public static float distance(float4 x, float4 y) => length(y - x);
         public static float distancesq(float4 x, float4 y) => lengthsq(y - x);
         public static float4 normalize(float4 x) => rsqrt(dot(x, x)) * x;
-        public static float4 normalizesafe(float4 x, float4 defaultvalue = new float4())
-        {
-            float len = dot(x, x);
-            return len > FLT_MIN_NORMAL ? x * rsqrt(len) : defaultvalue;
-        }
-        public static float4 reflect(float4 i, float4 n) => i - 2f * n * dot(i, n);
         public static float4 project(float4 a, float4 ontoB) => dot(a, ontoB) / dot(ontoB, ontoB) * ontoB;
-        public static float csum(float4 x) => x.x + x.y + x.z + x.w;
         public static float cmin(float4 x) => min(min(min(x.x, x.y), x.z), x.w);
-        public static float cmax(float4 x) => max(max(max(x.x, x.y), x.z), x.w);
-        public static bool4 isnan(float4 x) => new bool4(float.IsNaN(x.x), float.IsNaN(x.y), float.IsNaN(x.z), float.IsNaN(x.w));
-        public static bool4 isfinite(float4 x) => new bool4(float.IsFinite(x.x), float.IsFinite(x.y), float.IsFinite(x.z), float.IsFinite(x.w));
-        public static bool4 isinf(float4 x) => new bool4(float.IsInfinity(x.x), float.IsInfinity(x.y), float.IsInfinity(x.z), float.IsInfinity(x.w));
         public static bool any(bool4 x) => x.x || x.y || x.z || x.w;
         public static bool all(bool4 x) => x.x && x.y && x.z && x.w;
         public static uint hash(float4 v) => (asuint(v.x) * 0x6E624EB7u) ^ (asuint(v.y) * 0x7383ED49u) ^ (asuint(v.z) * 0xDD49C23Bu) ^ (asuint(v.w) * 0xEBD0D005u) ^ 0x91D3A3Cu;
@@ -237,8 +127,6 @@ namespace Unity.Mathematics
         public static float4 float4(float4 v) => v;
         public static float4 float4(float3 xyz, float w) => new float4(xyz, w);
         public static float4 float4(float2 xy, float2 zw) => new float4(xy, zw);
-        public static bool4 bool4(bool v) => new bool4(v);
-        public static bool4 bool4(bool x, bool y, bool z, bool w) => new bool4(x, y, z, w);
 
     }
 }

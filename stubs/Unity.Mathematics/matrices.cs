@@ -33,24 +33,6 @@ namespace Unity.Mathematics
             c1 = v;
         }
 
-        public ref float2 this[int index]
-        {
-            [UnscopedRef]
-            get
-            {
-                if ((uint)index >= 2) throw new ArgumentException("index must be between[0...1]");
-                return ref Unsafe.Add(ref c0, index);
-            }
-        }
-
-        public static float2x2 operator +(float2x2 a, float2x2 b) => new float2x2(a.c0 + b.c0, a.c1 + b.c1);
-        public static float2x2 operator -(float2x2 a, float2x2 b) => new float2x2(a.c0 - b.c0, a.c1 - b.c1);
-        public static float2x2 operator *(float2x2 a, float2x2 b) => new float2x2(a.c0 * b.c0, a.c1 * b.c1);
-        public static float2x2 operator *(float2x2 a, float b) => new float2x2(a.c0 * b, a.c1 * b);
-        public static float2x2 operator *(float a, float2x2 b) => new float2x2(a * b.c0, a * b.c1);
-        public static float2x2 operator -(float2x2 a) => new float2x2(-a.c0, -a.c1);
-        public static implicit operator float2x2(float v) => new float2x2(v);
-
         public bool Equals(float2x2 rhs) => c0.Equals(rhs.c0) && c1.Equals(rhs.c1);
         public override bool Equals(object o) => o is float2x2 m && Equals(m);
         public override int GetHashCode() => HashCode.Combine(c0, c1);
@@ -117,14 +99,6 @@ namespace Unity.Mathematics
             }
         }
 
-        public static float3x3 operator +(float3x3 a, float3x3 b) => new float3x3(a.c0 + b.c0, a.c1 + b.c1, a.c2 + b.c2);
-        public static float3x3 operator -(float3x3 a, float3x3 b) => new float3x3(a.c0 - b.c0, a.c1 - b.c1, a.c2 - b.c2);
-        public static float3x3 operator *(float3x3 a, float3x3 b) => new float3x3(a.c0 * b.c0, a.c1 * b.c1, a.c2 * b.c2);
-        public static float3x3 operator *(float3x3 a, float b) => new float3x3(a.c0 * b, a.c1 * b, a.c2 * b);
-        public static float3x3 operator *(float a, float3x3 b) => new float3x3(a * b.c0, a * b.c1, a * b.c2);
-        public static float3x3 operator -(float3x3 a) => new float3x3(-a.c0, -a.c1, -a.c2);
-        public static implicit operator float3x3(float v) => new float3x3(v);
-
         public bool Equals(float3x3 rhs) => c0.Equals(rhs.c0) && c1.Equals(rhs.c1) && c2.Equals(rhs.c2);
         public override bool Equals(object o) => o is float3x3 m && Equals(m);
         public override int GetHashCode() => HashCode.Combine(c0, c1, c2);
@@ -189,24 +163,6 @@ namespace Unity.Mathematics
         public static float4x4 Translate(float3 vector) => new float4x4(float3x3.identity, vector);
         public static float4x4 Scale(float3 s) => new float4x4(new float4(s.x, 0f, 0f, 0f), new float4(0f, s.y, 0f, 0f), new float4(0f, 0f, s.z, 0f), new float4(0f, 0f, 0f, 1f));
         public static float4x4 Scale(float s) => Scale(new float3(s));
-
-        public ref float4 this[int index]
-        {
-            [UnscopedRef]
-            get
-            {
-                if ((uint)index >= 4) throw new ArgumentException("index must be between[0...3]");
-                return ref Unsafe.Add(ref c0, index);
-            }
-        }
-
-        public static float4x4 operator +(float4x4 a, float4x4 b) => new float4x4(a.c0 + b.c0, a.c1 + b.c1, a.c2 + b.c2, a.c3 + b.c3);
-        public static float4x4 operator -(float4x4 a, float4x4 b) => new float4x4(a.c0 - b.c0, a.c1 - b.c1, a.c2 - b.c2, a.c3 - b.c3);
-        public static float4x4 operator *(float4x4 a, float4x4 b) => new float4x4(a.c0 * b.c0, a.c1 * b.c1, a.c2 * b.c2, a.c3 * b.c3);
-        public static float4x4 operator *(float4x4 a, float b) => new float4x4(a.c0 * b, a.c1 * b, a.c2 * b, a.c3 * b);
-        public static float4x4 operator *(float a, float4x4 b) => new float4x4(a * b.c0, a * b.c1, a * b.c2, a * b.c3);
-        public static float4x4 operator -(float4x4 a) => new float4x4(-a.c0, -a.c1, -a.c2, -a.c3);
-        public static implicit operator float4x4(float v) => new float4x4(v);
 
         public static implicit operator float4x4(UnityEngine.Matrix4x4 m) => new float4x4(m.GetColumn(0), m.GetColumn(1), m.GetColumn(2), m.GetColumn(3));
         public static implicit operator UnityEngine.Matrix4x4(float4x4 m) => new UnityEngine.Matrix4x4(m.c0, m.c1, m.c2, m.c3);

@@ -43,12 +43,6 @@ namespace Unity.Mathematics
         {
         }
 
-        public static quaternion AxisAngle(float3 axis, float angle)
-        {
-            float s = math.sin(0.5f * angle), c = math.cos(0.5f * angle);
-            return new quaternion(new float4(axis * s, c));
-        }
-
         static quaternion Axis(int axis, float angle)
         {
             float s = math.sin(0.5f * angle), c = math.cos(0.5f * angle);
@@ -66,8 +60,6 @@ namespace Unity.Mathematics
         public static quaternion EulerYZX(float3 xyz) => math.mul(RotateX(xyz.x), math.mul(RotateZ(xyz.z), RotateY(xyz.y)));
         public static quaternion EulerZXY(float3 xyz) => math.mul(RotateY(xyz.y), math.mul(RotateX(xyz.x), RotateZ(xyz.z)));
         public static quaternion EulerZYX(float3 xyz) => math.mul(RotateX(xyz.x), math.mul(RotateY(xyz.y), RotateZ(xyz.z)));
-        public static quaternion EulerXYZ(float x, float y, float z) => EulerXYZ(new float3(x, y, z));
-        public static quaternion EulerZXY(float x, float y, float z) => EulerZXY(new float3(x, y, z));
 
         public static quaternion Euler(float3 xyz, RotationOrder order = RotationOrder.ZXY)
         {
@@ -91,21 +83,7 @@ namespace Unity.Mathematics
             return new quaternion(new float3x3(t, math.cross(forward, t), forward));
         }
 
-        public static quaternion LookRotationSafe(float3 forward, float3 up)
-        {
-            float fl = math.length(forward);
-            if (fl < 1e-6f) return identity;
-            float3 f = forward / fl;
-            float3 t = math.cross(up, f);
-            float tl = math.length(t);
-            if (tl < 1e-6f) return identity;
-            t /= tl;
-            return new quaternion(new float3x3(t, math.cross(f, t), f));
-        }
-
-        public static implicit operator quaternion(UnityEngine.Quaternion q) => new quaternion(q.x, q.y, q.z, q.w);
         public static implicit operator UnityEngine.Quaternion(quaternion q) => new UnityEngine.Quaternion(q.value.x, q.value.y, q.value.z, q.value.w);
-        public static implicit operator quaternion(float4 v) => new quaternion(v);
 
         public bool Equals(quaternion x) => value.Equals(x.value);
         public override bool Equals(object x) => x is quaternion q && Equals(q);

@@ -8,36 +8,13 @@ namespace UnityEngine.Video
     {
         CameraFarPlane,
         CameraNearPlane,
-        RenderTexture,
-        MaterialOverride,
-        APIOnly
+        RenderTexture
     }
 
     public enum VideoSource
     {
         VideoClip,
         Url
-    }
-
-    public enum VideoAudioOutputMode
-    {
-        None,
-        AudioSource,
-        Direct,
-        APIOnly
-    }
-
-    public enum VideoTimeReference
-    {
-        Freerun,
-        InternalTime,
-        ExternalTime
-    }
-
-    public enum VideoTimeSource
-    {
-        AudioDSPTimeSource,
-        GameTimeSource
     }
 
     public enum VideoTimeUpdateMode
@@ -65,7 +42,6 @@ namespace UnityEngine.Video
         public uint width = 1920;
         public uint height = 1080;
         public ushort audioTrackCount = 1;
-        public string originalPath = "";
 
         public ulong frameCount { get { return (ulong)Math.Max(0.0, Math.Round(length * frameRate)); } }
     }
@@ -74,7 +50,6 @@ namespace UnityEngine.Video
     {
         public delegate void EventHandler(VideoPlayer source);
         public delegate void ErrorEventHandler(VideoPlayer source, string message);
-        public delegate void FrameReadyEventHandler(VideoPlayer source, long frameIdx);
         public delegate void TimeEventHandler(VideoPlayer source, double seconds);
 
         public event EventHandler prepareCompleted;
@@ -82,9 +57,7 @@ namespace UnityEngine.Video
         public event EventHandler started;
         public event EventHandler frameDropped;
         public event ErrorEventHandler errorReceived;
-        public event EventHandler seekCompleted;
         public event TimeEventHandler clockResyncOccurred;
-        public event FrameReadyEventHandler frameReady;
 
         VideoClip m_Clip;
         string m_Url = "";
@@ -97,39 +70,19 @@ namespace UnityEngine.Video
         public bool playOnAwake { get; set; } = true;
         public bool isLooping { get; set; }
         public float playbackSpeed { get; set; } = 1f;
-        public bool skipOnDrop { get; set; } = true;
-        public bool waitForFirstFrame { get; set; } = true;
-        public bool sendFrameReadyEvents { get; set; }
-        public VideoTimeReference timeReference { get; set; }
-        public VideoTimeSource timeSource { get; set; } = VideoTimeSource.GameTimeSource;
         public VideoTimeUpdateMode timeUpdateMode { get; set; } = VideoTimeUpdateMode.GameTime;
-        public double externalReferenceTime { get; set; }
         public VideoRenderMode renderMode { get; set; } = VideoRenderMode.RenderTexture;
         public VideoAspectRatio aspectRatio { get; set; } = VideoAspectRatio.FitHorizontally;
-        public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.Direct;
         public RenderTexture targetTexture { get; set; }
-        public Camera targetCamera { get; set; }
-        public float targetCameraAlpha { get; set; } = 1f;
-        public Renderer targetMaterialRenderer { get; set; }
-        public string targetMaterialProperty { get; set; } = "_MainTex";
         public Texture texture { get { return targetTexture; } }
-        public bool canSetTime { get { return true; } }
-        public bool canSetPlaybackSpeed { get { return true; } }
-        public bool canSetSkipOnDrop { get { return true; } }
-        public bool canSetTimeSource { get { return true; } }
-        public bool canStep { get { return true; } }
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
         public bool isPaused { get { return m_Paused; } }
         public bool isPrepared { get { return m_Prepared; } }
-        public ushort controlledAudioTrackCount { get; set; } = 1;
-        public static ushort controlledAudioTrackMaxCount { get { return 64; } }
 
         readonly bool[] m_Mute = new bool[64];
         readonly float[] m_Volume = InitVolumes();
-        readonly bool[] m_TrackEnabled = InitEnabled();
 
         static float[] InitVolumes() { var v = new float[64]; for (int i = 0; i < v.Length; i++) v[i] = 1f; return v; }
-        static bool[] InitEnabled() { var v = new bool[64]; for (int i = 0; i < v.Length; i++) v[i] = true; return v; }
 
         public VideoClip clip
         {
@@ -170,7 +123,6 @@ namespace UnityEngine.Video
         public uint width { get { return m_Clip != null ? m_Clip.width : 0u; } }
         public uint height { get { return m_Clip != null ? m_Clip.height : 0u; } }
         public ushort audioTrackCount { get { return m_Clip != null ? m_Clip.audioTrackCount : (ushort)0; } }
-        public double clockTime { get { return m_Time; } }
 
         public double time
         {
@@ -178,7 +130,6 @@ namespace UnityEngine.Video
             set
             {
                 m_Time = Math.Max(0.0, value);
-                seekCompleted?.Invoke(this);
             }
         }
 
@@ -197,7 +148,6 @@ namespace UnityEngine.Video
             {
                 double rate = frameRate;
                 m_Time = rate > 0 ? Math.Max(0L, value) / rate : 0.0;
-                seekCompleted?.Invoke(this);
             }
         }
 
@@ -256,33 +206,16 @@ namespace UnityEngine.Video
             m_Time = 0.0;
         }
 
-        public void StepForward()
-        {
-            double rate = frameRate;
-            if (rate > 0)
-                m_Time += 1.0 / rate;
-        }
-
-        public bool GetDirectAudioMute(ushort trackIndex) { return m_Mute[trackIndex]; }
         public void SetDirectAudioMute(ushort trackIndex, bool mute) { m_Mute[trackIndex] = mute; }
-        public float GetDirectAudioVolume(ushort trackIndex) { return m_Volume[trackIndex]; }
         public void SetDirectAudioVolume(ushort trackIndex, float volume) { m_Volume[trackIndex] = volume; }
-        public bool IsAudioTrackEnabled(ushort trackIndex) { return m_TrackEnabled[trackIndex]; }
-        public void EnableAudioTrack(ushort trackIndex, bool enabled) { m_TrackEnabled[trackIndex] = enabled; }
-        public ushort GetAudioChannelCount(ushort trackIndex) { return 2; }
-        public uint GetAudioSampleRate(ushort trackIndex) { return 48000; }
-        public string GetAudioLanguageCode(ushort trackIndex) { return ""; }
 
         void IEngineTicked.EngineTick(float deltaTime, float unscaledDeltaTime)
         {
             if (!m_Playing || m_Paused)
                 return;
             double dt = timeUpdateMode == VideoTimeUpdateMode.GameTime ? deltaTime : unscaledDeltaTime;
-            long before = frame;
             m_Time += dt * playbackSpeed;
             double len = length;
-            if (sendFrameReadyEvents && frame != before)
-                frameReady?.Invoke(this, frame);
             if (m_Time < len)
                 return;
             if (isLooping)

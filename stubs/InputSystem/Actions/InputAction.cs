@@ -42,7 +42,6 @@ namespace UnityEngine.InputSystem
         private int m_PressedUpdate = -1;
         private int m_ReleasedUpdate = -1;
         private int m_PerformedUpdate = -1;
-        private int m_CompletedUpdate = -1;
         private double m_StartTime;
 
         public InputAction(string name = null, InputActionType type = default, string binding = null, string interactions = null, string processors = null, string expectedControlType = null)
@@ -79,12 +78,6 @@ namespace UnityEngine.InputSystem
         public InputActionPhase phase { get; private set; }
 
         public bool triggered => WasPerformedThisFrame();
-
-        public InputControl activeControl => m_Magnitude > 0f ? m_Control : null;
-
-        public Type activeValueType => activeControl == null ? null : (m_IsVector ? typeof(Vector2) : typeof(float));
-
-        public bool wantsInitialStateCheck => type == InputActionType.Value;
 
         public ReadOnlyArray<InputBinding> bindings => new ReadOnlyArray<InputBinding>(m_Bindings.ToArray());
 
@@ -169,28 +162,13 @@ namespace UnityEngine.InputSystem
             return enabled ? Convert<TValue>(m_Float, m_Vector, m_IsVector, m_Magnitude) : default;
         }
 
-        public object ReadValueAsObject()
-        {
-            if (!enabled || m_Magnitude <= 0f)
-            {
-                return null;
-            }
-            return m_IsVector ? (object)m_Vector : m_Float;
-        }
-
         public bool IsPressed() => enabled && m_Magnitude >= PressPoint;
-
-        public bool IsInProgress() => phase == InputActionPhase.Started || phase == InputActionPhase.Performed;
 
         public bool WasPressedThisFrame() => enabled && m_PressedUpdate == InputSystem.updateCount;
 
         public bool WasReleasedThisFrame() => enabled && m_ReleasedUpdate == InputSystem.updateCount;
 
         public bool WasPerformedThisFrame() => enabled && m_PerformedUpdate == InputSystem.updateCount;
-
-        public bool WasCompletedThisFrame() => enabled && m_CompletedUpdate == InputSystem.updateCount;
-
-        public float GetTimeoutCompletionPercentage() => phase == InputActionPhase.Performed ? 1f : 0f;
 
         public override string ToString()
         {
@@ -297,10 +275,6 @@ namespace UnityEngine.InputSystem
             {
                 m_PerformedUpdate = update;
             }
-            else if (newPhase == InputActionPhase.Canceled)
-            {
-                m_CompletedUpdate = update;
-            }
             var context = new CallbackContext(this, newPhase, m_Float, m_Vector, m_IsVector, m_Magnitude, m_Control, InputSystem.time, m_StartTime);
             if (callbacks != null)
             {
@@ -316,7 +290,6 @@ namespace UnityEngine.InputSystem
                     }
                 }
             }
-            actionMap?.RaiseActionTriggered(context);
         }
 
         // The strongest binding wins (Unity's conflict resolution): a plain control or a composite.
@@ -499,11 +472,6 @@ namespace UnityEngine.InputSystem
             m_Bindings.Add(binding);
         }
 
-        internal void SetBinding(int index, InputBinding binding)
-        {
-            m_Bindings[index] = binding;
-        }
-
         public struct CallbackContext
         {
             private readonly InputAction m_Action;
@@ -545,28 +513,11 @@ namespace UnityEngine.InputSystem
 
             public double time => m_Time;
 
-            public double startTime => m_StartTime;
-
             public double duration => m_Time - m_StartTime;
-
-            public Type valueType => m_IsVector ? typeof(Vector2) : typeof(float);
-
-            public int valueSizeInBytes => m_IsVector ? 8 : 4;
 
             public TValue ReadValue<TValue>() where TValue : struct
             {
                 return m_Phase == InputActionPhase.Canceled ? default : Convert<TValue>(m_Float, m_Vector, m_IsVector, m_Magnitude);
-            }
-
-            public bool ReadValueAsButton() => m_Phase != InputActionPhase.Canceled && m_Magnitude >= PressPoint;
-
-            public object ReadValueAsObject()
-            {
-                if (m_Phase == InputActionPhase.Canceled)
-                {
-                    return null;
-                }
-                return m_IsVector ? (object)m_Vector : m_Float;
             }
 
             public override string ToString() => "{ action=" + m_Action + " phase=" + m_Phase + " time=" + m_Time.ToString(CultureInfo.InvariantCulture) + " }";

@@ -11,8 +11,6 @@ namespace UnityEngine.InputSystem
         internal readonly List<InputActionMap> m_ActionMaps = new List<InputActionMap>();
         internal readonly List<InputControlScheme> m_ControlSchemes = new List<InputControlScheme>();
 
-        public ReadOnlyArray<InputActionMap> actionMaps => new ReadOnlyArray<InputActionMap>(m_ActionMaps.ToArray());
-
         public ReadOnlyArray<InputControlScheme> controlSchemes => new ReadOnlyArray<InputControlScheme>(m_ControlSchemes.ToArray());
 
         public InputBinding? bindingMask { get; set; }
@@ -65,8 +63,6 @@ namespace UnityEngine.InputSystem
             }
             return null;
         }
-
-        public InputActionMap FindActionMap(Guid id) => m_ActionMaps.Find(m => m.id == id);
 
         // "Map/Action" or a plain action name searched in every map.
         public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
@@ -126,14 +122,6 @@ namespace UnityEngine.InputSystem
             }
             action = null;
             return -1;
-        }
-
-        public int FindControlSchemeIndex(string name) => m_ControlSchemes.FindIndex(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
-
-        public InputControlScheme? FindControlScheme(string name)
-        {
-            int index = FindControlSchemeIndex(name);
-            return index < 0 ? (InputControlScheme?)null : m_ControlSchemes[index];
         }
 
         public bool Contains(InputAction action)

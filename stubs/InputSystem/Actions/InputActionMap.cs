@@ -60,8 +60,6 @@ namespace UnityEngine.InputSystem
 
         IEnumerable<InputBinding> IInputActionCollection2.bindings => bindings;
 
-        public event Action<InputAction.CallbackContext> actionTriggered;
-
         public InputAction this[string actionNameOrId] => FindAction(actionNameOrId, true);
 
         public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
@@ -144,11 +142,6 @@ namespace UnityEngine.InputSystem
         public IEnumerator<InputAction> GetEnumerator() => m_Actions.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
-        internal void RaiseActionTriggered(InputAction.CallbackContext context)
-        {
-            actionTriggered?.Invoke(context);
-        }
 
         public override string ToString() => asset != null ? asset.name + ":" + name : name;
     }

@@ -22,14 +22,6 @@ namespace UnityEngine.InputSystem
             asset.m_ActionMaps.Add(map);
         }
 
-        public static void RemoveActionMap(this InputActionAsset asset, InputActionMap map)
-        {
-            if (asset.m_ActionMaps.Remove(map))
-            {
-                map.asset = null;
-            }
-        }
-
         public static InputAction AddAction(this InputActionMap map, string name, InputActionType type = default, string binding = null, string interactions = null, string processors = null, string groups = null, string expectedControlLayout = null)
         {
             if (string.IsNullOrEmpty(name))
@@ -74,76 +66,6 @@ namespace UnityEngine.InputSystem
             return new CompositeSyntax(action, action.m_Bindings.Count - 1);
         }
 
-        public static void ApplyBindingOverride(this InputAction action, string newPath, string group = null, string path = null)
-        {
-            for (int i = 0; i < action.m_Bindings.Count; i++)
-            {
-                InputBinding b = action.m_Bindings[i];
-                if (b.isComposite)
-                {
-                    continue;
-                }
-                if (path != null && !string.Equals(b.path, path, StringComparison.OrdinalIgnoreCase))
-                {
-                    continue;
-                }
-                if (group != null && !InputBinding.MaskByGroup(group).Matches(b))
-                {
-                    continue;
-                }
-                b.overridePath = newPath;
-                action.SetBinding(i, b);
-                return;
-            }
-        }
-
-        public static void ApplyBindingOverride(this InputAction action, int bindingIndex, string path)
-        {
-            InputBinding b = action.m_Bindings[bindingIndex];
-            b.overridePath = path;
-            action.SetBinding(bindingIndex, b);
-        }
-
-        public static void RemoveAllBindingOverrides(this InputAction action)
-        {
-            for (int i = 0; i < action.m_Bindings.Count; i++)
-            {
-                InputBinding b = action.m_Bindings[i];
-                b.overridePath = null;
-                b.overrideInteractions = null;
-                b.overrideProcessors = null;
-                action.SetBinding(i, b);
-            }
-        }
-
-        public static string GetBindingDisplayString(this InputAction action, int bindingIndex = -1)
-        {
-            if (bindingIndex >= 0)
-            {
-                return action.m_Bindings[bindingIndex].ToDisplayString();
-            }
-            var parts = new System.Collections.Generic.List<string>();
-            foreach (InputBinding b in action.m_Bindings)
-            {
-                if (!b.isComposite)
-                {
-                    parts.Add(b.ToDisplayString());
-                }
-            }
-            return string.Join(" | ", parts);
-        }
-
-        public static ControlSchemeSyntax AddControlScheme(this InputActionAsset asset, string name)
-        {
-            asset.m_ControlSchemes.Add(new InputControlScheme(name));
-            return new ControlSchemeSyntax(asset, asset.m_ControlSchemes.Count - 1);
-        }
-
-        public static void AddControlScheme(this InputActionAsset asset, InputControlScheme controlScheme)
-        {
-            asset.m_ControlSchemes.Add(controlScheme);
-        }
-
         public struct BindingSyntax
         {
             private readonly InputAction m_Action;
@@ -157,31 +79,7 @@ namespace UnityEngine.InputSystem
 
             public bool valid => m_Action != null && m_Index >= 0 && m_Index < m_Action.m_Bindings.Count;
 
-            public int bindingIndex => m_Index;
-
             public InputBinding binding => m_Action.m_Bindings[m_Index];
-
-            private BindingSyntax Change(Func<InputBinding, InputBinding> change)
-            {
-                m_Action.SetBinding(m_Index, change(m_Action.m_Bindings[m_Index]));
-                return this;
-            }
-
-            public BindingSyntax WithName(string name) => Change(b => { b.name = name; return b; });
-
-            public BindingSyntax WithPath(string path) => Change(b => { b.path = path; return b; });
-
-            public BindingSyntax WithGroup(string group) => Change(b => { b.groups = string.IsNullOrEmpty(b.groups) ? group : b.groups + InputBinding.Separator + group; return b; });
-
-            public BindingSyntax WithGroups(string groups) => WithGroup(groups);
-
-            public BindingSyntax WithInteraction(string interaction) => Change(b => { b.interactions = string.IsNullOrEmpty(b.interactions) ? interaction : b.interactions + ";" + interaction; return b; });
-
-            public BindingSyntax WithInteractions(string interactions) => WithInteraction(interactions);
-
-            public BindingSyntax WithProcessor(string processor) => Change(b => { b.processors = string.IsNullOrEmpty(b.processors) ? processor : b.processors + ";" + processor; return b; });
-
-            public BindingSyntax WithProcessors(string processors) => WithProcessor(processors);
         }
 
         public struct CompositeSyntax
@@ -195,8 +93,6 @@ namespace UnityEngine.InputSystem
                 m_Index = index;
             }
 
-            public int bindingIndex => m_Index;
-
             // Adds a part ("Up", "Negative", ...) after the composite's other parts.
             public CompositeSyntax With(string name, string binding, string groups = null, string processors = null)
             {
@@ -209,36 +105,6 @@ namespace UnityEngine.InputSystem
                 m_Action.m_Bindings.Insert(insert, part);
                 return this;
             }
-        }
-
-        public struct ControlSchemeSyntax
-        {
-            private readonly InputActionAsset m_Asset;
-            private readonly int m_Index;
-
-            internal ControlSchemeSyntax(InputActionAsset asset, int index)
-            {
-                m_Asset = asset;
-                m_Index = index;
-            }
-
-            public InputControlScheme done => m_Asset.m_ControlSchemes[m_Index];
-
-            public ControlSchemeSyntax WithBindingGroup(string bindingGroup)
-            {
-                InputControlScheme scheme = m_Asset.m_ControlSchemes[m_Index];
-                scheme.bindingGroup = bindingGroup;
-                m_Asset.m_ControlSchemes[m_Index] = scheme;
-                return this;
-            }
-
-            public ControlSchemeSyntax WithRequiredDevice(string controlPath) => this;
-
-            public ControlSchemeSyntax WithOptionalDevice(string controlPath) => this;
-
-            public ControlSchemeSyntax OrWithRequiredDevice(string controlPath) => this;
-
-            public ControlSchemeSyntax OrWithOptionalDevice(string controlPath) => this;
         }
     }
 }

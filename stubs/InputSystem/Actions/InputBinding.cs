@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine.InputSystem.InputBinding and InputControlScheme (Input System package): binding and scheme descriptions.
 using System;
-using System.Collections.Generic;
-using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem
 {
@@ -42,24 +40,6 @@ namespace UnityEngine.InputSystem
         public string effectivePath => overridePath ?? path;
         public string effectiveInteractions => overrideInteractions ?? interactions;
         public string effectiveProcessors => overrideProcessors ?? processors;
-        public bool hasOverrides => overridePath != null || overrideInteractions != null || overrideProcessors != null;
-
-        public static InputBinding MaskByGroup(string group) => new InputBinding { groups = group };
-
-        public static InputBinding MaskByGroups(params string[] groups) => new InputBinding { groups = string.Join(Separator.ToString(), groups) };
-
-        // Display text of the bound control: "W", "Space", "Left Button".
-        public string ToDisplayString()
-        {
-            string p = effectivePath;
-            if (string.IsNullOrEmpty(p))
-            {
-                return string.Empty;
-            }
-            string last = p.Substring(p.LastIndexOf('/') + 1);
-            return last.Length == 1 ? last.ToUpperInvariant() : char.ToUpperInvariant(last[0]) + last.Substring(1);
-        }
-
         public bool Equals(InputBinding other)
         {
             return string.Equals(effectivePath, other.effectivePath, StringComparison.OrdinalIgnoreCase)
@@ -120,20 +100,7 @@ namespace UnityEngine.InputSystem
     [Serializable]
     public struct InputControlScheme : IEquatable<InputControlScheme>
     {
-        private readonly DeviceRequirement[] m_DeviceRequirements;
-
-        public InputControlScheme(string name, IEnumerable<DeviceRequirement> devices = null, string bindingGroup = null)
-        {
-            this.name = name;
-            this.bindingGroup = string.IsNullOrEmpty(bindingGroup) ? name : bindingGroup;
-            m_DeviceRequirements = devices == null ? new DeviceRequirement[0] : new List<DeviceRequirement>(devices).ToArray();
-        }
-
         public string name { get; }
-
-        public string bindingGroup { get; set; }
-
-        public ReadOnlyArray<DeviceRequirement> deviceRequirements => new ReadOnlyArray<DeviceRequirement>(m_DeviceRequirements ?? new DeviceRequirement[0]);
 
         public bool Equals(InputControlScheme other) => string.Equals(name, other.name, StringComparison.OrdinalIgnoreCase);
 
@@ -142,14 +109,5 @@ namespace UnityEngine.InputSystem
         public override int GetHashCode() => (name ?? string.Empty).ToLowerInvariant().GetHashCode();
 
         public override string ToString() => name;
-
-        [Serializable]
-        public struct DeviceRequirement
-        {
-            public string controlPath { get; set; }
-            public bool isOptional { get; set; }
-            public bool isOR { get; set; }
-            public bool isAND { get => !isOR; set => isOR = !value; }
-        }
     }
 }

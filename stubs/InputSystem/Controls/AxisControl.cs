@@ -14,8 +14,6 @@ namespace UnityEngine.InputSystem.Controls
 
         public override float ReadValue() => m_Value;
 
-        public override float ReadValueFromPreviousFrame() => m_Previous;
-
         public override float EvaluateMagnitude() => Math.Abs(m_Value);
 
         internal virtual void Advance()
@@ -50,8 +48,6 @@ namespace UnityEngine.InputSystem.Controls
 
         public bool wasPressedThisFrame => m_Value >= pressPointOrDefault && m_Previous < pressPointOrDefault;
 
-        public bool wasReleasedThisFrame => m_Value < pressPointOrDefault && m_Previous >= pressPointOrDefault;
-
         internal override void Advance()
         {
             m_Previous = m_Value;
@@ -71,9 +67,6 @@ namespace UnityEngine.InputSystem.Controls
 
     public class KeyControl : ButtonControl
     {
-        public Key keyCode { get; internal set; }
-
-        public int scanCode => (int)keyCode;
     }
 
     public class AnyKeyControl : ButtonControl
@@ -95,8 +88,6 @@ namespace UnityEngine.InputSystem.Controls
         }
 
         public override Vector2 ReadValue() => new Vector2(x.m_Value, y.m_Value);
-
-        public override Vector2 ReadValueFromPreviousFrame() => new Vector2(x.m_Previous, y.m_Previous);
 
         public override float EvaluateMagnitude() => ReadValue().magnitude;
     }

@@ -34,8 +34,6 @@ namespace UnityEngine.InputSystem
 
         public string displayName { get; protected set; }
 
-        public string shortDisplayName => displayName;
-
         public string layout { get; private set; }
 
         public InputDevice device { get; private set; }
@@ -44,25 +42,11 @@ namespace UnityEngine.InputSystem
 
         public string path => parent == null ? "/" + name : parent.path + "/" + name;
 
-        public bool synthetic { get; internal set; }
-
-        public bool noisy => false;
-
         public ReadOnlyArray<InputControl> children => new ReadOnlyArray<InputControl>(m_Children.ToArray());
 
         public InputControl this[string path] => TryGetChildControl(path) ?? throw new KeyNotFoundException("Cannot find control '" + path + "' on " + this.path);
 
-        public abstract Type valueType { get; }
-
-        public abstract object ReadValueAsObject();
-
         public abstract float EvaluateMagnitude();
-
-        public bool IsActuated(float threshold = 0f)
-        {
-            float m = EvaluateMagnitude();
-            return threshold <= 0f ? m > 0f : m >= threshold;
-        }
 
         public bool IsPressed(float buttonPressPoint = 0f)
         {
@@ -88,33 +72,13 @@ namespace UnityEngine.InputSystem
             return null;
         }
 
-        internal IEnumerable<InputControl> AllControls()
-        {
-            foreach (InputControl child in m_Children)
-            {
-                yield return child;
-                foreach (InputControl c in child.AllControls())
-                {
-                    yield return c;
-                }
-            }
-        }
-
         public override string ToString() => layout + ":" + path;
     }
 
     public abstract class InputControl<TValue> : InputControl where TValue : struct
     {
-        public override Type valueType => typeof(TValue);
-
         public TValue value => ReadValue();
 
         public abstract TValue ReadValue();
-
-        public abstract TValue ReadValueFromPreviousFrame();
-
-        public TValue ReadUnprocessedValue() => ReadValue();
-
-        public override object ReadValueAsObject() => ReadValue();
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.InputSystem.InputDevice, Pointer, Mouse and Gamepad (Input System package): devices driven by the host.
-using System;
 using System.Collections.Generic;
 using UnityEngine.InputSystem.Controls;
 using UnityEngine.InputSystem.Utilities;
@@ -8,37 +7,18 @@ namespace UnityEngine.InputSystem
 {
     public class InputDevice : InputControl
     {
-        private static int s_NextId = 1;
-
         private readonly List<AxisControl> m_StateControls = new List<AxisControl>();
 
         protected InputDevice()
         {
-            deviceId = s_NextId++;
             Setup(GetType().Name, null, GetType().Name);
         }
-
-        public int deviceId { get; }
 
         public bool added => true;
 
         public bool enabled => true;
 
-        public bool canRunInBackground => true;
-
-        public double lastUpdateTime { get; internal set; }
-
-        public ReadOnlyArray<InputControl> allControls => new ReadOnlyArray<InputControl>(new List<InputControl>(AllControls()).ToArray());
-
-        public override Type valueType => typeof(byte[]);
-
-        public override object ReadValueAsObject() => null;
-
         public override float EvaluateMagnitude() => 0f;
-
-        public virtual void MakeCurrent()
-        {
-        }
 
         protected T AddControl<T>(string name, string layout, InputControl parent = null) where T : AxisControl, new()
         {
@@ -147,10 +127,6 @@ namespace UnityEngine.InputSystem
 
         public static ReadOnlyArray<Gamepad> all => new ReadOnlyArray<Gamepad>(new Gamepad[0]);
 
-        public void SetMotorSpeeds(float lowFrequency, float highFrequency)
-        {
-        }
-
         public void PauseHaptics()
         {
         }
@@ -158,23 +134,5 @@ namespace UnityEngine.InputSystem
         public void ResumeHaptics()
         {
         }
-
-        public void ResetHaptics()
-        {
-        }
-    }
-
-    public enum InputDeviceChange
-    {
-        Added,
-        Removed,
-        Disconnected,
-        Reconnected,
-        Enabled,
-        Disabled,
-        UsageChanged,
-        ConfigurationChanged,
-        SoftReset,
-        HardReset,
     }
 }

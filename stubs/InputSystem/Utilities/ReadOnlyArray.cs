@@ -18,13 +18,6 @@ namespace UnityEngine.InputSystem.Utilities
             m_Length = array?.Length ?? 0;
         }
 
-        public ReadOnlyArray(TValue[] array, int index, int length)
-        {
-            m_Array = array;
-            m_StartIndex = index;
-            m_Length = length;
-        }
-
         public int Count => m_Length;
 
         public TValue this[int index]

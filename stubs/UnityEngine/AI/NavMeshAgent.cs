@@ -10,19 +10,12 @@ namespace UnityEngine.AI
         public float angularSpeed { get; set; } = 120f;
         public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
-        public bool autoBraking { get; set; } = true;
-        public bool autoRepath { get; set; } = true;
-        public bool autoTraverseOffMeshLink { get; set; } = true;
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
-        public bool updateUpAxis { get; set; } = true;
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public float baseOffset { get; set; }
         public int agentTypeID { get; set; }
         public int areaMask { get; set; } = NavMesh.AllAreas;
-        public int avoidancePriority { get; set; } = 50;
-        public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
         public bool isStopped { get; set; }
         public Vector3 velocity { get; set; }
 
@@ -30,7 +23,6 @@ namespace UnityEngine.AI
         [NonSerialized] bool m_HasPath;
         [NonSerialized] Vector3 m_Position;
         [NonSerialized] bool m_PositionSet;
-        [NonSerialized] readonly NavMeshPath m_Path = new NavMeshPath();
 
         internal override void EngineEnable()
         {
@@ -67,20 +59,8 @@ namespace UnityEngine.AI
         {
             m_Destination = target;
             m_HasPath = true;
-            m_Path.SetStraight(SimPosition, target);
             return true;
         }
-
-        public bool hasPath { get { return m_HasPath; } }
-        public bool pathPending { get { return false; } }
-        public bool isPathStale { get { return false; } }
-        public bool isOnNavMesh { get { return isActiveAndEnabled; } }
-        public bool isOnOffMeshLink { get { return false; } }
-        public OffMeshLinkData currentOffMeshLinkData { get { return default; } }
-        public OffMeshLinkData nextOffMeshLinkData { get { return default; } }
-        public NavMeshPathStatus pathStatus { get { return m_HasPath ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid; } }
-        public Vector3 pathEndPosition { get { return destination; } }
-        public Vector3 steeringTarget { get { return destination; } }
 
         public NavMeshPath path
         {
@@ -109,19 +89,6 @@ namespace UnityEngine.AI
             get { return m_HasPath ? Vector3.Distance(SimPosition, m_Destination) : 0f; }
         }
 
-        public Vector3 desiredVelocity
-        {
-            get
-            {
-                if (!m_HasPath || isStopped)
-                    return Vector3.zero;
-                Vector3 d = m_Destination - SimPosition;
-                if (d.magnitude <= Mathf.Max(stoppingDistance, 1e-4f))
-                    return Vector3.zero;
-                return d.normalized * speed;
-            }
-        }
-
         public Vector3 nextPosition
         {
             get { return SimPosition; }
@@ -137,7 +104,6 @@ namespace UnityEngine.AI
         public void ResetPath()
         {
             m_HasPath = false;
-            m_Path.ClearCorners();
             velocity = Vector3.zero;
         }
 
@@ -157,23 +123,11 @@ namespace UnityEngine.AI
 
         public void Stop() { isStopped = true; }
         public void Resume() { isStopped = false; }
-        public void CompleteOffMeshLink() { }
-        public void ActivateCurrentOffMeshLink(bool activated) { }
 
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
         {
             path.SetStraight(SimPosition, targetPosition);
             return true;
-        }
-
-        public bool SamplePathPosition(int areaMask, float maxDistance, out NavMeshHit hit)
-        {
-            Vector3 p = SimPosition;
-            Vector3 end = m_HasPath ? m_Destination : p;
-            float total = Vector3.Distance(p, end);
-            float d = Mathf.Min(maxDistance, total);
-            hit = new NavMeshHit { position = total > 0f ? Vector3.MoveTowards(p, end, d) : p, normal = Vector3.up, distance = d, mask = 1, hit = false };
-            return false;
         }
 
         public bool FindClosestEdge(out NavMeshHit hit)
@@ -185,9 +139,6 @@ namespace UnityEngine.AI
         {
             return NavMesh.Raycast(SimPosition, targetPosition, out hit, areaMask);
         }
-
-        public float GetAreaCost(int areaIndex) { return 1f; }
-        public void SetAreaCost(int areaIndex, float areaCost) { }
 
         void IEngineTicked.EngineTick(float deltaTime, float unscaledDeltaTime)
         {
@@ -229,10 +180,6 @@ namespace UnityEngine.AI
         public float height { get; set; } = 1f;
         public float radius { get; set; } = 0.5f;
         public Vector3 velocity { get; set; }
-        public bool carving { get; set; }
-        public bool carveOnlyStationary { get; set; } = true;
-        public float carvingMoveThreshold { get; set; } = 0.1f;
-        public float carvingTimeToStationary { get; set; } = 0.5f;
         public NavMeshObstacleShape shape { get; set; } = NavMeshObstacleShape.Box;
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;

@@ -14,13 +14,8 @@ namespace UnityEngine.Experimental.AI
         Success = 1 << 30,
         InProgress = 1 << 29,
         StatusDetailMask = 0x0ffffff,
-        WrongMagic = 1 << 0,
-        WrongVersion = 1 << 1,
-        OutOfMemory = 1 << 2,
         InvalidParam = 1 << 3,
-        BufferTooSmall = 1 << 4,
-        OutOfNodes = 1 << 5,
-        PartialResult = 1 << 6
+        OutOfNodes = 1 << 5
     }
 
     public enum NavMeshPolyTypes
@@ -161,7 +156,6 @@ namespace UnityEngine.Experimental.AI
 
         public bool IsValid(PolygonId polygon) { return !polygon.IsNull(); }
         public bool IsValid(NavMeshLocation location) { return !location.polygon.IsNull(); }
-        public int GetAgentTypeIdForPolygon(PolygonId polygon) { return 0; }
         public NavMeshPolyTypes GetPolygonType(PolygonId polygon) { return NavMeshPolyTypes.Ground; }
 
         public NavMeshLocation MapLocation(Vector3 position, Vector3 extents, int agentTypeID, int areaMask = -1)
@@ -172,25 +166,6 @@ namespace UnityEngine.Experimental.AI
         public NavMeshLocation CreateLocation(Vector3 position, PolygonId polygon)
         {
             return new NavMeshLocation(position, polygon);
-        }
-
-        public NavMeshLocation MoveLocation(NavMeshLocation location, Vector3 target, int areaMask = -1)
-        {
-            return new NavMeshLocation(target, PolygonId.FromPoint(target));
-        }
-
-        public bool MoveLocations(NativeSlice<NavMeshLocation> locations, NativeSlice<Vector3> targets, NativeSlice<int> areaMasks)
-        {
-            for (int i = 0; i < locations.Length; i++)
-                locations[i] = MoveLocation(locations[i], targets[i]);
-            return true;
-        }
-
-        public bool MoveLocationsInSameAreas(NativeSlice<NavMeshLocation> locations, NativeSlice<Vector3> targets, int areaMask = -1)
-        {
-            for (int i = 0; i < locations.Length; i++)
-                locations[i] = MoveLocation(locations[i], targets[i]);
-            return true;
         }
 
         public Matrix4x4 PolygonLocalToWorldMatrix(PolygonId polygon) { return Matrix4x4.identity; }

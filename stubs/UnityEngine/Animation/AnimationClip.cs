@@ -12,12 +12,8 @@ namespace UnityEngine
     public sealed class AnimationClip : Motion
     {
         public float length = 1f;
-        public float frameRate = 30f;
         public Bounds localBounds;
 
         public bool empty { get { return false; } }
-        public bool humanMotion { get { return false; } }
-
-        public void SampleAnimation(GameObject go, float time) { }
     }
 }

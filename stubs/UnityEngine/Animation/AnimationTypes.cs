@@ -11,49 +11,10 @@ namespace UnityEngine
         UnscaledTime = 2
     }
 
-    public enum AnimatorCullingMode
-    {
-        AlwaysAnimate = 0,
-        CullUpdateTransforms = 1,
-        CullCompletely = 2
-    }
-
     public enum AnimatorControllerParameterType
     {
         Float = 1,
-        Int = 3,
-        Bool = 4,
         Trigger = 9
-    }
-
-    public enum AvatarIKGoal
-    {
-        LeftFoot,
-        RightFoot,
-        LeftHand,
-        RightHand
-    }
-
-    public enum AvatarIKHint
-    {
-        LeftKnee,
-        RightKnee,
-        LeftElbow,
-        RightElbow
-    }
-
-    public enum HumanBodyBones
-    {
-        Hips, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head,
-        LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand,
-        LeftToes, RightToes, LeftEye, RightEye, Jaw,
-        LeftThumbProximal, LeftThumbIntermediate, LeftThumbDistal, LeftIndexProximal, LeftIndexIntermediate, LeftIndexDistal,
-        LeftMiddleProximal, LeftMiddleIntermediate, LeftMiddleDistal, LeftRingProximal, LeftRingIntermediate, LeftRingDistal,
-        LeftLittleProximal, LeftLittleIntermediate, LeftLittleDistal,
-        RightThumbProximal, RightThumbIntermediate, RightThumbDistal, RightIndexProximal, RightIndexIntermediate, RightIndexDistal,
-        RightMiddleProximal, RightMiddleIntermediate, RightMiddleDistal, RightRingProximal, RightRingIntermediate, RightRingDistal,
-        RightLittleProximal, RightLittleIntermediate, RightLittleDistal,
-        UpperChest, LastBone
     }
 
     public struct AnimatorStateInfo
@@ -77,7 +38,6 @@ namespace UnityEngine
 
         public int fullPathHash { get { return m_FullPath; } }
         public int shortNameHash { get { return m_Name; } }
-        public int nameHash { get { return m_FullPath; } }
         public int tagHash { get { return m_Tag; } }
         public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
@@ -104,16 +64,5 @@ namespace UnityEngine
         public bool defaultBool;
 
         public int nameHash { get { return Animator.StringToHash(name); } }
-    }
-
-    public struct AnimatorTransitionInfo
-    {
-        internal int m_FullPath;
-        internal float m_NormalizedTime;
-        internal float m_Duration;
-
-        public int fullPathHash { get { return m_FullPath; } }
-        public float normalizedTime { get { return m_NormalizedTime; } }
-        public float duration { get { return m_Duration; } }
     }
 }

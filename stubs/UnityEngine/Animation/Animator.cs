@@ -47,30 +47,13 @@ namespace UnityEngine
         [NonSerialized] readonly Dictionary<StateMachineBehaviour, StateMachineBehaviour> m_BehaviourCopies = new Dictionary<StateMachineBehaviour, StateMachineBehaviour>();
 
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
         public bool keepAnimatorStateOnDisable { get; set; }
-        public bool keepAnimatorControllerStateOnDisable { get { return keepAnimatorStateOnDisable; } set { keepAnimatorStateOnDisable = value; } }
-        public bool fireEvents { get; set; } = true;
-        public bool logWarnings { get; set; } = true;
-        public bool stabilizeFeet { get; set; }
-        public bool layersAffectMassCenter { get; set; }
-        public bool writeDefaultValuesOnDisable { get; set; }
-        public bool isHuman { get { return false; } }
-        public bool hasRootMotion { get { return false; } }
         public bool isInitialized { get { return m_Layers.Count > 0; } }
-        public bool hasBoundPlayables { get { return false; } }
-        public float humanScale { get { return 1f; } }
         public Vector3 deltaPosition { get { return Vector3.zero; } }
         public Quaternion deltaRotation { get { return Quaternion.identity; } }
         public Vector3 velocity { get { return Vector3.zero; } }
         public Vector3 angularVelocity { get { return Vector3.zero; } }
-        public Vector3 rootPosition { get { return transform.position; } set { } }
-        public Quaternion rootRotation { get { return transform.rotation; } set { } }
-        public Vector3 bodyPosition { get { return transform.position; } set { } }
-        public Quaternion bodyRotation { get { return transform.rotation; } set { } }
-        public float feetPivotActive { get; set; }
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -173,15 +156,6 @@ namespace UnityEngine
             return m_Layers[layerIndex];
         }
 
-        public int layerCount
-        {
-            get
-            {
-                EnsureLayers();
-                return m_Layers.Count;
-            }
-        }
-
         public string GetLayerName(int layerIndex) { return GetLayer(layerIndex).name; }
 
         // Layers are known by name only from the stand-in controller; an unknown name gets a new layer.
@@ -197,7 +171,6 @@ namespace UnityEngine
             return m_Layers.Count - 1;
         }
 
-        public float GetLayerWeight(int layerIndex) { return GetLayer(layerIndex).weight; }
         public void SetLayerWeight(int layerIndex, float weight) { GetLayer(layerIndex).weight = weight; }
 
         // ----- states -----
@@ -247,11 +220,6 @@ namespace UnityEngine
             if (float.IsNegativeInfinity(normalizedTime) || float.IsNaN(normalizedTime))
                 return 0f;
             return normalizedTime * run.length;
-        }
-
-        public bool HasState(int layerIndex, int stateID)
-        {
-            return m_Controller == null || m_Controller.FindState(layerIndex, stateID) != null;
         }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(StringToHash(stateName), layer, normalizedTime); }
@@ -362,14 +330,6 @@ namespace UnityEngine
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return Info(GetLayer(layerIndex).next); }
         public bool IsInTransition(int layerIndex) { return GetLayer(layerIndex).next != null; }
 
-        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex)
-        {
-            Layer l = GetLayer(layerIndex);
-            if (l.next == null)
-                return default;
-            return new AnimatorTransitionInfo { m_NormalizedTime = l.transitionElapsed / l.transitionDuration, m_Duration = l.transitionDuration };
-        }
-
         AnimatorClipInfo[] Clips(Layer l, StateRun run, bool isNext)
         {
             AnimationClip clip = run != null && m_Controller != null ? m_Controller.FindClip(run.name) : null;
@@ -381,8 +341,6 @@ namespace UnityEngine
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { Layer l = GetLayer(layerIndex); return Clips(l, l.current, false); }
         public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) { Layer l = GetLayer(layerIndex); return Clips(l, l.next, true); }
-        public int GetCurrentAnimatorClipInfoCount(int layerIndex) { return GetCurrentAnimatorClipInfo(layerIndex).Length; }
-        public int GetNextAnimatorClipInfoCount(int layerIndex) { return GetNextAnimatorClipInfo(layerIndex).Length; }
 
         public void GetCurrentAnimatorClipInfo(int layerIndex, List<AnimatorClipInfo> clips)
         {
@@ -423,12 +381,6 @@ namespace UnityEngine
         // A trigger stays set until reset (there are no transitions to consume it).
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
         public void SetTrigger(int id) { m_Triggers[id] = true; }
-        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-        public void ResetTrigger(int id) { m_Triggers.Remove(id); }
-        internal bool IsTriggerSet(int id) { return m_Triggers.ContainsKey(id); }
-
-        public bool IsParameterControlledByCurve(string name) { return false; }
-        public bool IsParameterControlledByCurve(int id) { return false; }
 
         AnimatorControllerParameter DefaultParam(int id)
         {
@@ -448,51 +400,6 @@ namespace UnityEngine
         public AnimatorControllerParameter[] parameters
         {
             get { return m_Controller != null ? m_Controller.parameters.ToArray() : new AnimatorControllerParameter[0]; }
-        }
-
-        public int parameterCount { get { return m_Controller != null ? m_Controller.parameters.Count : 0; } }
-        public AnimatorControllerParameter GetParameter(int index) { return m_Controller.parameters[index]; }
-
-        // ----- IK, bones and the rest (no pose) -----
-
-        public Transform GetBoneTransform(HumanBodyBones humanBoneId) { return null; }
-        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
-        public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
-        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { }
-        public void SetIKHintPosition(AvatarIKHint hint, Vector3 hintPosition) { }
-        public void SetIKHintPositionWeight(AvatarIKHint hint, float value) { }
-        public void SetLookAtPosition(Vector3 lookAtPosition) { }
-        public void SetLookAtWeight(float weight, float bodyWeight = 0f, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f) { }
-        public void SetBoneLocalRotation(HumanBodyBones humanBoneId, Quaternion rotation) { }
-        public void WriteDefaultValues() { }
-        public void ApplyBuiltinRootMotion() { }
-        public void StartPlayback() { }
-        public void StopPlayback() { }
-        public void StartRecording(int frameCount) { }
-        public void StopRecording() { }
-
-        public T GetBehaviour<T>() where T : StateMachineBehaviour
-        {
-            T[] all = GetBehaviours<T>();
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour
-        {
-            var list = new List<T>();
-            if (m_Controller != null)
-            {
-                foreach (RuntimeAnimatorController.State s in m_Controller.states)
-                {
-                    foreach (StateMachineBehaviour b in s.behaviours)
-                    {
-                        if (Copy(b) is T t)
-                            list.Add(t);
-                    }
-                }
-            }
-            return list.ToArray();
         }
 
         // Each Animator works on its own copies of the controller's behaviours, as in Unity.

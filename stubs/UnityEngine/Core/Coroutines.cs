@@ -45,30 +45,6 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float m_WaitUntil = -1f;
-
-        public float waitTime { get; set; }
-
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_WaitUntil < 0f)
-                    m_WaitUntil = Time.realtimeSinceStartup + waitTime;
-                bool wait = Time.realtimeSinceStartup < m_WaitUntil;
-                if (!wait)
-                    m_WaitUntil = -1f;
-                return wait;
-            }
-        }
-
-        public override void Reset() { m_WaitUntil = -1f; }
-    }
-
     public sealed class WaitUntil : CustomYieldInstruction
     {
         readonly Func<bool> m_Predicate;
@@ -267,11 +243,6 @@ namespace UnityEngine
         internal static void CancelAll(MonoBehaviour owner, string method)
         {
             s_All.RemoveAll(e => ReferenceEquals(e.owner, owner) && (method == null || e.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_All.Exists(e => ReferenceEquals(e.owner, owner) && (method == null || e.method == method));
         }
 
         internal static void Run()

@@ -15,19 +15,14 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception innerException) : base(message, innerException) { }
     }
 
     public static class Debug
     {
         static readonly object s_Lock = new object();
 
-        public static bool isDebugBuild { get { return true; } }
-        public static bool developerConsoleVisible { get; set; }
-
-        static void Write(LogType type, string message, string stackTrace)
+        static void Write(LogType type, string message)
         {
             string prefix;
             switch (type)
@@ -43,26 +38,18 @@ namespace UnityEngine
                 Console.Out.WriteLine(prefix + message);
                 Console.Out.Flush();
             }
-            Application.RaiseLog(message, stackTrace ?? "", type);
         }
 
         static string Str(object message) { return message == null ? "Null" : message.ToString(); }
 
-        public static void Log(object message) { Write(LogType.Log, Str(message), null); }
-        public static void Log(object message, Object context) { Write(LogType.Log, Str(message), null); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
-        public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
-        public static void LogWarning(object message) { Write(LogType.Warning, Str(message), null); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, Str(message), null); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
-        public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
-        public static void LogError(object message) { Write(LogType.Error, Str(message), null); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, Str(message), null); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
-        public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
-        public static void LogAssertion(object message) { Write(LogType.Assert, Str(message), null); }
-        public static void LogAssertion(object message, Object context) { Write(LogType.Assert, Str(message), null); }
-        public static void LogAssertionFormat(string format, params object[] args) { Write(LogType.Assert, string.Format(format, args), null); }
+        public static void Log(object message) { Write(LogType.Log, Str(message)); }
+        public static void Log(object message, Object context) { Write(LogType.Log, Str(message)); }
+        public static void LogWarning(object message) { Write(LogType.Warning, Str(message)); }
+        public static void LogWarning(object message, Object context) { Write(LogType.Warning, Str(message)); }
+        public static void LogError(object message) { Write(LogType.Error, Str(message)); }
+        public static void LogError(object message, Object context) { Write(LogType.Error, Str(message)); }
+        public static void LogAssertion(object message) { Write(LogType.Assert, Str(message)); }
+        public static void LogAssertion(object message, Object context) { Write(LogType.Assert, Str(message)); }
 
         public static void LogException(Exception exception) { LogException(exception, null); }
 
@@ -70,8 +57,7 @@ namespace UnityEngine
         {
             if (exception == null)
                 return;
-            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + Environment.NewLine + exception.StackTrace,
-                exception.StackTrace);
+            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message + Environment.NewLine + exception.StackTrace);
         }
 
         public static void Assert(bool condition) { if (!condition) LogAssertion("Assertion failed"); }
@@ -79,7 +65,6 @@ namespace UnityEngine
         public static void Assert(bool condition, string message) { if (!condition) LogAssertion(message); }
         public static void Assert(bool condition, object message, Object context) { if (!condition) LogAssertion(message); }
         public static void Assert(bool condition, Object context) { if (!condition) LogAssertion("Assertion failed"); }
-        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) LogAssertion(string.Format(format, args)); }
 
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
@@ -90,7 +75,5 @@ namespace UnityEngine
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
         public static void Break() { }
-        public static void DebugBreak() { }
-        public static void ClearDeveloperConsole() { }
     }
 }

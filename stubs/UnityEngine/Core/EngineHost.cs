@@ -168,7 +168,7 @@ namespace UnityEngine
             Time.frameCount++;
         }
 
-        // Quits as Unity does: OnApplicationQuit, Application.quitting, then every object is destroyed
+        // Quits as Unity does: OnApplicationQuit, then every object is destroyed
         // (OnDisable, OnDestroy). Application.Quit ends up here (at the end of the frame when called inside one).
         public static void Shutdown()
         {
@@ -177,7 +177,6 @@ namespace UnityEngine
                 return;
             s_QuitMessagesSent = true;
             Lifecycle.Broadcast("OnApplicationQuit", null);
-            Application.RaiseQuitting();
             foreach (var go in SceneManager.AllRootsForFind())
                 Lifecycle.DestroyNow(go);
             PlayerPrefs.Save();

@@ -37,7 +37,6 @@ namespace UnityEngine
         [Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
         public bool isStatic { get; set; }
         public int layer { get; set; }
-        public ulong sceneCullingMask { get { return ulong.MaxValue; } }
 
         public bool activeInHierarchy
         {
@@ -319,32 +318,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            for (var t = m_Transform; t != null; t = t.m_Parent)
-                received |= Messages.SendToObject(t.m_GameObject, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = Broadcast(this, methodName, parameter);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
-        static bool Broadcast(GameObject go, string methodName, object parameter)
-        {
-            if (!go.activeInHierarchy)
-                return false;
-            bool received = Messages.SendToObject(go, methodName, parameter);
-            foreach (var ch in go.m_Transform.m_Children.ToArray())
-                received |= Broadcast(ch.m_GameObject, methodName, parameter);
-            return received;
-        }
-
         // ----- static finds -----
 
         public static GameObject Find(string name)
@@ -388,23 +361,6 @@ namespace UnityEngine
                     return f;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            var all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var l = new List<GameObject>();
-            foreach (GameObject go in FindAll(typeof(GameObject), false))
-                if (go.m_Tag == tag && go.activeInHierarchy)
-                    l.Add(go);
-            return l.ToArray();
         }
     }
 }

@@ -30,31 +30,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
 
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : "";
-        }
-
-        public static int NameToLayer(string layerName)
-        {
-            for (int i = 0; i < 32; i++)
-                if (s_Names[i] == layerName)
-                    return i;
-            return -1;
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (var n in layerNames)
-            {
-                int l = NameToLayer(n);
-                if (l >= 0)
-                    m |= 1 << l;
-            }
-            return m;
-        }
-
         public override string ToString() { return m_Mask.ToString(); }
     }
 }

@@ -299,8 +299,6 @@ namespace UnityEngine
             s_Dirty = true;
         }
 
-        internal static List<MonoBehaviour> AllBehaviours { get { return s_Behaviours; } }
-
         static MonoBehaviour[] Snapshot()
         {
             if (s_Dirty)

@@ -13,11 +13,6 @@ namespace UnityEngine
         internal Action m_Update, m_FixedUpdate, m_LateUpdate;
         CancellationTokenSource m_DestroyCts;
 
-        public bool useGUILayout { get; set; } = true;
-        public bool runInEditMode { get; set; }
-        public bool didStart { get { return m_Started; } }
-        public bool didAwake { get { return m_Awoken; } }
-
         public CancellationToken destroyCancellationToken
         {
             get
@@ -109,19 +104,11 @@ namespace UnityEngine
             return Coroutines.Start(this, e, methodName);
         }
 
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
-        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine); }
-        public void StopCoroutine(string methodName) { Coroutines.Stop(this, methodName); }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
 
         // ----- Invoke -----
 
         public void Invoke(string methodName, float time) { Invokes.Add(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Invokes.Add(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Invokes.CancelAll(this, null); }
-        public void CancelInvoke(string methodName) { Invokes.CancelAll(this, methodName); }
-        public bool IsInvoking() { return Invokes.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Invokes.IsInvoking(this, methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }

@@ -131,8 +131,6 @@ namespace UnityEngine
             Lifecycle.DestroyNow(obj);
         }
 
-        public static void DestroyObject(Object obj, float t = 0f) { Destroy(obj, t); }
-
         public static void DontDestroyOnLoad(Object target)
         {
             if (IsNull(target))
@@ -264,17 +262,5 @@ namespace UnityEngine
         {
             return FindAll(type, findObjectsInactive == FindObjectsInactive.Include).ToArray();
         }
-        public static T FindFirstObjectByType<T>() where T : Object { return (T)First(typeof(T), false); }
-        public static T FindFirstObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object
-        {
-            return (T)First(typeof(T), findObjectsInactive == FindObjectsInactive.Include);
-        }
-        public static T FindAnyObjectByType<T>() where T : Object { return (T)First(typeof(T), false); }
-        public static T FindAnyObjectByType<T>(FindObjectsInactive findObjectsInactive) where T : Object
-        {
-            return (T)First(typeof(T), findObjectsInactive == FindObjectsInactive.Include);
-        }
-        public static Object FindFirstObjectByType(Type type) { return First(type, false); }
-        public static Object FindAnyObjectByType(Type type) { return First(type, false); }
     }
 }

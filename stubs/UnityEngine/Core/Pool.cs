@@ -38,7 +38,6 @@ namespace UnityEngine.Pool
         readonly bool m_CollectionCheck;
 
         public int CountAll { get; private set; }
-        public int CountActive { get { return CountAll - CountInactive; } }
         public int CountInactive { get { return m_Stack.Count; } }
 
         public ObjectPool(Func<T> createFunc, Action<T> actionOnGet = null, Action<T> actionOnRelease = null, Action<T> actionOnDestroy = null,
@@ -105,14 +104,6 @@ namespace UnityEngine.Pool
         public static void Release(T toRelease) { s_Pool.Release(toRelease); }
     }
 
-    public static class UnsafeGenericPool<T> where T : class, new()
-    {
-        internal static readonly ObjectPool<T> s_Pool = new ObjectPool<T>(() => new T(), null, null, null, false);
-        public static T Get() { return s_Pool.Get(); }
-        public static PooledObject<T> Get(out T value) { return s_Pool.Get(out value); }
-        public static void Release(T toRelease) { s_Pool.Release(toRelease); }
-    }
-
     public class CollectionPool<TCollection, TItem> where TCollection : class, ICollection<TItem>, new()
     {
         internal static readonly ObjectPool<TCollection> s_Pool = new ObjectPool<TCollection>(() => new TCollection(), null, l => l.Clear());
@@ -120,8 +111,4 @@ namespace UnityEngine.Pool
         public static PooledObject<TCollection> Get(out TCollection value) { return s_Pool.Get(out value); }
         public static void Release(TCollection toRelease) { s_Pool.Release(toRelease); }
     }
-
-    public class ListPool<T> : CollectionPool<List<T>, T> { }
-    public class HashSetPool<T> : CollectionPool<HashSet<T>, T> { }
-    public class DictionaryPool<TKey, TValue> : CollectionPool<Dictionary<TKey, TValue>, KeyValuePair<TKey, TValue>> { }
 }

@@ -29,7 +29,6 @@ namespace UnityEngine
 
         public static bool IsNullOrEmpty(PropertyName prop) { return prop.id == 0; }
         public static implicit operator PropertyName(string name) { return new PropertyName(name); }
-        public static implicit operator PropertyName(int id) { return new PropertyName(id); }
         public static bool operator ==(PropertyName lhs, PropertyName rhs) { return lhs.id == rhs.id; }
         public static bool operator !=(PropertyName lhs, PropertyName rhs) { return lhs.id != rhs.id; }
         public bool Equals(PropertyName other) { return id == other.id; }

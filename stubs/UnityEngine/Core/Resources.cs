@@ -71,40 +71,5 @@ namespace UnityEngine
                 return g.GetComponent(systemTypeInstance);
             return null;
         }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var o = Load<T>(path);
-            return o != null ? new[] { o } : new T[0];
-        }
-
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            var o = Load(path, systemTypeInstance);
-            return o != null ? new[] { o } : new Object[0];
-        }
-
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var r = new ResourceRequest { m_Asset = Load(path, type) };
-            r.Complete();
-            return r;
-        }
-
-        public static T GetBuiltinResource<T>(string path) where T : Object { return Load<T>(path); }
-
-        public static void UnloadAsset(Object assetToUnload) { }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
-        }
     }
 }

@@ -11,24 +11,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-    public enum PersistentListenerMode
-    {
-        EventDefined,
-        Void,
-        Object,
-        Int,
-        Float,
-        String,
-        Bool
-    }
-
-    public enum UnityEventCallState
-    {
-        Off = 0,
-        EditorAndRuntime = 1,
-        RuntimeOnly = 2
-    }
-
     [Serializable]
     public abstract class UnityEventBase
     {
@@ -69,13 +51,6 @@ namespace UnityEngine.Events
                 m_Listeners.Add(d);
         }
 
-        protected void RemoveDelegate(Delegate d)
-        {
-            int i = m_Listeners.LastIndexOf(d);
-            if (i >= 0)
-                m_Listeners.RemoveAt(i);
-        }
-
         // A snapshot, so that listeners may add or remove listeners while the event runs.
         // Persistent calls (on live targets) come first, as in Unity.
         protected Delegate[] Listeners
@@ -93,11 +68,6 @@ namespace UnityEngine.Events
             }
         }
 
-        public void RemoveAllListeners() { m_Listeners.Clear(); }
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-        public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].m_MethodName; }
-        public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].m_Target; }
-        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
         public override string ToString() { return base.ToString() + " " + GetType().FullName; }
     }
 
@@ -105,7 +75,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
 
         public void Invoke()
         {
@@ -118,7 +87,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
 
         public void Invoke(T0 arg0)
         {
@@ -131,7 +99,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveDelegate(call); }
 
         public void Invoke(T0 arg0, T1 arg1)
         {
@@ -144,7 +111,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveDelegate(call); }
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
@@ -157,7 +123,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddDelegate(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveDelegate(call); }
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
         {

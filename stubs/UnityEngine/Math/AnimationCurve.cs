@@ -59,9 +59,6 @@ namespace UnityEngine
         public float value { get => m_Value; set => m_Value = value; }
         public float inTangent { get => m_InTangent; set => m_InTangent = value; }
         public float outTangent { get => m_OutTangent; set => m_OutTangent = value; }
-        public float inWeight { get => m_InWeight; set => m_InWeight = value; }
-        public float outWeight { get => m_OutWeight; set => m_OutWeight = value; }
-        public WeightedMode weightedMode { get => (WeightedMode)m_WeightedMode; set => m_WeightedMode = (int)value; }
     }
 
     // Evaluates plain (unweighted) cubic Hermite segments; an infinite tangent makes a step.
@@ -95,10 +92,7 @@ namespace UnityEngine
             }
         }
 
-        public Keyframe this[int index] => Curve[index];
         public int length => Curve.Length;
-        public WrapMode preWrapMode { get => m_PreInfinity; set => m_PreInfinity = value; }
-        public WrapMode postWrapMode { get => m_PostInfinity; set => m_PostInfinity = value; }
 
         void Sort() => Array.Sort(m_Curve, (a, b) => a.time.CompareTo(b.time));
 
@@ -140,15 +134,6 @@ namespace UnityEngine
             return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * m0 + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * m1;
         }
 
-        // Adds a key with smooth tangents; -1 when a key already sits at that time.
-        public int AddKey(float time, float value)
-        {
-            var key = new Keyframe(time, value);
-            int index = AddKey(key);
-            if (index >= 0) SmoothTangents(index, 0f);
-            return index;
-        }
-
         public int AddKey(Keyframe key)
         {
             var list = new List<Keyframe>(Curve);
@@ -176,30 +161,6 @@ namespace UnityEngine
                 return index;
             }
             return newIndex;
-        }
-
-        public void RemoveKey(int index)
-        {
-            var list = new List<Keyframe>(Curve);
-            list.RemoveAt(index);
-            m_Curve = list.ToArray();
-        }
-
-        public void ClearKeys() => m_Curve = new Keyframe[0];
-
-        public void SmoothTangents(int index, float weight)
-        {
-            Keyframe[] k = Curve;
-            if (index < 0 || index >= k.Length) return;
-            float slope = 0f;
-            if (index > 0 && index < k.Length - 1)
-            {
-                Keyframe p = k[index - 1], n = k[index + 1];
-                float dt = n.time - p.time;
-                slope = dt > 0f ? (n.value - p.value) / dt : 0f;
-            }
-            k[index].inTangent = slope;
-            k[index].outTangent = slope;
         }
 
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value)

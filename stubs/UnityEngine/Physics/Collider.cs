@@ -1,15 +1,10 @@
 // Stand-in for UnityEngine.Collider and its shapes (Unity engine): each collider answers by its world bounds (an axis-aligned box), no mesh or rotation detail.
-using System;
-
 namespace UnityEngine
 {
     public class Collider : Component
     {
         bool m_Enabled = true;
         public bool isTrigger;
-        public float contactOffset = 0.01f;
-        public bool providesContacts;
-        public int layerOverridePriority;
         PhysicMaterial m_Material;
 
         public Collider()
@@ -89,11 +84,6 @@ namespace UnityEngine
             return PhysicsGeometry.ClampToBox(position, min, max);
         }
 
-        public Vector3 ClosestPointOnBounds(Vector3 position)
-        {
-            return ClosestPoint(position);
-        }
-
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default;
@@ -147,8 +137,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
-        public bool convex;
-        public MeshColliderCookingOptions cookingOptions;
 
         internal override void GetLocalBox(out Vector3 c, out Vector3 s)
         {
@@ -164,15 +152,5 @@ namespace UnityEngine
                 s = Vector3.zero;
             }
         }
-    }
-
-    [Flags]
-    public enum MeshColliderCookingOptions
-    {
-        None = 0,
-        CookForFasterSimulation = 2,
-        EnableMeshCleaning = 4,
-        WeldColocatedVertices = 8,
-        UseFastMidphase = 16
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Collision and UnityEngine.ContactPoint (Unity engine): what OnCollision* receives.
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -8,16 +7,11 @@ namespace UnityEngine
     {
         internal Vector3 m_Point;
         internal Vector3 m_Normal;
-        internal Collider m_ThisCollider;
         internal Collider m_OtherCollider;
-        internal float m_Separation;
 
         public Vector3 point { get { return m_Point; } }
         public Vector3 normal { get { return m_Normal; } }
-        public Vector3 impulse { get { return Vector3.zero; } }
-        public Collider thisCollider { get { return m_ThisCollider; } }
         public Collider otherCollider { get { return m_OtherCollider; } }
-        public float separation { get { return m_Separation; } }
     }
 
     public class Collision : IEnumerable
@@ -34,25 +28,9 @@ namespace UnityEngine
         public Component body { get { return (Component)rigidbody ?? m_Collider; } }
         public int contactCount { get { return m_Contacts.Length; } }
         public ContactPoint[] contacts { get { return (ContactPoint[])m_Contacts.Clone(); } }
-        public Vector3 impulse { get { return Vector3.zero; } }
-
         public ContactPoint GetContact(int index)
         {
             return m_Contacts[index];
-        }
-
-        public int GetContacts(ContactPoint[] contacts)
-        {
-            int n = System.Math.Min(contacts.Length, m_Contacts.Length);
-            System.Array.Copy(m_Contacts, contacts, n);
-            return n;
-        }
-
-        public int GetContacts(List<ContactPoint> contacts)
-        {
-            contacts.Clear();
-            contacts.AddRange(m_Contacts);
-            return m_Contacts.Length;
         }
 
         public IEnumerator GetEnumerator()

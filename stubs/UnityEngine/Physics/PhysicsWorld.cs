@@ -118,7 +118,6 @@ namespace UnityEngine
         }
 
         static int LayerKey(int l1, int l2) { return Math.Min(l1, l2) * 64 + Math.Max(l1, l2); }
-        internal static void IgnoreLayers(int l1, int l2, bool ignore) { if (ignore) s_IgnoredLayers.Add(LayerKey(l1, l2)); else s_IgnoredLayers.Remove(LayerKey(l1, l2)); }
         internal static bool LayersIgnored(int l1, int l2) { return s_IgnoredLayers.Contains(LayerKey(l1, l2)); }
 
         static bool Passes(Collider c, int layerMask, QueryTriggerInteraction qti)
@@ -283,7 +282,7 @@ namespace UnityEngine
                 m_RelativeVelocity = ov - sv,
                 m_Contacts = new[]
                 {
-                    new ContactPoint { m_Point = (lo + hi) * 0.5f, m_Normal = normal, m_ThisCollider = self, m_OtherCollider = other, m_Separation = -depth }
+                    new ContactPoint { m_Point = (lo + hi) * 0.5f, m_Normal = normal, m_OtherCollider = other }
                 }
             };
             GameObject go = self.gameObject;

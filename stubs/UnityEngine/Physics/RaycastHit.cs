@@ -8,12 +8,10 @@ namespace UnityEngine
         internal float m_Distance;
         internal Collider m_Collider;
         internal Vector2 m_UV;
-        internal int m_FaceID;
 
         public Vector3 point { get { return m_Point; } set { m_Point = value; } }
         public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
-        public Vector3 barycentricCoordinate { get; set; }
         public Collider collider { get { return m_Collider; } }
         public int colliderInstanceID { get { return m_Collider != null ? m_Collider.GetInstanceID() : 0; } }
         public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
@@ -27,9 +25,6 @@ namespace UnityEngine
                 return m_Collider != null ? m_Collider.transform : null;
             }
         }
-        public int triangleIndex { get { return m_FaceID; } }
         public Vector2 textureCoord { get { return m_UV; } }
-        public Vector2 textureCoord2 { get { return m_UV; } }
-        public Vector2 lightmapCoord { get { return m_UV; } }
     }
 }

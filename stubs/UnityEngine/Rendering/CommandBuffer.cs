@@ -10,7 +10,6 @@ namespace UnityEngine.Rendering
         private int m_Count;
 
         public string name { get; set; } = "";
-        public int sizeInBytes => m_Count * 16;
 
         public void Clear() => m_Count = 0;
         public void Release() => m_Count = 0;
@@ -35,39 +34,16 @@ namespace UnityEngine.Rendering
         public void GetTemporaryRT(int nameID, int width, int height, int depthBuffer, FilterMode filter, GraphicsFormat format) => Add();
         public void ReleaseTemporaryRT(int nameID) => Add();
 
-        public void SetRenderTarget(RenderTargetIdentifier rt) => Add();
-        public void SetRenderTarget(RenderTargetIdentifier color, RenderTargetIdentifier depth) => Add();
-        public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor) => Add();
-        public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor, float depth) => Add();
-
         public void SetGlobalFloat(string name, float value) => Add();
         public void SetGlobalFloat(int nameID, float value) => Add();
-        public void SetGlobalInt(string name, int value) => Add();
-        public void SetGlobalInt(int nameID, int value) => Add();
         public void SetGlobalVector(string name, Vector4 value) => Add();
         public void SetGlobalVector(int nameID, Vector4 value) => Add();
-        public void SetGlobalColor(string name, Color value) => Add();
-        public void SetGlobalColor(int nameID, Color value) => Add();
-        public void SetGlobalMatrix(string name, Matrix4x4 value) => Add();
-        public void SetGlobalMatrix(int nameID, Matrix4x4 value) => Add();
         public void SetGlobalTexture(string name, RenderTargetIdentifier value) => Add();
         public void SetGlobalTexture(int nameID, RenderTargetIdentifier value) => Add();
-        public void EnableShaderKeyword(string keyword) => Add();
-        public void DisableShaderKeyword(string keyword) => Add();
-        public void SetViewProjectionMatrices(Matrix4x4 view, Matrix4x4 proj) => Add();
-        public void SetViewport(Rect pixelRect) => Add();
 
-        public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material) => Add();
-        public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex) => Add();
-        public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex, int shaderPass) => Add();
-        public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex, int shaderPass, MaterialPropertyBlock properties) => Add();
         public void DrawRenderer(Renderer renderer, Material material) => Add();
         public void DrawRenderer(Renderer renderer, Material material, int submeshIndex) => Add();
         public void DrawRenderer(Renderer renderer, Material material, int submeshIndex, int shaderPass) => Add();
-        public void DrawProcedural(Matrix4x4 matrix, Material material, int shaderPass, MeshTopology topology, int vertexCount) => Add();
-
-        public void BeginSample(string name) => Add();
-        public void EndSample(string name) => Add();
     }
 
     /// <summary>Names a render target: a builtin one, a temporary one by property id, or a texture.</summary>
@@ -77,22 +53,11 @@ namespace UnityEngine.Rendering
         private readonly int m_NameID;
         private readonly Texture m_Texture;
 
-        public RenderTargetIdentifier(BuiltinRenderTextureType type)
-        {
-            m_Type = type;
-            m_NameID = -1;
-            m_Texture = null;
-        }
-
         public RenderTargetIdentifier(int nameID)
         {
             m_Type = BuiltinRenderTextureType.PropertyName;
             m_NameID = nameID;
             m_Texture = null;
-        }
-
-        public RenderTargetIdentifier(string name) : this(Shader.PropertyToID(name))
-        {
         }
 
         public RenderTargetIdentifier(Texture tex)
@@ -102,7 +67,6 @@ namespace UnityEngine.Rendering
             m_Texture = tex;
         }
 
-        public static implicit operator RenderTargetIdentifier(BuiltinRenderTextureType type) => new RenderTargetIdentifier(type);
         public static implicit operator RenderTargetIdentifier(int nameID) => new RenderTargetIdentifier(nameID);
         public static implicit operator RenderTargetIdentifier(Texture tex) => new RenderTargetIdentifier(tex);
 
@@ -117,23 +81,8 @@ namespace UnityEngine.Rendering
     public enum BuiltinRenderTextureType
     {
         PropertyName = -4,
-        BufferPtr = -3,
         RenderTexture = -2,
-        BindableTexture = -1,
         None = 0,
-        CurrentActive = 1,
-        CameraTarget = 2,
-        Depth = 3,
-        DepthNormals = 4,
-        ResolvedDepth = 5,
-        PrepassNormalsSpec = 7,
-        PrepassLight = 8,
-        PrepassLightSpec = 9,
-        GBuffer0 = 10,
-        GBuffer1 = 11,
-        GBuffer2 = 12,
-        GBuffer3 = 13,
-        Reflections = 14,
         MotionVectors = 15
     }
 
@@ -144,34 +93,14 @@ namespace UnityEngine.Rendering
         BeforeDepthNormalsTexture,
         AfterDepthNormalsTexture,
         BeforeGBuffer,
-        AfterGBuffer,
-        BeforeLighting,
-        AfterLighting,
-        BeforeFinalPass,
-        AfterFinalPass,
-        BeforeForwardOpaque,
-        AfterForwardOpaque,
-        BeforeImageEffectsOpaque,
-        AfterImageEffectsOpaque,
-        BeforeSkybox,
-        AfterSkybox,
-        BeforeForwardAlpha,
-        AfterForwardAlpha,
-        BeforeImageEffects,
-        AfterImageEffects,
-        AfterEverything,
-        BeforeReflections,
-        AfterReflections,
-        BeforeHaloAndLensFlares,
-        AfterHaloAndLensFlares
+        AfterGBuffer
     }
 
     public enum ShadowCastingMode
     {
         Off,
         On,
-        TwoSided,
-        ShadowsOnly
+        TwoSided
     }
 
     public enum LightShadowResolution
@@ -179,38 +108,10 @@ namespace UnityEngine.Rendering
         FromQualitySettings = -1,
         Low = 0,
         Medium = 1,
-        High = 2,
-        VeryHigh = 3
-    }
-
-    public enum ReflectionProbeUsage
-    {
-        Off,
-        BlendProbes,
-        BlendProbesAndSkybox,
-        Simple
-    }
-
-    public enum GraphicsDeviceType
-    {
-        Direct3D11 = 2,
-        Null = 4,
-        OpenGLES3 = 11,
-        Metal = 16,
-        OpenGLCore = 17,
-        Direct3D12 = 18,
-        Vulkan = 21
+        High = 2
     }
 }
 
 namespace UnityEngine
 {
-    public enum MeshTopology
-    {
-        Triangles = 0,
-        Quads = 2,
-        Lines = 3,
-        LineStrip = 4,
-        Points = 5
-    }
 }

@@ -13,20 +13,10 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public bool receiveShadows { get; set; } = true;
         public bool forceRenderingOff { get; set; }
-        public bool allowOcclusionWhenDynamic { get; set; } = true;
-        public bool staticShadowCaster { get; set; }
-        public uint renderingLayerMask { get; set; } = 1;
-        public int rendererPriority { get; set; }
         public int sortingOrder { get; set; }
         public int sortingLayerID { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int lightmapIndex { get; set; } = -1;
-        public Vector4 lightmapScaleOffset { get; set; }
-        public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
-        public MotionVectorGenerationMode motionVectorGenerationMode { get; set; } = MotionVectorGenerationMode.Object;
-        public Transform probeAnchor { get; set; }
 
         /// <summary>True while enabled on an active object: the stand-in has no culling.</summary>
         public bool isVisible => enabled && !forceRenderingOff && gameObject.activeInHierarchy;
@@ -139,23 +129,6 @@ namespace UnityEngine
             return m_Materials[i];
         }
 
-        public void GetSharedMaterials(List<Material> m)
-        {
-            m.Clear();
-            m.AddRange(m_Materials);
-        }
-
-        public void GetMaterials(List<Material> m)
-        {
-            m.Clear();
-            m.AddRange(materials);
-        }
-
-        public void SetSharedMaterials(List<Material> materials) => sharedMaterials = materials.ToArray();
-        public void SetMaterials(List<Material> materials) => this.materials = materials.ToArray();
-
-        public bool HasPropertyBlock() => m_Blocks.Count > 0;
-
         public void SetPropertyBlock(MaterialPropertyBlock properties) => SetPropertyBlock(properties, -1);
 
         public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex)
@@ -172,86 +145,27 @@ namespace UnityEngine
             }
             stored.props.CopyFrom(properties.props);
         }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest) => GetPropertyBlock(dest, -1);
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest, int materialIndex)
-        {
-            if (m_Blocks.TryGetValue(materialIndex, out var stored))
-            {
-                dest.props.CopyFrom(stored.props);
-            }
-            else
-            {
-                dest.Clear();
-            }
-        }
-
-        public void ResetBounds() { }
-        public void ResetLocalBounds() { }
     }
 
     public class MeshRenderer : Renderer
     {
-        public Mesh additionalVertexStreams { get; set; }
-        public int subMeshStartIndex => 0;
     }
 
     public class SkinnedMeshRenderer : Renderer
     {
-        private readonly Dictionary<int, float> m_BlendShapeWeights = new Dictionary<int, float>();
-        private Bounds? m_LocalBounds;
-
         public Mesh sharedMesh { get; set; }
         public Transform[] bones { get; set; } = new Transform[0];
-        public Transform rootBone { get; set; }
-        public bool updateWhenOffscreen { get; set; }
-        public bool skinnedMotionVectors { get; set; } = true;
         public SkinQuality quality { get; set; } = SkinQuality.Auto;
 
         public override Bounds localBounds
         {
-            get => m_LocalBounds ?? (sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero));
-        }
-
-        public void SetLocalBounds(Bounds value) => m_LocalBounds = value;
-
-        public float GetBlendShapeWeight(int index) => m_BlendShapeWeights.TryGetValue(index, out float w) ? w : 0f;
-        public void SetBlendShapeWeight(int index, float value) => m_BlendShapeWeights[index] = value;
-
-        /// <summary>Copies the shared mesh as it is: the stand-in does no skinning.</summary>
-        public void BakeMesh(Mesh mesh) => BakeMesh(mesh, false);
-
-        public void BakeMesh(Mesh mesh, bool useScale)
-        {
-            if (mesh == null)
-            {
-                return;
-            }
-            mesh.Clear();
-            if (sharedMesh != null)
-            {
-                mesh.vertices = sharedMesh.vertices;
-                mesh.normals = sharedMesh.normals;
-                mesh.uv = sharedMesh.uv;
-                mesh.triangles = sharedMesh.triangles;
-            }
+            get => sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
         }
     }
 
     public enum SkinQuality
     {
-        Auto = 0,
-        Bone1 = 1,
-        Bone2 = 2,
-        Bone4 = 4
-    }
-
-    public enum MotionVectorGenerationMode
-    {
-        Camera,
-        Object,
-        ForceNoMotion
+        Auto = 0
     }
 
     public sealed class MeshFilter : Component

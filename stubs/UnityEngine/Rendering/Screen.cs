@@ -21,20 +21,7 @@ namespace UnityEngine
 
         public static int width => s_Width;
         public static int height => s_Height;
-        public static float dpi => 96f;
-        public static float brightness { get; set; } = 1f;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static bool autorotateToPortrait { get; set; } = true;
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static Rect safeArea => new Rect(0f, 0f, s_Width, s_Height);
-        public static Rect[] cutouts => new Rect[0];
-
-        public static bool fullScreen
-        {
-            get => s_Mode != FullScreenMode.Windowed;
-            set => s_Mode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
-        }
 
         public static FullScreenMode fullScreenMode
         {
@@ -114,19 +101,9 @@ namespace UnityEngine
         }
     }
 
-    public static class SleepTimeout
-    {
-        public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
-    }
-
     public enum ScreenOrientation
     {
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5
+        LandscapeLeft = 3
     }
 
     public enum FullScreenMode
@@ -157,13 +134,6 @@ namespace UnityEngine
         public int height;
         public RefreshRate refreshRateRatio;
 
-        [Obsolete("Use refreshRateRatio.")]
-        public int refreshRate
-        {
-            get => (int)Math.Round(refreshRateRatio.value);
-            set => refreshRateRatio = new RefreshRate { numerator = (uint)value, denominator = 1 };
-        }
-
         public override string ToString() => $"{width} x {height} @ {refreshRateRatio}Hz";
     }
 
@@ -186,17 +156,11 @@ namespace UnityEngine
     {
         private static Display s_Main = new Display();
 
-        public static Display[] displays { get; } = { s_Main };
         public static Display main => s_Main;
 
-        public int systemWidth => 1920;
-        public int systemHeight => 1080;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
         public bool active => true;
 
         public void Activate() { }
         public void Activate(int width, int height, RefreshRate refreshRate) { }
-        public void SetRenderingResolution(int w, int h) { }
     }
 }

@@ -5,16 +5,6 @@ namespace UnityEngine
     {
         public static void CaptureScreenshot(string filename) { }
         public static void CaptureScreenshot(string filename, int superSize) { }
-
-        public static Texture2D CaptureScreenshotAsTexture() => CaptureScreenshotAsTexture(1);
-
-        public static Texture2D CaptureScreenshotAsTexture(int superSize)
-        {
-            int s = superSize < 1 ? 1 : superSize;
-            return new Texture2D(Screen.width * s, Screen.height * s, TextureFormat.RGBA32, false);
-        }
-
-        public static void CaptureScreenshotIntoRenderTexture(RenderTexture renderTexture) { }
     }
 
     public static class ScalableBufferManager

@@ -29,33 +29,12 @@ namespace UnityEngine.SceneManagement
         public string name { get { return Data?.name; } set { if (Data != null) Data.name = value; } }
         public string path { get { return Data?.path; } }
         public int buildIndex { get { return Data != null ? Data.buildIndex : -1; } }
-        public bool isLoaded { get { return Data != null && Data.isLoaded; } }
         public bool isDirty { get { return false; } }
-        public bool isSubScene { get; set; }
-        public int rootCount { get { return Data != null ? Data.roots.Count : 0; } }
 
         public bool IsValid()
         {
             var d = Data;
             return d != null && (d.isLoaded || SceneManager.IsLoading(d));
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            var l = new List<GameObject>();
-            GetRootGameObjects(l);
-            return l.ToArray();
-        }
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            var d = Data;
-            if (d == null)
-                return;
-            foreach (var go in d.roots)
-                if (!go.m_Destroyed)
-                    rootGameObjects.Add(go);
         }
 
         public static bool operator ==(Scene lhs, Scene rhs) { return lhs.m_Handle == rhs.m_Handle; }

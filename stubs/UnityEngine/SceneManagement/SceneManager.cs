@@ -13,14 +13,6 @@ namespace UnityEngine.SceneManagement
         Additive
     }
 
-    [Flags]
-    public enum LocalPhysicsMode
-    {
-        None = 0,
-        Physics2D = 1,
-        Physics3D = 2
-    }
-
     public enum UnloadSceneOptions
     {
         None,
@@ -31,30 +23,11 @@ namespace UnityEngine.SceneManagement
     public struct LoadSceneParameters
     {
         public LoadSceneMode loadSceneMode;
-        public LocalPhysicsMode localPhysicsMode;
-
-        public LoadSceneParameters(LoadSceneMode mode)
-        {
-            loadSceneMode = mode;
-            localPhysicsMode = LocalPhysicsMode.None;
-        }
-
-        public LoadSceneParameters(LoadSceneMode mode, LocalPhysicsMode physicsMode)
-        {
-            loadSceneMode = mode;
-            localPhysicsMode = physicsMode;
-        }
     }
 
     public static class SceneUtility
     {
         public static int GetBuildIndexByScenePath(string scenePath) { return SceneManager.BuildIndexOf(scenePath); }
-
-        public static string GetScenePathByBuildIndex(int buildIndex)
-        {
-            var b = EngineHost.buildScenes;
-            return b != null && buildIndex >= 0 && buildIndex < b.Count ? b[buildIndex] : "";
-        }
     }
 
     public static class SceneManager
@@ -77,12 +50,9 @@ namespace UnityEngine.SceneManagement
         internal static bool s_BuildingAssets;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         public static int sceneCount { get { return s_Loaded.Count; } }
-        public static int loadedSceneCount { get { return s_Loaded.FindAll(s => s.isLoaded).Count; } }
-        public static int sceneCountInBuildSettings { get { return EngineHost.buildScenes != null ? EngineHost.buildScenes.Count : 0; } }
 
         // ----- internals used by the core -----
 
@@ -307,17 +277,6 @@ namespace UnityEngine.SceneManagement
                 if (s_Loaded.Count > 0)
                     SetActive(s_Loaded[0]);
             }
-            if (sceneUnloaded != null)
-            {
-                try
-                {
-                    sceneUnloaded(new Scene(data.handle));
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
         }
 
         // Runs once per frame from EngineHost.Frame: loads reach 0.9, then activate in order when allowed.
@@ -396,8 +355,6 @@ namespace UnityEngine.SceneManagement
             return d != null ? new Scene(d.handle) : default;
         }
 
-        public static Scene GetSceneByPath(string scenePath) { return GetSceneByName(scenePath); }
-
         public static Scene GetSceneByBuildIndex(int buildIndex)
         {
             foreach (var s in s_Loaded)
@@ -405,16 +362,6 @@ namespace UnityEngine.SceneManagement
                     return new Scene(s.handle);
             return default;
         }
-
-        public static Scene CreateScene(string sceneName)
-        {
-            var d = NewScene(sceneName, "", -1);
-            d.isLoaded = true;
-            s_Loaded.Add(d);
-            return new Scene(d.handle);
-        }
-
-        public static Scene CreateScene(string sceneName, CreateSceneParameters parameters) { return CreateScene(sceneName); }
 
         // Synchronous loads happen at the start of the next frame, as in Unity.
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
@@ -460,9 +407,6 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadData(GetSceneByBuildIndex(sceneBuildIndex).Data); }
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex, UnloadSceneOptions options) { return UnloadData(GetSceneByBuildIndex(sceneBuildIndex).Data); }
 
-        [Obsolete] public static bool UnloadScene(Scene scene) { var d = scene.Data; UnloadNow(d); return d != null; }
-        [Obsolete] public static bool UnloadScene(string sceneName) { var d = FindLoaded(sceneName); if (d != null) UnloadNow(d); return d != null; }
-
         public static void MoveGameObjectToScene(GameObject go, Scene scene)
         {
             var d = scene.Data;
@@ -475,23 +419,5 @@ namespace UnityEngine.SceneManagement
             }
             MoveToScene(go, d);
         }
-
-        public static void MergeScenes(Scene sourceScene, Scene destinationScene)
-        {
-            var s = sourceScene.Data;
-            var d = destinationScene.Data;
-            if (s == null || d == null)
-                return;
-            foreach (var go in s.roots.ToArray())
-                MoveToScene(go, d);
-            UnloadNow(s);
-        }
-    }
-
-    [Serializable]
-    public struct CreateSceneParameters
-    {
-        public LocalPhysicsMode localPhysicsMode;
-        public CreateSceneParameters(LocalPhysicsMode physicsMode) { localPhysicsMode = physicsMode; }
     }
 }

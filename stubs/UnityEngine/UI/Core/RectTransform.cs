@@ -6,23 +6,11 @@ namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        public enum Edge
-        {
-            Left = 0,
-            Right = 1,
-            Top = 2,
-            Bottom = 3
-        }
-
         public enum Axis
         {
             Horizontal = 0,
             Vertical = 1
         }
-
-        public delegate void ReapplyDrivenProperties(RectTransform driven);
-
-        public static event ReapplyDrivenProperties reapplyDrivenProperties;
 
         [SerializeField] private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField] private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
@@ -102,20 +90,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get
-            {
-                Vector2 a = anchoredPosition;
-                return new Vector3(a.x, a.y, localPosition.z);
-            }
-            set
-            {
-                Vector2 r = AnchorReference;
-                localPosition = new Vector3(r.x + value.x, r.y + value.y, value.z);
-            }
-        }
-
         public Vector2 offsetMin
         {
             get
@@ -148,85 +122,12 @@ namespace UnityEngine
             }
         }
 
-        public Object drivenByObject { get; internal set; }
-
         // Changing anchors or pivot keeps anchoredPosition, as in Unity.
         private void KeepPosition(Action change)
         {
             Vector2 a = anchoredPosition;
             change();
             anchoredPosition = a;
-        }
-
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            if (fourCornersArray == null || fourCornersArray.Length < 4)
-            {
-                Debug.LogError("Calling GetLocalCorners with an array that is null or has less than 4 elements.");
-                return;
-            }
-            Rect r = rect;
-            float x0 = r.x, y0 = r.y, x1 = r.x + r.width, y1 = r.y + r.height;
-            fourCornersArray[0] = new Vector3(x0, y0, 0f);
-            fourCornersArray[1] = new Vector3(x0, y1, 0f);
-            fourCornersArray[2] = new Vector3(x1, y1, 0f);
-            fourCornersArray[3] = new Vector3(x1, y0, 0f);
-        }
-
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            if (fourCornersArray == null || fourCornersArray.Length < 4)
-            {
-                Debug.LogError("Calling GetWorldCorners with an array that is null or has less than 4 elements.");
-                return;
-            }
-            GetLocalCorners(fourCornersArray);
-            for (int i = 0; i < 4; i++)
-                fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float anchorValue = end ? 1f : 0f;
-            Vector2 amin = m_AnchorMin, amax = m_AnchorMax, sd = m_SizeDelta, ap = anchoredPosition;
-            if (axis == 0)
-            {
-                amin.x = anchorValue;
-                amax.x = anchorValue;
-                sd.x = size;
-                ap.x = end ? -inset - size * (1f - m_Pivot.x) : inset + size * m_Pivot.x;
-            }
-            else
-            {
-                amin.y = anchorValue;
-                amax.y = anchorValue;
-                sd.y = size;
-                ap.y = end ? -inset - size * (1f - m_Pivot.y) : inset + size * m_Pivot.y;
-            }
-            m_AnchorMin = amin;
-            m_AnchorMax = amax;
-            m_SizeDelta = sd;
-            anchoredPosition = ap;
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Rect pr = ParentRect;
-            Vector2 sd = m_SizeDelta;
-            if (axis == Axis.Horizontal)
-                sd.x = size - pr.width * (m_AnchorMax.x - m_AnchorMin.x);
-            else
-                sd.y = size - pr.height * (m_AnchorMax.y - m_AnchorMin.y);
-            sizeDelta = sd;
-        }
-
-        public void ForceUpdateRectTransforms() { }
-
-        internal static void SendReapplyDrivenProperties(RectTransform driven)
-        {
-            reapplyDrivenProperties?.Invoke(driven);
         }
     }
 }

@@ -10,8 +10,6 @@ namespace UnityEngine.EventSystems
         private static readonly List<EventSystem> m_EventSystems = new List<EventSystem>();
 
         [SerializeField] private GameObject m_FirstSelected;
-        [SerializeField] private bool m_sendNavigationEvents = true;
-        [SerializeField] private int m_DragThreshold = 10;
 
         private GameObject m_CurrentSelected;
         private bool m_SelectionGuard;
@@ -33,30 +31,9 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool sendNavigationEvents
-        {
-            get { return m_sendNavigationEvents; }
-            set { m_sendNavigationEvents = value; }
-        }
-
-        public int pixelDragThreshold
-        {
-            get { return m_DragThreshold; }
-            set { m_DragThreshold = value; }
-        }
-
         public BaseInputModule currentInputModule { get { return m_CurrentInputModule; } }
 
-        public GameObject firstSelectedGameObject
-        {
-            get { return m_FirstSelected; }
-            set { m_FirstSelected = value; }
-        }
-
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-
-        [Obsolete("lastSelectedGameObject is no longer supported")]
-        public GameObject lastSelectedGameObject { get { return null; } }
 
         public bool isFocused { get { return true; } }
 
@@ -130,10 +107,6 @@ namespace UnityEngine.EventSystems
             raycastResults.Sort(RaycastComparer);
         }
 
-        // No pointer moves over the text host's UI, so the pointer is never over a UI object.
-        public bool IsPointerOverGameObject() { return false; }
-        public bool IsPointerOverGameObject(int pointerId) { return false; }
-
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -193,20 +166,6 @@ namespace UnityEngine.EventSystems
         public virtual int sortOrderPriority { get { return int.MinValue; } }
         public virtual int renderOrderPriority { get { return int.MinValue; } }
 
-        public BaseRaycaster rootRaycaster
-        {
-            get
-            {
-                if (m_RootRaycaster == null)
-                {
-                    var baseRaycasters = GetComponentsInParent<BaseRaycaster>();
-                    if (baseRaycasters.Length != 0)
-                        m_RootRaycaster = baseRaycasters[baseRaycasters.Length - 1];
-                }
-                return m_RootRaycaster;
-            }
-        }
-
         public override string ToString()
         {
             return "Name: " + gameObject + "\neventCamera: " + eventCamera + "\nsortOrderPriority: " + sortOrderPriority + "\nrenderOrderPriority: " + renderOrderPriority;
@@ -242,12 +201,5 @@ namespace UnityEngine.EventSystems
     public abstract class BaseInputModule : UIBehaviour
     {
         public abstract void Process();
-
-        public virtual bool IsModuleSupported() { return true; }
-        public virtual bool ShouldActivateModule() { return enabled && gameObject.activeInHierarchy; }
-        public virtual void DeactivateModule() { }
-        public virtual void ActivateModule() { }
-        public virtual void UpdateModule() { }
-        public virtual bool IsPointerOverGameObject(int pointerId) { return false; }
     }
 }

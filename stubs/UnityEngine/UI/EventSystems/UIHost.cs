@@ -34,21 +34,9 @@ namespace UnityEngine.EventSystems
         // CanvasGroups with blocksRaycasts off (up to one that ignores its parents) stop the pointer.
         private static bool BlocksPointer(GameObject go)
         {
-            for (var t = go.transform; t != null; t = t.parent)
-            {
-                bool stop = false;
-                foreach (var g in t.GetComponents<CanvasGroup>())
-                {
-                    if (!g.enabled)
-                        continue;
-                    if (!g.blocksRaycasts)
-                        return true;
-                    if (g.ignoreParentGroups)
-                        stop = true;
-                }
-                if (stop)
-                    break;
-            }
+            foreach (var g in CanvasGroup.GroupsAbove(go.transform))
+                if (!g.blocksRaycasts)
+                    return true;
             return false;
         }
 
@@ -142,8 +130,7 @@ namespace UnityEngine.EventSystems
             return true;
         }
 
-        // Sets what a user would: a Slider's value (firing onValueChanged), an input field's text (then submit and end of
-        // edit, as on Enter), a Toggle's state or a Scrollbar's value.
+        // Moves a Slider as a user would, firing onValueChanged.
         public static bool SetValue(GameObject go, string value)
         {
             if (go == null || !go.activeInHierarchy || BlocksPointer(go))
@@ -161,46 +148,6 @@ namespace UnityEngine.EventSystems
                 slider.value = f;
                 return true;
             }
-
-            var tmpInput = go.GetComponent<TMP_InputField>();
-            if (tmpInput != null)
-            {
-                if (!tmpInput.IsActive() || !tmpInput.IsInteractable() || tmpInput.readOnly)
-                    return false;
-                Select(tmpInput.gameObject);
-                tmpInput.SubmitFromHost(value);
-                return true;
-            }
-
-            var input = go.GetComponent<InputField>();
-            if (input != null)
-            {
-                if (!input.IsActive() || !input.IsInteractable() || input.readOnly)
-                    return false;
-                Select(input.gameObject);
-                input.SubmitFromHost(value);
-                return true;
-            }
-
-            var toggle = go.GetComponent<Toggle>();
-            if (toggle != null)
-            {
-                if (!toggle.IsActive() || !toggle.IsInteractable() || !TryParseBool(value, out bool on))
-                    return false;
-                toggle.isOn = on;
-                return true;
-            }
-
-            var scrollbar = go.GetComponent<Scrollbar>();
-            if (scrollbar != null)
-            {
-                if (!scrollbar.IsActive() || !scrollbar.IsInteractable())
-                    return false;
-                if (!float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float f))
-                    return false;
-                scrollbar.value = f;
-                return true;
-            }
             return false;
         }
 
@@ -209,13 +156,6 @@ namespace UnityEngine.EventSystems
             var es = EnsureEventSystem();
             if (es.currentSelectedGameObject != go && !es.alreadySelecting)
                 es.SetSelectedGameObject(go);
-        }
-
-        private static bool TryParseBool(string s, out bool b)
-        {
-            s = s.Trim().ToLowerInvariant();
-            b = s == "1" || s == "true" || s == "on" || s == "yes";
-            return b || s == "0" || s == "false" || s == "off" || s == "no";
         }
 
         // Every shown root canvas with its selectables and texts, one indented line each.
@@ -240,20 +180,8 @@ namespace UnityEngine.EventSystems
         private static float GroupAlpha(Transform t)
         {
             float a = 1f;
-            for (; t != null; t = t.parent)
-            {
-                bool stop = false;
-                foreach (var g in t.GetComponents<CanvasGroup>())
-                {
-                    if (!g.enabled)
-                        continue;
-                    a *= g.alpha;
-                    if (g.ignoreParentGroups)
-                        stop = true;
-                }
-                if (stop)
-                    break;
-            }
+            foreach (var g in CanvasGroup.GroupsAbove(t))
+                a *= g.alpha;
             return a;
         }
 
@@ -310,26 +238,10 @@ namespace UnityEngine.EventSystems
 
         private static void AppendState(Selectable s, StringBuilder sb)
         {
-            switch (s)
-            {
-                case Slider slider:
-                    sb.Append(" value=").Append(slider.value.ToString(CultureInfo.InvariantCulture))
-                      .Append(" [").Append(slider.minValue.ToString(CultureInfo.InvariantCulture))
-                      .Append("..").Append(slider.maxValue.ToString(CultureInfo.InvariantCulture)).Append(']');
-                    break;
-                case Toggle toggle:
-                    sb.Append(toggle.isOn ? " on" : " off");
-                    break;
-                case Scrollbar scrollbar:
-                    sb.Append(" value=").Append(scrollbar.value.ToString(CultureInfo.InvariantCulture));
-                    break;
-                case TMP_InputField tmpInput:
-                    sb.Append(" text=\"").Append(OneLine(tmpInput.text)).Append('"');
-                    break;
-                case InputField input:
-                    sb.Append(" text=\"").Append(OneLine(input.text)).Append('"');
-                    break;
-            }
+            if (s is Slider slider)
+                sb.Append(" value=").Append(slider.value.ToString(CultureInfo.InvariantCulture))
+                  .Append(" [").Append(slider.minValue.ToString(CultureInfo.InvariantCulture))
+                  .Append("..").Append(slider.maxValue.ToString(CultureInfo.InvariantCulture)).Append(']');
         }
 
         // The first active TMP_Text/Text at or under the selectable; it is not listed again as a text.

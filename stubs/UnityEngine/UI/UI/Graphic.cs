@@ -51,8 +51,6 @@ namespace UnityEngine.UI
             set { m_RaycastPadding = value; }
         }
 
-        protected bool useLegacyMeshGeneration { get; set; }
-
         // Draw order within its canvas (depth-first), or -1 when the graphic is not drawn.
         public int depth
         {
@@ -116,8 +114,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual Material materialForRendering { get { return material; } }
-
         public virtual Texture mainTexture { get { return null; } }
 
         public virtual void SetAllDirty()
@@ -142,13 +138,6 @@ namespace UnityEngine.UI
             m_OnDirtyMaterialCallback?.Invoke();
         }
 
-        public void RegisterDirtyLayoutCallback(UnityAction action) { m_OnDirtyLayoutCallback += action; }
-        public void UnregisterDirtyLayoutCallback(UnityAction action) { m_OnDirtyLayoutCallback -= action; }
-        public void RegisterDirtyVerticesCallback(UnityAction action) { m_OnDirtyVertsCallback += action; }
-        public void UnregisterDirtyVerticesCallback(UnityAction action) { m_OnDirtyVertsCallback -= action; }
-        public void RegisterDirtyMaterialCallback(UnityAction action) { m_OnDirtyMaterialCallback += action; }
-        public void UnregisterDirtyMaterialCallback(UnityAction action) { m_OnDirtyMaterialCallback -= action; }
-
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -168,39 +157,15 @@ namespace UnityEngine.UI
             SetVerticesDirty();
         }
 
-        public virtual void Rebuild(CanvasUpdate update) { }
-        public virtual void LayoutComplete() { }
-        public virtual void GraphicUpdateComplete() { }
-        public virtual void SetNativeSize() { }
-
         // Blocked by a CanvasGroup with blocksRaycasts off (up to one that ignores its parents).
         public virtual bool Raycast(Vector2 sp, Camera eventCamera)
         {
             if (!isActiveAndEnabled)
                 return false;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                bool stop = false;
-                foreach (var g in t.GetComponents<CanvasGroup>())
-                {
-                    if (!g.enabled)
-                        continue;
-                    if (!g.blocksRaycasts)
-                        return false;
-                    if (g.ignoreParentGroups)
-                        stop = true;
-                }
-                if (stop || t.GetComponent<Canvas>() is Canvas c && c.overrideSorting)
-                    break;
-            }
+            foreach (var g in CanvasGroup.GroupsAbove(transform, true))
+                if (!g.blocksRaycasts)
+                    return false;
             return true;
-        }
-
-        public Vector2 PixelAdjustPoint(Vector2 point) { return point; }
-
-        public Rect GetPixelAdjustedRect()
-        {
-            return rectTransform != null ? rectTransform.rect : new Rect(0f, 0f, 0f, 0f);
         }
 
         // Cross-fades finish at once: the target colour or alpha is set on the CanvasRenderer.
@@ -227,63 +192,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public enum CanvasUpdate
-    {
-        Prelayout = 0,
-        Layout = 1,
-        PostLayout = 2,
-        PreRender = 3,
-        LatePreRender = 4,
-        MaxUpdateValue = 5
-    }
-
     public abstract class MaskableGraphic : Graphic
     {
-        [Serializable]
-        public class CullStateChangedEvent : UnityEvent<bool> { }
-
-        [SerializeField] private bool m_Maskable = true;
-        [SerializeField] private CullStateChangedEvent m_OnCullStateChanged = new CullStateChangedEvent();
-
-        [NonSerialized] protected bool m_ShouldRecalculateStencil = true;
-        [NonSerialized] protected Material m_MaskMaterial;
-        [NonSerialized] protected int m_StencilValue;
-
-        public CullStateChangedEvent onCullStateChanged
-        {
-            get { return m_OnCullStateChanged; }
-            set { m_OnCullStateChanged = value; }
-        }
-
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set
-            {
-                if (value == m_Maskable)
-                    return;
-                m_Maskable = value;
-                SetMaterialDirty();
-            }
-        }
-
-        public bool isMaskingGraphic { get; set; }
-
-        public virtual Material GetModifiedMaterial(Material baseMaterial) { return baseMaterial; }
-
-        public virtual void Cull(Rect clipRect, bool validRect)
-        {
-            bool cull = !validRect;
-            if (canvasRenderer.cull != cull)
-            {
-                canvasRenderer.cull = cull;
-                m_OnCullStateChanged.Invoke(cull);
-            }
-        }
-
-        public virtual void SetClipRect(Rect clipRect, bool validRect) { }
-        public virtual void SetClipSoftness(Vector2 clipSoftness) { }
-        public virtual void RecalculateClipping() { }
-        public virtual void RecalculateMasking() { m_ShouldRecalculateStencil = true; }
     }
 }

@@ -20,19 +20,6 @@ namespace UnityEngine.UI
             }
         }
 
-        // Registration follows Graphic.OnEnable/OnDisable; these keep Unity's signatures.
-        public static void RegisterGraphicForCanvas(Canvas c, Graphic graphic) { }
-        public static void RegisterRaycastGraphicForCanvas(Canvas c, Graphic graphic) { }
-        public static void UnregisterGraphicForCanvas(Canvas c, Graphic graphic) { }
-        public static void UnregisterRaycastGraphicForCanvas(Canvas c, Graphic graphic) { }
-        public static void DisableGraphicForCanvas(Canvas c, Graphic graphic) { }
-        public static void DisableRaycastGraphicForCanvas(Canvas c, Graphic graphic) { }
-
-        public static IList<Graphic> GetGraphicsForCanvas(Canvas canvas)
-        {
-            return Collect(canvas, false);
-        }
-
         public static IList<Graphic> GetRaycastableGraphicsForCanvas(Canvas canvas)
         {
             return Collect(canvas, true);

@@ -34,7 +34,6 @@ namespace UnityEngine.UI
         [SerializeField] private Transition m_Transition = Transition.ColorTint;
         [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         [SerializeField] private SpriteState m_SpriteState;
-        [SerializeField] private AnimationTriggers m_AnimationTriggers = new AnimationTriggers();
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
 
@@ -43,34 +42,9 @@ namespace UnityEngine.UI
 
         protected Selectable() { }
 
-        public static Selectable[] allSelectablesArray
-        {
-            get
-            {
-                var temp = new Selectable[s_SelectableCount];
-                Array.Copy(s_Selectables, temp, s_SelectableCount);
-                return temp;
-            }
-        }
-
-        public static int allSelectableCount { get { return s_SelectableCount; } }
-
-        [Obsolete("Replaced with allSelectablesArray to have better performance when disabling a element")]
-        public static List<Selectable> allSelectables { get { return new List<Selectable>(allSelectablesArray); } }
-
-        public static int AllSelectablesNoAlloc(Selectable[] selectables)
-        {
-            int copyCount = selectables.Length < s_SelectableCount ? selectables.Length : s_SelectableCount;
-            Array.Copy(s_Selectables, selectables, copyCount);
-            return copyCount;
-        }
-
         public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; OnSetProperty(); } }
         public Transition transition { get { return m_Transition; } set { m_Transition = value; OnSetProperty(); } }
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; OnSetProperty(); } }
-        public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; OnSetProperty(); } }
-        public AnimationTriggers animationTriggers { get { return m_AnimationTriggers; } set { m_AnimationTriggers = value; OnSetProperty(); } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; OnSetProperty(); } }
 
         public bool interactable
         {
@@ -115,21 +89,9 @@ namespace UnityEngine.UI
         // CanvasGroups above (up to one that ignores its parents) may forbid interaction.
         private bool GroupsAllowInteraction()
         {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                bool stop = false;
-                foreach (var g in t.GetComponents<CanvasGroup>())
-                {
-                    if (!g.enabled)
-                        continue;
-                    if (!g.interactable)
-                        return false;
-                    if (g.ignoreParentGroups)
-                        stop = true;
-                }
-                if (stop)
-                    break;
-            }
+            foreach (var g in CanvasGroup.GroupsAbove(transform))
+                if (!g.interactable)
+                    return false;
             return true;
         }
 
@@ -366,13 +328,6 @@ namespace UnityEngine.UI
                     Navigate(eventData, FindSelectableOnDown());
                     break;
             }
-        }
-
-        protected bool IsHighlighted()
-        {
-            if (!IsActive() || !IsInteractable())
-                return false;
-            return isPointerInside && !isPointerDown && !hasSelection;
         }
 
         protected bool IsPressed()

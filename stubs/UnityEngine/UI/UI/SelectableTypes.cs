@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI Navigation, ColorBlock, SpriteState and AnimationTriggers (Unity UI): stored selectable settings.
+// Stand-in for UnityEngine.UI Navigation, ColorBlock and SpriteState (Unity UI): stored selectable settings.
 using System;
 using UnityEngine;
 
@@ -116,21 +116,5 @@ namespace UnityEngine.UI
 
         public override bool Equals(object obj) { return obj is SpriteState s && Equals(s); }
         public override int GetHashCode() { return 0; }
-    }
-
-    [Serializable]
-    public class AnimationTriggers
-    {
-        [SerializeField] private string m_NormalTrigger = "Normal";
-        [SerializeField] private string m_HighlightedTrigger = "Highlighted";
-        [SerializeField] private string m_PressedTrigger = "Pressed";
-        [SerializeField] private string m_SelectedTrigger = "Selected";
-        [SerializeField] private string m_DisabledTrigger = "Disabled";
-
-        public string normalTrigger { get { return m_NormalTrigger; } set { m_NormalTrigger = value; } }
-        public string highlightedTrigger { get { return m_HighlightedTrigger; } set { m_HighlightedTrigger = value; } }
-        public string pressedTrigger { get { return m_PressedTrigger; } set { m_PressedTrigger = value; } }
-        public string selectedTrigger { get { return m_SelectedTrigger; } set { m_SelectedTrigger = value; } }
-        public string disabledTrigger { get { return m_DisabledTrigger; } set { m_DisabledTrigger = value; } }
     }
 }

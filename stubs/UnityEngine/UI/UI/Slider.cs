@@ -14,7 +14,6 @@ namespace UnityEngine.UI
         {
             LeftToRight,
             RightToLeft,
-            BottomToTop,
             TopToBottom
         }
 
@@ -54,17 +53,6 @@ namespace UnityEngine.UI
             set
             {
                 m_FillRect = value;
-                UpdateCachedReferences();
-                UpdateVisuals();
-            }
-        }
-
-        public RectTransform handleRect
-        {
-            get { return m_HandleRect; }
-            set
-            {
-                m_HandleRect = value;
                 UpdateCachedReferences();
                 UpdateVisuals();
             }
@@ -125,11 +113,6 @@ namespace UnityEngine.UI
             set { Set(value); }
         }
 
-        public virtual void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
-        }
-
         public float normalizedValue
         {
             get
@@ -162,10 +145,6 @@ namespace UnityEngine.UI
         {
             get { return m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom; }
         }
-
-        public virtual void Rebuild(CanvasUpdate executing) { }
-        public virtual void LayoutComplete() { }
-        public virtual void GraphicUpdateComplete() { }
 
         protected override void OnEnable()
         {
@@ -392,19 +371,6 @@ namespace UnityEngine.UI
         public virtual void OnInitializePotentialDrag(PointerEventData eventData)
         {
             eventData.useDragThreshold = false;
-        }
-
-        public void SetDirection(Direction direction, bool includeRectLayouts)
-        {
-            Axis oldAxis = axis;
-            bool oldReverse = reverseValue;
-            this.direction = direction;
-            if (!includeRectLayouts)
-                return;
-            if (axis != oldAxis)
-                RectTransformUtility.FlipLayoutAxes(transform as RectTransform, true, true);
-            if (reverseValue != oldReverse)
-                RectTransformUtility.FlipLayoutOnAxis(transform as RectTransform, (int)axis, true, true);
         }
     }
 }
