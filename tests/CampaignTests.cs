@@ -67,24 +67,41 @@ namespace Tests
             Assert.Contains("\"maxChapter\":1,\"chapter\":1", Save(data));
         }
 
+        // Facing back: a trap laid 3 m behind the start; Tinky, called from behind the player who is back at the start,
+        // runs into it.
+        static readonly string[] TrapTinky =
+        {
+            "#key W 40", "give Trap", "#key Digit1", "#wait 40", "#key LeftButton 130", "#wait 30",
+            "#mouse 900 0", "#wait 40", "#key W 40", "#wait 10", "tinky_afk 0 -1", "#wait 200",
+        };
+
         [Fact]
         public void DuskKeyIsTakenOnlyFromATrappedTinkyAndOpensTheBasement()
         {
-            // Door ahead, key right. A trap laid ahead; Tinky, called from behind the player who walked back past
-            // the trap, runs into it.
+            // Door ahead, key right.
             string data = GameProcess.NewDataFolder();
-            string output = GameProcess.Run(data, Level("MainlandDusk", "#key E 70", "#wait 10", "#ui", "#mouse 450 0", "#wait 30",
-                "#ui", "#mouse -450 0", "give Trap", "#key Digit1", "#wait 40", "#key LeftButton 130", "#wait 30",
-                "#mouse 900 0", "#wait 40", "#key W 40", "#wait 10", "tinky_afk 0 -1", "#wait 200",
-                "#mouse 900 0", "#wait 40", "#key W 40", "#wait 10", "#mouse 450 0", "#wait 40", "#ui", "#key E", "#wait 10",
-                "#mouse -450 0", "#wait 40", "#key E 70", "#wait 200"));
+            string output = GameProcess.Run(data, Level("MainlandDusk", new[] { "#key E 70", "#wait 10", "#ui", "#mouse 450 0", "#wait 30",
+                "#ui", "#mouse 450 0", "#wait 30" }.Concat(TrapTinky).Concat(new[] { "#mouse 450 0", "#wait 40", "#ui", "#key E", "#wait 10",
+                "#mouse -450 0", "#wait 40", "#key E 70", "#wait 200" }).ToArray()));
             string[] s = Screens(output);
             // The locked door answers with the missing-key line.
             Assert.Contains("'DialogueText': \"It is locked. I need the key.\"", s[0]);
             Assert.DoesNotContain("Take key", s[1]);
-            Assert.Matches("Tinky Next State \\w+->Trapped", output);
+            Assert.Contains("new schedule: Trapped", output);
             Assert.Contains("'InteractionText': \"[E] Take key\"", s[2]);
             Assert.Contains(Loaded("StorageBasementDusk"), output);
+        }
+
+        [Fact]
+        public void ATrappedTinkyPlaysTheChanceHintBreaksFreeAndRages()
+        {
+            // The HUD is seen every second from the call on: the hint shows while Tinky is trapped.
+            var lines = new[] { "#mouse 900 0", "#wait 30" }.Concat(TrapTinky.SkipLast(1)).Concat(Enumerable.Repeat(new[] { "#wait 60", "#ui" }, 15).SelectMany(l => l));
+            string output = GameProcess.Run(GameProcess.NewDataFolder(), Level("MainlandDusk", lines.ToArray()));
+            Assert.Contains("'DialogueText': \"That was", output);
+            int trapped = output.IndexOf("new schedule: Trapped"), free = output.IndexOf("Completed action GetTrapped");
+            Assert.True(trapped > 0 && free > trapped && output.IndexOf("Tinky Next State Trapped->Rage") > free);
+            Assert.Contains("new schedule: Rage Begin", output.Substring(free));
         }
 
         [Fact]

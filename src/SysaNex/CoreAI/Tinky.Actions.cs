@@ -47,10 +47,10 @@ namespace SysaNex.CoreAI
             if (state != TinkyState.AFK && playerClosestDistance <= _stationaryAttackDistance && lineOfSight_MeToPlayer && attackCooldownTimer <= 0)
                 interrupts.Add(AIInterrupt.InStationaryAttackRange);
 
+            // SelectSchedule answers the interrupt with sched_Trapped; its GetTrapped action enters the state.
             if (trapCurrent && state != TinkyState.Trapped && state != TinkyState.Rage)
             {
                 interrupts.Add(AIInterrupt.GotTrapped);
-                NextState(TinkyState.Trapped);
             }
             else
             {
@@ -234,6 +234,7 @@ namespace SysaNex.CoreAI
                 {
                     if (start)
                     {
+                        SetState(TinkyState.Trapped);
                         _motion.SetDestinationNull();
                         trapLeg = Random.value < 0.5f ? _trapLeftLeg : _trapRightLeg;
                         _motion.PlayState(trapLeg == _trapLeftLeg ? _trapCoughtLeftState : _trapCoughtRightState);
