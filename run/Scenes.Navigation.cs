@@ -195,12 +195,19 @@ namespace Run
         }
 
         /// <summary>
-        /// Higher steps: more forced attacks, faster anger and attacks, longer runs, fake attacks.
+        /// Higher steps: more forced attacks, faster anger and attacks, longer runs, fake attacks, stalker spawns (never the
+        /// first). A spawn cue 1-2 s before Tinky leaves AFK; the lower steps speak its hint.
         /// </summary>
         static TinkyDifficultyLevel Difficulty(Transform parent, string name, int step)
         {
             var d = Obj(name, parent, typeof(TinkyDifficultyLevel)).GetComponent<TinkyDifficultyLevel>();
-            d._spawnCues = new TinkyDifficultyLevel.AppearCue[0];
+            d._spawnCues = new[]
+            {
+                new TinkyDifficultyLevel.AppearCue { hintDialogues = new[] { Dlg("DLG_TINKY_NEAR") }, hintProbabilities = new[] { 1f }, hintTimeMin = 1f, hintTimeMax = 2f },
+            };
+            d._enableSpawnHintDialogue = step < 2;
+            d._stalkerModeEnabled = step >= 2;
+            d._stalkerPrespawnCounter = new Vector2Int(2, 5);
             d._maxTiredTime = new FloatRange(5f, 10f);
             d._escapeDistance = 25f;
             d._tiredEscapeAFKTime = new FloatRange(30f, 60f);

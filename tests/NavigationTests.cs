@@ -88,6 +88,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ASpawnCueSpeaksItsHintBeforeTinkyComesAndAHardTinkyComesAsAStalker()
+        {
+            // Day (the first step): the cue 1-2 s before the AFK ends speaks its hint.
+            string day = Run(new[] { "tinky_afk 6 -1" }.Concat(Snapshots(11, 30)).Append("#wait 100").ToArray());
+            Assert.Matches("'DialogueText': \"He i[^\n]*\n(.|\n)*Tinky Next State AFK->BeginEncounter", day);
+
+            // Hard: within five AFK exits one spawn is a stalker's, which closes in and stands still.
+            string data = GameProcess.NewDataFolder();
+            System.IO.File.WriteAllText(System.IO.Path.Combine(data, "save.json"),
+                "{\"arcade\":{\"custardCount\":3,\"tinkyDifficulty\":2,\"poDifficulty\":0,\"laaLaaDifficulty\":0,\"timeOfDay\":0}}");
+            string hard = GameProcess.Run(data, new[] { "cheats 1", "load_level ArcadeDay", "#wait 100" }
+                .Concat(Enumerable.Repeat(new[] { "tinky_afk 1 -1", "#wait 80" }, 5).SelectMany(l => l)).Concat(new[] { "#wait 60" }).ToArray());
+            Assert.Contains("Tinky Next State AFK->Stalker", hard);
+            Assert.Contains("new schedule: Stalker Movement", hard);
+        }
+
+        [Fact]
         public void AfkWithoutItsSecondArgumentIsRefusedAndTinkyStaysAfk()
         {
             string output = Run("tinky_afk 0", "#wait 60", "#ui");
