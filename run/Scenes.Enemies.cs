@@ -4,6 +4,7 @@
 using System;
 using FMODUnity;
 using STR;
+using STR.AI;
 using STR.AI2;
 using STR.Sessions;
 using SysaNex;
@@ -132,10 +133,31 @@ namespace Run
             capsule.radius = 0.5f;
             capsule.height = 2.2f;
             capsule.center = new Vector3(0f, 1.1f, 0f);
-            go.GetComponent<Animator>().runtimeAnimatorController = Controller(("SetupTrap", "SetupEnd"), ("SetupEnd", "Movement"),
+            var controller = Controller(("SetupTrap", "SetupEnd"), ("SetupEnd", "Movement"),
                 ("CaughtLeft", null), ("CaughtRight", null), ("EndLeft", "Movement"), ("EndRight", "Movement"),
                 ("AttackRunning", "Movement"), ("AttackStationary", "Movement"), ("AttackBehindLeft", "Movement"), ("AttackBehindRight", "Movement"),
                 ("TeleportBack", "Movement"), ("TeleportForward", "Movement"));
+            go.GetComponent<Animator>().runtimeAnimatorController = controller;
+            // Each swing opens the axe's window, as the campaign Tinky's does, and its clip brings the axe out meanwhile.
+            foreach (var state in controller.states)
+            {
+                if (state.name.StartsWith("Attack"))
+                {
+                    state.behaviours.Add(Swing(0.2f, 0.6f));
+                    state.activePath = "AxeHead";
+                    state.activeFrom = 0.2f;
+                    state.activeTo = 0.6f;
+                }
+            }
+            var axe = Obj("AxeHead", go.transform, typeof(BoxCollider), typeof(TriggerEventSender));
+            axe.transform.localPosition = new Vector3(0f, 1f, 1.2f);
+            axe.GetComponent<BoxCollider>().isTrigger = true;
+            axe.GetComponent<BoxCollider>().size = new Vector3(1.5f, 2f, 2.4f);
+            axe.SetActive(false);
+            Set(go.AddComponent<TinkyAttacksController>(), "m_AvailableAttacks", new[]
+            {
+                new AttackDescription { Name = "Swing", Trigger = axe.GetComponent<TriggerEventSender>(), AttackSounds = EventReference.Find("event:/Tinky/Attack"), AttackDirectionTransform = go.transform },
+            });
             var steps = go.AddComponent<FootstepSystem>();
             steps.m_DistanceBetweenSteps = 2f;
             steps.m_LayerMask = -1;

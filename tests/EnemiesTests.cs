@@ -32,17 +32,18 @@ namespace Tests
         const string Screamer = "Panel 'ScreamerVideo' alpha=1";
 
         [Fact]
-        public void SessionTinkySetsATrapBreaksOutOfOneHearsTheWalkerChasesAndAttacks()
+        public void SessionTinkySetsATrapBreaksOutOfOneHearsTheWalkerChasesAndAxesHimToDeath()
         {
             // Tinky sets its one trap, walks into it and breaks free; the player walks up to 8 m and steps sideways:
-            // the footsteps are heard or Tinky, walking back that way, sees the player: it chases and swings.
-            string output = Level("MainlandNightCollect", "#wait 640", "#key W 780", "#key D 200", "#wait 900")[0];
+            // the footsteps are heard or Tinky, walking back that way, sees the player: it chases and swings until he dies.
+            string output = Level("MainlandNightCollect", "#wait 640", "#key W 780", "#key D 200", "#wait 900", "#ui")[0];
             int setup = At(output, "Completed action 'SetupTrap'");
             int free = At(output, "Completed action 'BreakFreeEnd'");
             int chase = At(output, "Completed action 'ChasePlayer'");
             Assert.True(At(output, "Completed action 'BreakFreeOfTrap'") < free);
             Assert.True(setup < chase && free < chase && chase < At(output, "Completed action 'DoAttack'"));
             Assert.Equal(1, Count(output, "Completed action 'SetupTrap'"));
+            Assert.Contains(Dead, output);
 
             // In Versus GameManager switches the session Tinky off: it never sets a trap.
             Assert.DoesNotContain("'SetupTrap'", Level("MainlandVersus", "#wait 600")[0]);

@@ -57,6 +57,9 @@ namespace UnityEngine.AI
 
         public bool SetDestination(Vector3 target)
         {
+            // A target that is no point (NaN or infinite) lies on no NavMesh: refused, the path kept, as in Unity.
+            if (!float.IsFinite(target.x + target.y + target.z))
+                return false;
             m_Destination = target;
             m_HasPath = true;
             return true;

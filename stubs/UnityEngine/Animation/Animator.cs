@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Animator (Unity engine): Play/CrossFade set the state of a layer, normalizedTime advances
 // with time (scaled by speed), cross-fades last their duration, parameters are stored, StateMachineBehaviours of
-// the declared states get enter/update/exit, their declared transitions (exit time, a bool) are taken. No pose is
-// evaluated: no root motion, bones or IK.
+// the declared states get enter/update/exit, their declared transitions (exit time, a bool) are taken, a declared
+// child's activity follows its state's time. No pose is evaluated: no root motion, bones or IK.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -305,6 +305,7 @@ namespace UnityEngine
 
         void Leave(Layer l, StateRun run)
         {
+            Show(run, true);
             if (run != null && run.entered && run.decl != null && run.decl.behaviours.Count > 0)
                 l.exited.Add(run);
         }
@@ -470,8 +471,19 @@ namespace UnityEngine
                         l.next = null;
                     }
                 }
+                Show(l.current, false);
+                Show(l.next, false);
                 RunBehaviours(i, l);
             }
+        }
+
+        void Show(StateRun run, bool left)
+        {
+            Transform child = run?.decl?.activePath != null ? transform.Find(run.decl.activePath) : null;
+            if (child == null)
+                return;
+            float t = run.time / run.length;
+            child.gameObject.SetActive(!left && t >= run.decl.activeFrom && t < run.decl.activeTo);
         }
 
         void RunBehaviours(int index, Layer l)

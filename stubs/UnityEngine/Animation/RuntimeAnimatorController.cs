@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.RuntimeAnimatorController and StateMachineBehaviour (Unity engine). There are no controller
 // assets, so the controller carries a stand-in-only list of layers and states (name, length, loop, tag, exit state, bool
-// transitions, behaviours) that run/ may fill; states not declared are 1 s long, not looping and untagged.
+// transitions, behaviours, a child's activity) that run/ may fill; states not declared are 1 s long, not looping and untagged.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Animations;
@@ -22,6 +22,10 @@ namespace UnityEngine
             public string exitTo;
             public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
             public List<Transition> transitions = new List<Transition>();
+            // Stand-in only: a child (a path from the animator) that the state shows between two normalized times and
+            // hides otherwise and once left, as a clip's GameObject.m_IsActive curve does.
+            public string activePath;
+            public float activeFrom, activeTo;
         }
 
         // Stand-in only: a transition to another state of the layer, taken when the bool parameter has the value.
