@@ -383,7 +383,7 @@ namespace Run
             quest._startCutscene = MakeCutscene("OrbStartCutscene", 1, false);
             quest._musicRef = EventReference.Find("event:/Music/Nightmare");
             quest._finalScreamerSoundRef = EventReference.Find("event:/Nightmare/FinalScreamer");
-            // Ahead (+z): the first orb at 3 m, then two at 6 m, then the final orb at 9 m.
+            // Ahead (+z): the first orb at 3 m, then two at 6 m (the shadow, 20 m behind, chases meanwhile), then the final orb at 9 m.
             var first = MakeOrb("Orb1", new Vector3(0f, 1f, 3f), MagicOrb.OrbType.Normal);
             var second = MakeOrb("Orb2", new Vector3(-0.3f, 1f, 6f), MagicOrb.OrbType.Normal);
             var third = MakeOrb("Orb3", new Vector3(0.3f, 1f, 6f), MagicOrb.OrbType.Normal);
@@ -395,7 +395,7 @@ namespace Run
             quest._moments = new[]
             {
                 new CollectMinigameQuest.OrbMoment { flags = flags, orbs = new[] { first } },
-                new CollectMinigameQuest.OrbMoment { flags = flags, orbs = new[] { second, third }, datamoshTime = 0.5f },
+                new CollectMinigameQuest.OrbMoment { flags = flags, orbs = new[] { second, third }, datamoshTime = 0.5f, enableShadow = true },
                 new CollectMinigameQuest.OrbMoment { flags = flags, orbs = new[] { final }, enableShadow = false },
             };
         }

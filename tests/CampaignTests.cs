@@ -185,6 +185,17 @@ namespace Tests
         }
 
         [Fact]
+        public void TheSecondMomentsShadowCatchesThePlayerAndRestartsFromItsCheckpoint()
+        {
+            // The first orb taken, the player walks back towards the shadow, which starts 20 m behind; the orbs would
+            // fade only later.
+            string output = GameProcess.Run(GameProcess.NewDataFolder(), Level("MinigameCollect", "#wait 60", "#key W 80", "#key S 200",
+                "#wait 20", "#ui"));
+            Assert.Single(Regex.Matches(output, "Player died!"));
+            Assert.Contains("Panel 'ScreamerVideo' alpha=1", Screens(output)[0]);
+        }
+
+        [Fact]
         public void VersusRestartsWhenTheAiTakesEveryCustardAndItsDeathLoadsTheEpilogue()
         {
             string data = GameProcess.NewDataFolder();
