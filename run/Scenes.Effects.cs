@@ -72,7 +72,7 @@ namespace Run
             screamers.m_VersusVideos = One("Versus");
             screamers.m_FreddyFazzbearVideos = One("ShadowtubbyDeath");
             screamers.m_SuperSecretEndingVideo = One("SuperSecretEnding");
-            screamers.m_Never = new VideoClip[0];
+            screamers.m_Never = One("Never");
         }
 
         /// <summary>

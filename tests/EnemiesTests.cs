@@ -170,17 +170,19 @@ namespace Tests
             s = Level("MainlandNight", walk.Concat(new[] { "#wait 30", "#key E", "give Bunny", "#wait 400", Mark, "#ui" }).ToArray());
             Assert.DoesNotContain("DialogueText", s[1]);
 
-            // Phil stands back-right in MainlandDusk only after "087" on the hideout's PC.
-            string[] phil = { "load_level MainlandDusk", "#wait 300", "#mouse 675 0", "#wait 30", Mark, "#ui", "#key E", "#wait 60", Mark, "#ui",
-                "#wait 200", Mark, "#ui", "#wait 300", Mark, "#ui" };
+            // Phil stands back-right in MainlandDusk only after "087" on the hideout's PC; between his lines his screamer plays.
+            // Tinky is switched off there, so that no spawn hint talks over him.
+            string[] phil = { "load_level MainlandDusk", "#wait 300", "tinky_set_active 0", "#mouse 675 0", "#wait 30", Mark, "#ui", "#key E", "#wait 60",
+                Mark, "#ui", "#wait 150", Mark, "#ui", "#wait 150", Mark, "#ui", "#wait 300", Mark, "#ui" };
             s = Level("HideoutDusk", new[] { "#wait 100", "#mouse 675 0", "#wait 30", "#key E", "#wait 60", "#click Key0", "#click Key8", "#click Key7", "#click KeyEnter" }
-                .Concat(phil).Concat(phil.Take(6)).ToArray());
+                .Concat(phil).Concat(phil.Take(7)).ToArray());
             Assert.Contains("'InteractionText': \"[E] Phil\"", s[1]);
             Assert.Contains("'DialogueText': \"I have", s[2]);
-            Assert.Contains("'DialogueText': \"Never come back.\"", s[3]);
+            Assert.Contains(Screamer, s[3]);
+            Assert.Contains("'DialogueText': \"Never come back.\"", s[4]);
             Assert.Contains("Tinky AFK +ADD: 20", s[1] + s[2]);
-            Assert.DoesNotContain("Phil", s[4]);
             Assert.DoesNotContain("Phil", s[5]);
+            Assert.DoesNotContain("Phil", s[6]);
         }
     }
 }
