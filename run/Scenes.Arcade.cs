@@ -210,7 +210,7 @@ namespace Run
             foreach (var (field, value) in new (string, object)[]
             {
                 ("_po", po), ("_bunnyAnimator", bunny.GetComponent<Animator>()), ("_lalaAnimator", body.GetComponent<Animator>()),
-                ("_bunnyPrefab", Obj("LaaLaaBunnyGift", go.transform)), ("_bunnySpawnpoint", bunny.transform),
+                ("_bunnyPrefab", Prefab("Run/SpawnedBunny")), ("_bunnySpawnpoint", bunny.transform),
                 ("_twitchingDampTime", 0.5f), ("_twitchingLayer", "Twitching"), ("_giveAnimationDuration", 1f),
                 ("_lalaGiveState", new HashedString("Give")), ("_bunnyGiveState", new HashedString("Give")),
                 ("m_Renderer", body.AddComponent<MeshRenderer>()), ("m_Body", body.transform), ("m_Head", head.transform),

@@ -32,7 +32,6 @@ namespace Run
             AddScene("MainlandDusk", BuildPhil);
             AddScene("StorageBasementDusk", BuildBasementEnemies);
             AddScene("MinigameCollect", () => BuildShadow(new Vector3(0f, 0f, -20f)));
-            AddPrefab("Run/LaaLaaBunny", () => Obj("LaaLaaBunny", null));
         }
 
         static RuntimeAnimatorController Controller(params (string state, string exitTo)[] states)
@@ -330,7 +329,7 @@ namespace Run
             Set(laalaa, "_po", po);
             Set(laalaa, "_bunnyAnimator", bunny.GetComponent<Animator>());
             Set(laalaa, "_lalaAnimator", animator);
-            Set(laalaa, "_bunnyPrefab", Prefab("Run/LaaLaaBunny"));
+            Set(laalaa, "_bunnyPrefab", Prefab("Run/SpawnedBunny"));
             Set(laalaa, "_bunnySpawnpoint", head);
             Set(laalaa, "_twitchingDampTime", 0.5f);
             Set(laalaa, "_twitchingLayer", "Twitching");

@@ -60,7 +60,7 @@ namespace Tests
         }
 
         [Fact]
-        public void DipsyTakesThreeBunniesLaaLaaStrikesForHerCustardAndThanksForABunny()
+        public void DipsyTakesThreeBunniesLaaLaaStrikesForHerCustardAndThanksForABunnyWithOne()
         {
             // Dipsy: the first bunny plays the screamer, holds Tinky AFK and heals 50 (100 - 60 + 50 - 80 lives);
             // the second and third replay every held bunny, the fourth is taken for nothing.
@@ -81,12 +81,15 @@ namespace Tests
             Assert.Contains(Dead, s[3]);
             Assert.Contains("Hint: stay out of their sight.", s[3]);
 
-            // Given a bunny she thanks with a screamer and heals 10 (50 + 10 - 59 lives, - 2 dies).
+            // Given a bunny she thanks with a screamer, heals 10 (50 + 10 - 59 lives, - 2 dies) and leaves a bunny, which
+            // E takes.
             s = Level("MainlandNightCollect", "#key W 500", "dam 50", "give Bunny", "#wait 60", "#key E", "#wait 80", Mark, "#ui", "#wait 200",
-                "dam 59", "#wait 30", Mark, "#ui", "dam 2", "#wait 30", Mark, "#ui");
+                Mark, "#ui", "#key E 70", "#wait 10", Mark, "#ui", "dam 59", "#wait 30", Mark, "#ui", "dam 2", "#wait 30", Mark, "#ui");
             Assert.Contains(Screamer, s[1]);
-            Assert.DoesNotContain(Dead, s[2]);
-            Assert.Contains(Dead, s[3]);
+            Assert.Contains("'InteractionText': \"[E] Bunny\"", s[2]);
+            Assert.DoesNotContain("Bunny", s[3]);
+            Assert.DoesNotContain(Dead, s[4]);
+            Assert.Contains(Dead, s[5]);
         }
 
         [Fact]
