@@ -50,6 +50,7 @@ namespace Run
             var unlock = main.gameObject.AddComponent<ArcadeAndExtrasButtons>();
             unlock._arcade = arcadeButton;
             unlock._extras = extrasButton;
+            Button(main, "Teaser", "Teaser").onClick.AddListener(menu.Teaser);
             LabelButton<Button>(main, "Exit", "UI_EXIT").onClick.AddListener(menu.Exit);
 
             var chapters = Panel(root, "Chapters");

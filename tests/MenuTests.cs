@@ -143,5 +143,14 @@ namespace Tests
             Assert.DoesNotContain("Canvas 'MenuCanvas'", output);
             Assert.DoesNotContain("> cheats 1", output);
         }
+
+        [Fact]
+        public void TeaserLoadsItsScenes()
+        {
+            string output = StartMenu(null, "#click Teaser", "#wait 5", "#ui");
+
+            Assert.Contains("active scene: NightLighting", output);
+            Assert.DoesNotContain("Canvas 'MenuCanvas'", output.Substring(output.IndexOf("active scene: NightLighting")));
+        }
     }
 }
