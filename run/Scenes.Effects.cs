@@ -1,5 +1,5 @@
-// The effects' part: the dialogue and subtitle HUD, the screamer manager, the audio system and the datamosh in
-// every level, and in HideoutDay the pieces a user reaches them by (DialogueTest keys, triggers, music, a zone).
+// The effects' part: the dialogue and subtitle HUD, the audio system in the menu and every level, the screamer manager
+// and the datamosh in every level, and in HideoutDay the pieces a user reaches them by (DialogueTest keys, triggers, music, a zone).
 using System;
 using FMODUnity;
 using TMPro;
@@ -17,10 +17,13 @@ namespace Run
             AddPrefabPart("Run/MainCamera", BuildDatamosh);
             foreach (GameLevel level in Enum.GetValues(typeof(GameLevel)))
             {
+                AddScene(level.ToString(), BuildAudioSystem);
                 if (level != GameLevel.Menu)
                     AddScene(level.ToString(), BuildLevelEffects);
             }
             AddScene("HideoutDay", BuildEffectsTestGround);
+            // The menu's audio system shows that it runs on the text it looks for.
+            AddScene("Menu", () => Text(UI("AudioDebug", null, typeof(Canvas)).transform, "DEBUG_TEXT", ""));
         }
 
         static void BuildDatamosh(GameObject cam)
@@ -49,14 +52,17 @@ namespace Run
 
         static VideoClip Clip(string name, double length) => new VideoClip { name = name, length = length };
 
-        static void BuildLevelEffects()
+        static void BuildAudioSystem()
         {
             var audio = Obj("AudioSystem", null).AddComponent<AudioSystem>();
             audio.m_SoundBus = "bus:/SFX";
             audio.m_MusicBus = "bus:/Music";
             audio._environmentBus = "bus:/Environment";
             audio.m_PauseBuses = new[] { "bus:/SFX", "bus:/Environment" };
+        }
 
+        static void BuildLevelEffects()
+        {
             var screamers = Obj("ScreamerManager", null).AddComponent<ScreamerManager>();
             screamers.m_BlackScreen = Clip("Black", 1);
             VideoClip[] One(string name) => new[] { Clip(name, 2) };

@@ -90,5 +90,13 @@ namespace Tests
             Assert.Contains("Danger:", last);
             Assert.True(output.IndexOf("MUSIC TRACK CombatMusic") > output.IndexOf("Enable datamosh"));
         }
+
+        [Fact]
+        public void TheMenuRunsItsAudioSystem()
+        {
+            string output = GameProcess.Run(GameProcess.DataFolder("{}"), "#wait 70", "#ui");
+
+            Assert.Contains("'DEBUG_TEXT': \"Audio zone variables:\\nMusicTrack", output);
+        }
     }
 }
