@@ -294,6 +294,18 @@ namespace Run
             gui._initialHours = 3;
             gui._rewindTime = 2f;
             Button(camera.transform, "Menu", "Menu").onClick.AddListener(gui.LoadMenu);
+
+            // The clock's signals on the timeline: it jumps 2:30 forward, stops, then rewinds to zero.
+            timeline.CreateMarkerTrack();
+            var receiver = epilogue.AddComponent<UnityEngine.Timeline.SignalReceiver>();
+            foreach (var (time, reaction) in new (double, UnityEngine.Events.UnityAction)[] { (2, () => gui.AddCameraTime("2_30")), (4, gui.STOP_THE_COUNT), (6, gui.BeginRewind) })
+            {
+                var signal = timeline.markerTrack.CreateMarker<UnityEngine.Timeline.SignalEmitter>(time);
+                signal.asset = ScriptableObject.CreateInstance<UnityEngine.Timeline.SignalAsset>();
+                var evt = new UnityEngine.Events.UnityEvent();
+                evt.AddListener(reaction);
+                receiver.AddReaction(signal.asset, evt);
+            }
         }
     }
 }

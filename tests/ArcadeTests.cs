@@ -113,5 +113,16 @@ namespace Tests
             Assert.Contains("\"unlockExtras\":true", Save(data));
             Assert.Contains("active scene: Menu", screens[2]);
         }
+
+        [Fact]
+        public void EpilogueCameraClockJumpsForwardStopsAndRewindsOnItsTimelineSignals()
+        {
+            string output = Start(out _, "{}", "cheats 1", "load_level Epilogue", "#wait 800", "#ui", "#wait 60", "#ui", "#wait 200", "#ui");
+
+            var marks = Regex.Matches(output, "'TimeMark': \"([^\"]*)\"");
+            Assert.StartsWith("03:02:3", marks[0].Groups[1].Value);
+            Assert.Equal(marks[0].Groups[1].Value, marks[1].Groups[1].Value);
+            Assert.Equal("00:00:00", marks[2].Groups[1].Value);
+        }
     }
 }

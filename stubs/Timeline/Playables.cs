@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Playables (Unity engine): PlayableDirector advances its time while playing and raises
-// played/paused/stopped (stopped at the end when its wrap mode is None, the default here).
+// Stand-in for UnityEngine.Playables (Unity engine): PlayableDirector advances its time while playing, sends the
+// timeline's signals it passes, and raises played/paused/stopped (stopped at the end when its wrap mode is None, the default here).
 using System;
 using System.Collections.Generic;
 
@@ -170,7 +170,9 @@ namespace UnityEngine.Playables
         {
             if (m_State != PlayState.Playing || timeUpdateMode == DirectorUpdateMode.Manual)
                 return;
+            double from = m_Time;
             m_Time += timeUpdateMode == DirectorUpdateMode.GameTime ? deltaTime : unscaledDeltaTime;
+            (m_Asset as Timeline.TimelineAsset)?.SendSignals(gameObject, from, m_Time);
             double d = duration;
             if (m_Time < d)
                 return;

@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine.Timeline (Unity engine): a TimelineAsset is a list of tracks (named outputs) and clips
-// whose end gives the duration (or a fixed duration); plain data for the PlayableDirector stand-in.
+// whose end gives the duration (or a fixed duration); plain data for the PlayableDirector stand-in. Signals on the
+// timeline's marker track reach the SignalReceivers on the director's GameObject as its time passes them.
 using System;
 using System.Collections.Generic;
+using UnityEngine.Events;
 using UnityEngine.Playables;
 
 namespace UnityEngine.Timeline
@@ -40,6 +42,16 @@ namespace UnityEngine.Timeline
             return c;
         }
 
+        internal readonly List<SignalEmitter> m_Markers = new List<SignalEmitter>();
+
+        public T CreateMarker<T>(double time) where T : SignalEmitter, new()
+        {
+            var m = ScriptableObject.CreateInstance<T>();
+            m.time = time;
+            m_Markers.Add(m);
+            return m;
+        }
+
         public override double duration { get { return end; } }
 
         public override IEnumerable<PlayableBinding> outputs
@@ -53,8 +65,31 @@ namespace UnityEngine.Timeline
         public AnimationTrack() { outputType = typeof(Animator); }
     }
 
+    public class MarkerTrack : TrackAsset
+    {
+    }
+
     public class SignalAsset : ScriptableObject
     {
+    }
+
+    public class SignalEmitter : ScriptableObject
+    {
+        public double time { get; set; }
+        public SignalAsset asset { get; set; }
+    }
+
+    public class SignalReceiver : MonoBehaviour
+    {
+        readonly Dictionary<SignalAsset, UnityEvent> m_Reactions = new Dictionary<SignalAsset, UnityEvent>();
+
+        public void AddReaction(SignalAsset asset, UnityEvent reaction) { m_Reactions[asset] = reaction; }
+
+        internal void Receive(SignalAsset asset)
+        {
+            if (m_Reactions.TryGetValue(asset, out UnityEvent reaction))
+                reaction.Invoke();
+        }
     }
 
     public class TimelineAsset : PlayableAsset
@@ -68,6 +103,28 @@ namespace UnityEngine.Timeline
         public DurationMode durationMode;
         public double fixedDuration;
         public List<TrackAsset> tracks = new List<TrackAsset>();
+        public MarkerTrack markerTrack { get; private set; }
+
+        public void CreateMarkerTrack()
+        {
+            if (markerTrack == null)
+                markerTrack = ScriptableObject.CreateInstance<MarkerTrack>();
+        }
+
+        // The signals from one time (included) to the next.
+        internal void SendSignals(GameObject receiver, double from, double to)
+        {
+            if (markerTrack == null)
+                return;
+            foreach (SignalEmitter signal in markerTrack.m_Markers)
+            {
+                if (signal.time >= from && signal.time < to)
+                {
+                    foreach (SignalReceiver r in receiver.GetComponents<SignalReceiver>())
+                        r.Receive(signal.asset);
+                }
+            }
+        }
 
         public override double duration
         {
