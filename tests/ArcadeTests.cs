@@ -102,6 +102,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ACheatCommandVoidsTheRun()
+        {
+            string output = Start(out _, "{\"unlockExtras\":true,\"arcade\":{\"custardCount\":3}}",
+                "#click Arcade", "#click Begin", "#wait 200", "cheats 1", "heal 10", "win", "#wait 880", "#ui", "#wait 100", "#ui");
+
+            string[] screens = After(output, "win").Split("Canvas 'MenuCanvas'");
+            Assert.Contains("'ScoreEventLabel': \"Cheats\"\n  Text 'ScoreEventValue': \"-600\"", screens[1]);
+            Assert.Contains("'ScoreValue': \"0\"", screens[2]);
+        }
+
+        [Fact]
         public void EpilogueRollsTheCreditsThenUnlocksExtrasAndItsMenuButtonReturns()
         {
             string output = Start(out string data, "{}", "cheats 1", "load_level Epilogue", "#wait 240", "#ui", "#wait 360", "#ui",

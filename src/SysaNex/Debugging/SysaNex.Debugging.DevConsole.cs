@@ -99,6 +99,8 @@ namespace SysaNex.Debugging
 				return ARGUMENTS_INVALID_TEXT;
 			}
 
+			if (value.isCheat)
+				GameAnalytics.RecordEvent(GameAnalyticEvent.Cheat);
 			try
 			{
 				// DynamicInvoke needs the arguments in exact parameter types; a float parameter
