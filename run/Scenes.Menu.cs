@@ -1,5 +1,5 @@
-// The Menu scene (a carousel of the main, chapter select, options, extras and arcade panels) and the
-// pause panel of the player's HUD, with the fields the menu scripts read.
+// The Menu scene (a carousel of the main, chapter select, options, extras and arcade panels), the
+// pause panel of the player's HUD and the session levels' own one, with the fields the menu scripts read.
 using System;
 using System.Collections.Generic;
 using FMODUnity;
@@ -19,6 +19,9 @@ namespace Run
             AddScene("Menu", BuildMenu);
             AddPrefab("Run/ExtraButton", () => LabelButton<Button>(null, "ExtraButton", null, "???").gameObject);
             AddPrefabPart("Run/PlayerGUI", BuildPausePanel);
+            // The levels with a session set-up (GameSessionInitializer, in the enemies' part).
+            AddScene("MainlandNightCollect", BuildSessionMenu);
+            AddScene("MainlandVersus", BuildSessionMenu);
         }
 
         static void BuildMenu()
@@ -202,6 +205,24 @@ namespace Run
             var playerGui = gui.GetComponent<PlayerGUI>();
             if (playerGui)
                 playerGui.pauseGui = pause;
+        }
+
+        /// <summary>
+        /// A session level's own pause panel: Restart (with the session's settings) and Resume. Their Menu stays
+        /// disabled, since its OnEnable unpauses the game and its Update blocks the pause.
+        /// </summary>
+        static void BuildSessionMenu()
+        {
+            var root = UI("SessionMenu", null, typeof(Canvas));
+            root.GetComponent<Canvas>().sortingOrder = 100;
+            var menu = root.AddComponent<Menu>();
+            menu.enabled = false;
+            var pause = root.AddComponent<Pause>();
+            pause._pauseAmbient = EventReference.Find("event:/UI/Pause Ambient");
+            pause.PausePanel = UI("SessionPanel", root.transform);
+            Button(pause.PausePanel.transform, "SessionRestart", "Restart").onClick.AddListener(menu.Restart);
+            LabelButton<Button>(pause.PausePanel.transform, "SessionResume", "UI_RESUME").onClick.AddListener(menu.Resume);
+            pause.PausePanel.SetActive(false);
         }
 
         // ---- menu helpers ----

@@ -114,6 +114,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ASessionLevelsPauseMenuResumesAndRestartsTheLevel()
+        {
+            string output = StartMenu(null, "cheats 1", "load_level MainlandVersus", "#wait 150", "#key Escape", "#ui",
+                "#click SessionResume", "#key Escape", "#click SessionRestart", "#wait 200", "#ui");
+
+            Assert.Contains("Canvas 'SessionMenu'\n  Button 'SessionRestart' \"Restart\"\n  Button 'SessionResume' \"Resume\"", output);
+            Assert.DoesNotContain("nothing to click", output);
+            Assert.Equal(2, Regex.Matches(output, Regex.Escape("Begin loading scenes (Assets/Scenes/MainlandVersus.unity)")).Count);
+            Assert.DoesNotContain("PauseContinue", output.Substring(output.LastIndexOf("active scene: MainlandVersus")));
+        }
+
+        [Fact]
         public void AnUnknownLanguageInSettingsFallsBackToTheDefaultLanguage()
         {
             string output = StartMenu(out string data, null, "{\"language\":\"xx\"}", "#ui", "#click Options", "#click LanguageNext", "#click OptionsBack");
