@@ -102,6 +102,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ACheatCommandVoidsTheRun()
+        {
+            string output = Start(out _, "{\"unlockExtras\":true,\"arcade\":{\"custardCount\":3}}",
+                "#click Arcade", "#click Begin", "#wait 200", "cheats 1", "heal 10", "win", "#wait 880", "#ui", "#wait 100", "#ui");
+
+            string[] screens = After(output, "win").Split("Canvas 'MenuCanvas'");
+            Assert.Contains("'ScoreEventLabel': \"Cheats\"\n  Text 'ScoreEventValue': \"-600\"", screens[1]);
+            Assert.Contains("'ScoreValue': \"0\"", screens[2]);
+        }
+
+        [Fact]
         public void EpilogueRollsTheCreditsThenUnlocksExtrasAndItsMenuButtonReturns()
         {
             string output = Start(out string data, "{}", "cheats 1", "load_level Epilogue", "#wait 240", "#ui", "#wait 360", "#ui",
@@ -112,6 +123,17 @@ namespace Tests
             Assert.Contains("Button 'Menu' \"Menu\"", screens[2]);
             Assert.Contains("\"unlockExtras\":true", Save(data));
             Assert.Contains("active scene: Menu", screens[2]);
+        }
+
+        [Fact]
+        public void EpilogueCameraClockJumpsForwardStopsAndRewindsOnItsTimelineSignals()
+        {
+            string output = Start(out _, "{}", "cheats 1", "load_level Epilogue", "#wait 800", "#ui", "#wait 60", "#ui", "#wait 200", "#ui");
+
+            var marks = Regex.Matches(output, "'TimeMark': \"([^\"]*)\"");
+            Assert.StartsWith("03:02:3", marks[0].Groups[1].Value);
+            Assert.Equal(marks[0].Groups[1].Value, marks[1].Groups[1].Value);
+            Assert.Equal("00:00:00", marks[2].Groups[1].Value);
         }
     }
 }
