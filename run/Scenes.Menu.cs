@@ -208,8 +208,9 @@ namespace Run
         }
 
         /// <summary>
-        /// A session level's own pause panel: Restart (with the session's settings) and Resume. Their Menu stays
-        /// disabled, since its OnEnable unpauses the game and its Update blocks the pause.
+        /// A session level's own pause panel: Restart (with the session's settings; it leaves the pause first, which
+        /// GameTime holds over the time scale that Restart resets) and Resume. Their Menu stays disabled, since its
+        /// OnEnable unpauses the game and its Update blocks the pause.
         /// </summary>
         static void BuildSessionMenu()
         {
@@ -220,7 +221,9 @@ namespace Run
             var pause = root.AddComponent<Pause>();
             pause._pauseAmbient = EventReference.Find("event:/UI/Pause Ambient");
             pause.PausePanel = UI("SessionPanel", root.transform);
-            Button(pause.PausePanel.transform, "SessionRestart", "Restart").onClick.AddListener(menu.Restart);
+            var restart = Button(pause.PausePanel.transform, "SessionRestart", "Restart");
+            restart.onClick.AddListener(menu.Resume);
+            restart.onClick.AddListener(menu.Restart);
             LabelButton<Button>(pause.PausePanel.transform, "SessionResume", "UI_RESUME").onClick.AddListener(menu.Resume);
             pause.PausePanel.SetActive(false);
         }

@@ -40,7 +40,7 @@ public class Menu : MonoBehaviour
     {
         // The restart reuses the settings of the current session and reloads the same scenes that
         // are open now.
-        Resume();
+        Time.timeScale = 1;
         GameSessionSettings settings = GameSession.Instance.CurrentSettings;
         GameSession.Instance.StartSession(settings);
         GameSceneManager.LoadScenesWithFade(GameSceneManager.GetOpenedScenes(), SceneLoadFlags.None).Forget();
