@@ -137,6 +137,7 @@ public class Inventory : MonoBehaviour
                     // queued is ignored.
                     if (slotNext != InventorySlot.Diary && slotCurrent != InventorySlot.Diary)
                     {
+                        slotLast = slotCurrent;
                         SelectItem(InventorySlot.Diary);
                     }
                 }

@@ -53,6 +53,13 @@ namespace Tests
         }
 
         [Fact]
+        public void ReleasingTheDiaryGivesBackTheItemHeldBefore()
+        {
+            string[] s = Play(true, "HideoutDay", "#key F", "#wait 60", "#key Tab 60", "#wait 90", Look);
+            Assert.Contains("'Inventory': \"Flashlight; Flashlight; Normal\"", s[0]);
+        }
+
+        [Fact]
         public void TheAxeBreaksABarricadeInTwoSwings()
         {
             string[] s = Play(false, "MainlandVersus", "#mouse 900 0", "#key 2", "#wait 60", "#key LeftButton 60", "#wait 60", Look, "#key LeftButton 60", "#wait 60", Look);
