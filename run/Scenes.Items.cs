@@ -271,7 +271,19 @@ namespace Run
             var pc = canvas.AddComponent<PCOverlay>();
             pc.m_LetterContent = Text(canvas.transform, "LetterContent", "");
             pc.m_ChatContent = Text(canvas.transform, "ChatContent", "");
-            pc.m_ChatElement = Words("");
+            pc.m_ChatElement = Localization.FindElement("CHAT_LOG");
+            pc.m_DuskReadMail = Localization.FindElement("DLG_DUSK_MAIL");
+            string[] titles = { "Shift schedule", "Power cuts", "Missing guards", "The drawer" };
+            string[] contents = { "Day shift starts at six.", "The generator failed again.", "Nobody has seen the guards.", "The basement key is in the drawer." };
+            for (int i = 0; i < titles.Length; i++)
+            {
+                int letter = i;
+                var button = Button(canvas.transform, "Letter" + i, "");
+                button.onClick.AddListener(() => pc.ChangeLetterContent(letter));
+                button.onClick.AddListener(pc.SetReadMail);
+                pc.m_Letters.Add(new MailLetter { Author = "White", ButtonReference = button, TitleTMP = button.GetComponentInChildren<TMP_Text>(),
+                    AuthorTMP = Text(button.transform, "Author", ""), TitleElement = Words(titles[i]), ContentElement = Words(contents[i]) });
+            }
             pc.m_InputText = Text(canvas.transform, "KeypadInput", "");
             pc.m_CorrectCode = "451";
             pc.m_DossierCode = 666;

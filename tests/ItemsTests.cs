@@ -121,6 +121,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ThePCShowsTheChatAndThreeLettersOnDayAndReadMailPlaysItsDialogueOnCloseInDusk()
+        {
+            string[] pc = { "#mouse 675 0", "#wait 30", "#key E", "#wait 60" };
+            string[] s = Play(false, "HideoutDay", pc.Concat(new[] { "#click Letter1", Look }).ToArray());
+            Assert.Contains("'ChatContent': \"White - 21:04: Anyone still on site?\\n", s[0]);
+            Assert.Contains("'LetterContent': \"Power cuts\\nWhite\\n\\nThe generator failed again.\"", s[0]);
+            Assert.DoesNotContain("Letter3", s[0]);
+
+            s = Play(false, "HideoutDusk", pc.Concat(new[] { "#click Letter3", "#key E", "#wait 30", Look }).ToArray());
+            Assert.Contains("'DialogueText': \"White's mail", s[0]);
+        }
+
+        [Fact]
         public void RunningLongShowsTheRunHintAndAZoneHintsTheFlashlightUntilItIsTaken()
         {
             string[] s = Play(false, "HideoutDay", "#mouse 225 0", "#wait 30", "#key W+LeftShift 300", "#wait 30", Look, "#wait 200", Look, "#key F", "#wait 300", Look);
