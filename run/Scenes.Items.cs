@@ -1,8 +1,8 @@
 // The items' part: in the player the interaction ray, the objectives, the run hint, the hands' animator states and the
 // items the inventory holds; in the HUD the interaction, inventory, button-press and help prompts; in the hideouts the
 // ladder, the TV with its PC, the corkboard and an item-use hint (the campaign adds the diary, key and manager); in
-// MainlandDay a door, a bunny caught in a trap, Dipsy's corpse with NooNoo; in MainlandVersus the axe and a
-// barricade.
+// MainlandDay a door, a bunny caught in a trap, Dipsy's corpse with NooNoo; in MainlandDusk three traps; in
+// MainlandVersus the axe and a barricade.
 using System;
 using Cinemachine;
 using STR;
@@ -28,6 +28,7 @@ namespace Run
             AddScene("HideoutNight", BuildHideout);
             AddScene("MainlandDay", BuildMainlandItems);
             AddScene("MainlandVersus", BuildVersusItems);
+            AddScene("MainlandDusk", BuildDuskTraps);
         }
 
         static ExcelElement Words(string text) => ExcelElement.Make(text);
@@ -350,6 +351,27 @@ namespace Run
             noonoo._stoppingDampTime = 1f;
             noonoo._stoppingTime = 2f;
             corpse._nooNoo = noonoo;
+        }
+
+        /// <summary>
+        /// MainlandDusk's traps on the ground (look 45 degrees down): ahead-right one to take, ahead-left a pre-placed
+        /// armed one, left a cheap one that breaks when taken.
+        /// </summary>
+        static void BuildDuskTraps()
+        {
+            DuskTrap("Trap", 45f, TrapState.Closed);
+            DuskTrap("ArmedTrap", 315f, TrapState.Armed).NoUseDialogues = new[] { Localization.FindElement("DLG_TRAP_ARMED") };
+            var cheap = DuskTrap("ChineseTrap", 270f, TrapState.Closed);
+            cheap.IsChinese = true;
+            cheap.DialogueOnBreak = Localization.FindElement("DLG_TRAP_BROKEN");
+        }
+
+        static Trap DuskTrap(string name, float yaw, TrapState state)
+        {
+            var trap = Object.Instantiate(Prefab("Run/Trap"), Around(yaw, 1.7f, 0f), Quaternion.identity).GetComponent<Trap>();
+            trap.name = name;
+            trap.state = state;
+            return trap;
         }
 
         static void Door(Vector3 middle)

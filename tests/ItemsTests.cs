@@ -83,6 +83,17 @@ namespace Tests
         }
 
         [Fact]
+        public void DuskHasATrapToTakeAnArmedOneThatRefusesAndACheapOneThatBreaks()
+        {
+            string[] s = Play(true, "MainlandDusk", "#mouse 225 -225", "#wait 30", "#key E", "#wait 60", Look, "#mouse -450 0", "#wait 30", "#key E",
+                "#wait 60", Look, "#mouse -225 0", "#wait 30", "#key E", "#wait 60", Look);
+            Assert.Contains("'Inventory': \"TrapInv; TrapInv; Normal\"", s[0]);
+            Assert.Contains("'DialogueText': \"This one is set", s[1]);
+            Assert.Contains("'DialogueText': \"Cheap junk.", s[2]);
+            Assert.DoesNotContain("Bear trap", s[2]);
+        }
+
+        [Fact]
         public void ABunnyPlacedOnDipsysCorpseEndsItsUse()
         {
             string[] s = Play(false, "MainlandDay", "#mouse -450 -225", "#wait 40", Look, "#mouse 900 0", "#wait 30", "#key E 70",
