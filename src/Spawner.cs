@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
 
 /// <summary>
@@ -62,7 +63,7 @@ public class Spawner : MonoBehaviour
                 break;
 
             int randomIndex = Random.Range(0, copyList.Count);
-            Instantiate(prefab, copyList[randomIndex].position, prefab.transform.rotation);
+            SceneManager.MoveGameObjectToScene(Instantiate(prefab, copyList[randomIndex].position, prefab.transform.rotation), gameObject.scene);
             copyList.RemoveAt(randomIndex);
         }
     }

@@ -6,7 +6,8 @@ namespace Tests
     /// <summary>
     /// The player starts at the origin facing +z; "#mouse 450 0" turns 90 degrees right. MainlandVersus: the berserk
     /// Tinky's dome 12 m right. MainlandDay: 6 m behind Tinky's idle-time zone, 10 m behind the scary maze (exit at 20 m).
-    /// MainlandNight: silhouettes; StorageBasementDusk: 4 m right the teleport; HideoutDay: the F1/F2 teleport test tool.
+    /// MainlandNight: silhouettes, 8 m behind two bunny spots; StorageBasementDusk: 4 m right the teleport; HideoutDay: the
+    /// F1/F2 teleport test tool.
     /// </summary>
     public class EncountersTests
     {
@@ -60,6 +61,16 @@ namespace Tests
             Assert.DoesNotContain("FigureTag", s[1]);
             Assert.Contains("Canvas 'FigureTag'", s[2]);
             Assert.DoesNotContain("FigureTag", s[3]);
+        }
+
+        [Fact]
+        public void ABunnyTheSpawnerLeftInMainlandNightCanBeGivenToDipsy()
+        {
+            // Taken from the spot 8 m behind (slightly right), then carried to Dipsy 6 m left of the start.
+            string[] s = Level("MainlandNight", "tinky_set_active 0", "#mouse 865 0", "#key W 160", "#wait 20", "#mouse 0 -225", "#wait 30",
+                "#key E 70", "#wait 30", "#mouse 700 225", "#wait 20", "#key W 190", "#wait 20", Mark, "#ui", "#key E", "#wait 30");
+            Assert.Contains("'InteractionText': \"[E] Give the bunny\"", s[1]);
+            Assert.Contains("Tinky add <color=green>DIPSY</color> AFK", s[1]);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using STR.Sessions;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace STR
 {
@@ -114,6 +115,7 @@ public class ObjectSpawner : MonoBehaviour
             if (Physics.Raycast(spawnLocations[ind].transform.position, Vector3.down, out RaycastHit hit, float.PositiveInfinity))
             {
                 var go = Instantiate(TrapPrefab, hit.point, Quaternion.FromToRotation(Vector3.up, hit.normal));
+                SceneManager.MoveGameObjectToScene(go, gameObject.scene);
                 UnityEngine.Random.Range(1, 5);
                 go.GetComponent<Trap>().Place(null);
                 spawnLocations.RemoveAt(ind);
@@ -127,7 +129,7 @@ public class ObjectSpawner : MonoBehaviour
         {
             Quaternion quaternion = Quaternion.FromToRotation(Vector3.up, hit.normal);
             // Tilt follows the surface normal, while yaw comes from the spawn point.
-            Instantiate(prefab, hit.point, Quaternion.Euler(quaternion.eulerAngles.x, location.eulerAngles.y, quaternion.eulerAngles.z));
+            SceneManager.MoveGameObjectToScene(Instantiate(prefab, hit.point, Quaternion.Euler(quaternion.eulerAngles.x, location.eulerAngles.y, quaternion.eulerAngles.z)), gameObject.scene);
         }
     }
     private bool CheckType(Spawnpoint spawnpoint)
