@@ -73,7 +73,8 @@ namespace Run
             var settings = ScriptableObject.CreateInstance<GameSessionSettings>();
             settings.name = "Session" + mode;
             settings.Collectable = Collectables.Custards;
-            settings.CollectAmount = 1;
+            // Only the versus session spawns a custard: in MainlandNightCollect LaaLaa's own stays the one far custard.
+            settings.CollectAmount = mode == GameModes.Versus ? 1 : 0;
             settings.SpawnedTrapsAmount = 1;
             settings.FigureTimeRange = new Vector2(10f, 11f);
             settings.PoAgroTime = 3f;
