@@ -1,5 +1,5 @@
 // The player's part: the prefabs "Run/Player", "Run/PlayerGUI" and "Run/MainCamera", and in every level scene the
-// camera, the HUD, the player, a ground and the LevelSetter.
+// camera, the HUD, the player, a ground and the LevelSetter; in HideoutDay a low ceiling.
 using System;
 using Cinemachine;
 using SysaNex;
@@ -35,6 +35,13 @@ namespace Run
             ground.transform.position = new Vector3(0f, -0.5f, 0f);
             ground.GetComponent<BoxCollider>().sharedMaterial = s_Grass;
             Obj("LevelSetter", null, typeof(LevelSetter)).GetComponent<LevelSetter>()._level = level;
+            if (level == GameLevel.HideoutDay)
+            {
+                // Back-left 3-5 m out a low ceiling (1.3 m up): a crouched player fits under it, a standing one does not.
+                var ceiling = Obj("LowCeiling", null, typeof(BoxCollider));
+                ceiling.transform.position = Around(225f, 4f, 1.4f);
+                ceiling.GetComponent<BoxCollider>().size = new Vector3(2f, 0.2f, 2f);
+            }
             Object.Instantiate(Prefab("Run/MainCamera")).name = "MainCamera";
             Object.Instantiate(Prefab("Run/PlayerGUI")).name = "PlayerGUI";
             Object.Instantiate(Prefab("Run/Player")).name = "Player";
@@ -177,6 +184,9 @@ namespace Run
             var controller = go.AddComponent<PlayerController>();
             Set(controller, "motor", motor);
             Set(controller, "m_JumpHeight", 1f);
+            // The standing capsule above the crouched one (0.95-1.8 m up), against the solid (Default) layer.
+            Set(controller, "m_CeilingCheck", new PlayerController.CapsuleCheckCommand
+                { start = new Vector3(0f, 1.3f, 0f), end = new Vector3(0f, 1.45f, 0f), radius = capsule.radius, mask = 1 });
             controller.m_StaminaRunTime = 5f;
             controller.m_StaminaRecoverDelay = 1f;
             controller.m_StaminaRecoverDelayStanding = 0.5f;

@@ -49,6 +49,18 @@ namespace Tests
         }
 
         [Fact]
+        public void UnderALowCeilingReleasingCtrlKeepsThePlayerCrouchedUntilOutFromUnderIt()
+        {
+            // The hideout's low ceiling is 3-5 m back-left: crouched under it the player cannot run; out from under it, it
+            // stands and runs.
+            string output = GameProcess.Run(GameProcess.NewDataFolder(), "cheats 1", "load_level HideoutDay", "#wait 300",
+                "#mouse 1125 0", "#key LeftCtrl+W 150", "#wait 60", "#key LeftShift+W 60", "#ui", "#key LeftShift+W 150", "#ui");
+            string[] screens = output.Split("Canvas 'PlayerGUI'");
+            Assert.DoesNotContain("StaminaGUI", screens[1]);
+            Assert.Contains("StaminaGUI", screens[2]);
+        }
+
+        [Fact]
         public void NoclipFlightAlongTheViewFallsBelowTheWorldAtItsSpeed()
         {
             // noclip flies at 1.5 x run speed (11.25 m/s) along the view; the pitch is clamped to 80 degrees,
