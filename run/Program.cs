@@ -156,6 +156,9 @@ namespace Run
                 case "ui":
                     output.Write(UIHost.Describe());
                     break;
+                case "sounds":
+                    output.Write(FMOD.Studio.AudioHost.Describe());
+                    break;
                 default:
                     output.WriteLine("unknown host line: " + line);
                     break;

@@ -48,13 +48,18 @@ namespace Run
         }
 
         static readonly PhysicMaterial s_Grass = new PhysicMaterial { name = "Grass" };
+        static readonly PhysicMaterial s_Terrain = new PhysicMaterial { name = "Terrain" };
 
         static FootstepSurfaces Surfaces()
         {
             var surfaces = ScriptableObject.CreateInstance<FootstepSurfaces>();
             surfaces.m_Surfaces = new[] { new Surface { m_SurfaceMaterial = s_Grass, m_Sound = Sounds.Grass } };
-            surfaces.m_TerrainSurfaces = new TerrainSurface[0];
-            surfaces.m_TerrainMaterial = new PhysicMaterial { name = "Terrain" };
+            surfaces.m_TerrainSurfaces = new[]
+            {
+                new TerrainSurface { m_LayerName = "Grass", m_Sound = Sounds.Grass },
+                new TerrainSurface { m_LayerName = "Sand", m_Sound = Sounds.Sand },
+            };
+            surfaces.m_TerrainMaterial = s_Terrain;
             return surfaces;
         }
 

@@ -1,6 +1,7 @@
 // The screens' part: the graphics-settings listeners on the main camera, a light and the outdoor terrain of the
 // levels; the options sliders' steps and value labels, and gamepad focus in the menu; the PC's windows; the dialogue
-// font fallback; the axe's animation markers; the epilogue tape's key back to the menu.
+// font fallback; the axe's animation markers; the epilogue tape's key back to the menu. MainlandDusk stands on its
+// terrain, which has a collider and two layers.
 using System;
 using SysaNex;
 using TMPro;
@@ -26,6 +27,7 @@ namespace Run
                 if (name.StartsWith("Hideout"))
                     AddScene(name, BuildPCWindows);
             }
+            AddScene("MainlandDusk", BuildDuskTerrain);
             AddScene("Menu", BuildMenuScreens);
             AddScene("Epilogue", BuildEpilogueExit);
             AddPrefabPart("Run/PlayerGUI", BuildFontFallback);
@@ -59,6 +61,31 @@ namespace Run
                 terrain.GetComponent<Terrain>().terrainData = new TerrainData();
                 terrain.AddComponent<TerrainGraphics>()._terrain = terrain.GetComponent<Terrain>();
             }
+        }
+
+        /// <summary>
+        /// MainlandDusk stands on its terrain instead of the plain ground: 400 m square about the start, sand from 6 m
+        /// behind the start on, grass farther back, each a layer with its footstep surface.
+        /// </summary>
+        static void BuildDuskTerrain()
+        {
+            Object.DestroyImmediate(GameObject.Find("Ground"));
+            var terrain = GameObject.Find("Terrain").GetComponent<Terrain>();
+            terrain.transform.position = new Vector3(-200f, 0f, -200f);
+            var data = terrain.terrainData;
+            data.size = new Vector3(400f, 600f, 400f);
+            data.alphamapResolution = 32;
+            data.terrainLayers = new[] { new TerrainLayer { name = "Grass" }, new TerrainLayer { name = "Sand" } };
+            var map = new float[32, 32, 2];
+            for (int z = 0; z < 32; z++)
+            {
+                for (int x = 0; x < 32; x++)
+                    map[z, x, z < 16 ? 0 : 1] = 1f;
+            }
+            data.SetAlphamaps(0, 0, map);
+            var collider = terrain.gameObject.AddComponent<TerrainCollider>();
+            collider.terrainData = data;
+            collider.sharedMaterial = s_Terrain;
         }
 
         /// <summary>

@@ -61,6 +61,17 @@ namespace Tests
         }
 
         [Fact]
+        public void StepsOnMainlandDusksTerrainCarryTheSurfaceOfTheLayerUnderThem()
+        {
+            // Sand about the start, grass from 6 m behind it on.
+            string[] parts = GameProcess.Run(GameProcess.NewDataFolder(), "cheats 1", "load_level MainlandDusk", "#wait 200", "#key W 60",
+                "bind_clear", "#sounds", "#mouse 900 0", "#key W 300", "bind_clear", "#sounds").Split("> bind_clear");
+            Assert.Contains("Sound 'event:/Player/Footsteps' Is2D=1 Surface=2", parts[1]);
+            Assert.DoesNotContain("Surface=0", parts[1]);
+            Assert.Contains("Sound 'event:/Player/Footsteps' Is2D=1 Surface=0", parts[2]);
+        }
+
+        [Fact]
         public void NoclipFlightAlongTheViewFallsBelowTheWorldAtItsSpeed()
         {
             // noclip flies at 1.5 x run speed (11.25 m/s) along the view; the pitch is clamped to 80 degrees,

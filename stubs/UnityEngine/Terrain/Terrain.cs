@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Terrain, TerrainData, TerrainLayer, TreeInstance and TreePrototype (Unity engine): a flat terrain whose settings are stored.
+// Stand-in for UnityEngine.Terrain, TerrainCollider, TerrainData, TerrainLayer, TreeInstance and TreePrototype (Unity engine): a flat terrain whose settings and alphamaps are stored.
 using System;
 using UnityEngine.Rendering;
 
@@ -32,11 +32,25 @@ namespace UnityEngine
         public void Flush() { }
     }
 
+    public sealed class TerrainCollider : Collider
+    {
+        public TerrainData terrainData { get; set; }
+
+        // Flat: the data's width and length with the top at the terrain's height, a metre thick (solid underneath).
+        internal override void GetLocalBox(out Vector3 c, out Vector3 s)
+        {
+            Vector3 size = terrainData != null ? terrainData.size : Vector3.zero;
+            c = new Vector3(size.x * 0.5f, -0.5f, size.z * 0.5f);
+            s = new Vector3(size.x, 1f, size.z);
+        }
+    }
+
     public sealed class TerrainData : Object
     {
         private TreeInstance[] m_Trees = new TreeInstance[0];
         private TreePrototype[] m_TreePrototypes = new TreePrototype[0];
         private TerrainLayer[] m_Layers = new TerrainLayer[0];
+        private float[,,] m_Alphamaps;
 
         public Vector3 size { get; set; } = new Vector3(1000f, 600f, 1000f);
         public int alphamapResolution { get; set; } = 512;
@@ -72,7 +86,7 @@ namespace UnityEngine
 
         public void RefreshPrototypes() { }
 
-        /// <summary>Weights of a block of alphamap cells, indexed [y, x, layer]: layer 0 is 1, the rest 0.</summary>
+        /// <summary>Weights of a block of alphamap cells, indexed [y, x, layer]: as set, else layer 0 is 1, the rest 0.</summary>
         public float[,,] GetAlphamaps(int x, int y, int width, int height)
         {
             var maps = new float[Math.Max(0, height), Math.Max(0, width), Math.Max(1, m_Layers.Length)];
@@ -80,10 +94,28 @@ namespace UnityEngine
             {
                 for (int i = 0; i < maps.GetLength(1); i++)
                 {
-                    maps[j, i, 0] = 1f;
+                    for (int l = 0; l < maps.GetLength(2); l++)
+                    {
+                        maps[j, i, l] = m_Alphamaps != null ? m_Alphamaps[y + j, x + i, l] : l == 0 ? 1f : 0f;
+                    }
                 }
             }
             return maps;
+        }
+
+        public void SetAlphamaps(int x, int y, float[,,] map)
+        {
+            m_Alphamaps ??= GetAlphamaps(0, 0, alphamapWidth, alphamapHeight);
+            for (int j = 0; j < map.GetLength(0); j++)
+            {
+                for (int i = 0; i < map.GetLength(1); i++)
+                {
+                    for (int l = 0; l < map.GetLength(2); l++)
+                    {
+                        m_Alphamaps[y + j, x + i, l] = map[j, i, l];
+                    }
+                }
+            }
         }
     }
 
