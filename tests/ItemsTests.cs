@@ -107,7 +107,7 @@ namespace Tests
         public void TheLadderWaitsForTheDiaryAndTheCorkboardShowsANote()
         {
             string[] s = Play(false, "HideoutDay", "#mouse 450 0", "#wait 30", "#key E", "#wait 90", Look,
-                "#mouse -900 0", "#wait 30", "#key E", "#wait 60", Look, "#mouse 450 0", "#key LeftButton", "#wait 60", Look, "#key E", "#wait 30", "#key E", "#wait 30",
+                "#mouse -900 0", "#wait 30", "#key E", "#wait 60", Look, "#key LeftButton", "#wait 60", Look, "#key E", "#wait 30", "#key E", "#wait 30",
                 "#mouse 450 0", "#wait 30", "#key E", "#wait 10", "#mouse 450 0", "#wait 30", "#key E", "#wait 200");
             Assert.Contains("'DialogueText': \"I should read White's diary before I go.\"", s[0]);
             Assert.DoesNotContain("TranscriptionText", s[1]);

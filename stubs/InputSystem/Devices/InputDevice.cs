@@ -73,7 +73,8 @@ namespace UnityEngine.InputSystem
         internal override void Advance()
         {
             base.Advance();
-            Vector2 p = position.ReadValue() + delta.ReadValue();
+            // A locked cursor stays at the screen's centre, as in Unity.
+            Vector2 p = Cursor.lockState == CursorLockMode.Locked ? new Vector2(Screen.width * 0.5f, Screen.height * 0.5f) : position.ReadValue() + delta.ReadValue();
             position.x.Set(p.x);
             position.y.Set(p.y);
         }
