@@ -53,6 +53,13 @@ namespace Tests
         }
 
         [Fact]
+        public void ReleasingTheDiaryGivesBackTheItemHeldBefore()
+        {
+            string[] s = Play(true, "HideoutDay", "#key F", "#wait 60", "#key Tab 60", "#wait 90", Look);
+            Assert.Contains("'Inventory': \"Flashlight; Flashlight; Normal\"", s[0]);
+        }
+
+        [Fact]
         public void TheAxeBreaksABarricadeInTwoSwings()
         {
             string[] s = Play(false, "MainlandVersus", "#mouse 900 0", "#key 2", "#wait 60", "#key LeftButton 60", "#wait 60", Look, "#key LeftButton 60", "#wait 60", Look);
@@ -76,6 +83,17 @@ namespace Tests
         }
 
         [Fact]
+        public void DuskHasATrapToTakeAnArmedOneThatRefusesAndACheapOneThatBreaks()
+        {
+            string[] s = Play(true, "MainlandDusk", "#mouse 225 -225", "#wait 30", "#key E", "#wait 60", Look, "#mouse -450 0", "#wait 30", "#key E",
+                "#wait 60", Look, "#mouse -225 0", "#wait 30", "#key E", "#wait 60", Look);
+            Assert.Contains("'Inventory': \"TrapInv; TrapInv; Normal\"", s[0]);
+            Assert.Contains("'DialogueText': \"This one is set", s[1]);
+            Assert.Contains("'DialogueText': \"Cheap junk.", s[2]);
+            Assert.DoesNotContain("Bear trap", s[2]);
+        }
+
+        [Fact]
         public void ABunnyPlacedOnDipsysCorpseEndsItsUse()
         {
             string[] s = Play(false, "MainlandDay", "#mouse -450 -225", "#wait 40", Look, "#mouse 900 0", "#wait 30", "#key E 70",
@@ -89,7 +107,7 @@ namespace Tests
         public void TheLadderWaitsForTheDiaryAndTheCorkboardShowsANote()
         {
             string[] s = Play(false, "HideoutDay", "#mouse 450 0", "#wait 30", "#key E", "#wait 90", Look,
-                "#mouse -900 0", "#wait 30", "#key E", "#wait 60", Look, "#mouse 450 0", "#key LeftButton", "#wait 60", Look, "#key E", "#wait 30", "#key E", "#wait 30",
+                "#mouse -900 0", "#wait 30", "#key E", "#wait 60", Look, "#key LeftButton", "#wait 60", Look, "#key E", "#wait 30", "#key E", "#wait 30",
                 "#mouse 450 0", "#wait 30", "#key E", "#wait 10", "#mouse 450 0", "#wait 30", "#key E", "#wait 200");
             Assert.Contains("'DialogueText': \"I should read White's diary before I go.\"", s[0]);
             Assert.DoesNotContain("TranscriptionText", s[1]);
@@ -111,6 +129,19 @@ namespace Tests
 
             s = Play(false, "HideoutDusk", pc.Concat(new[] { "#click Key0", "#click Key8", "#click Key7", "#click KeyEnter", Look }).ToArray());
             Assert.Contains("'PhilText'", s[0]);
+        }
+
+        [Fact]
+        public void ThePCShowsTheChatAndThreeLettersOnDayAndReadMailPlaysItsDialogueOnCloseInDusk()
+        {
+            string[] pc = { "#mouse 675 0", "#wait 30", "#key E", "#wait 60" };
+            string[] s = Play(false, "HideoutDay", pc.Concat(new[] { "#click Letter1", Look }).ToArray());
+            Assert.Contains("'ChatContent': \"White - 21:04: Anyone still on site?\\n", s[0]);
+            Assert.Contains("'LetterContent': \"Power cuts\\nWhite\\n\\nThe generator failed again.\"", s[0]);
+            Assert.DoesNotContain("Letter3", s[0]);
+
+            s = Play(false, "HideoutDusk", pc.Concat(new[] { "#click Letter3", "#key E", "#wait 30", Look }).ToArray());
+            Assert.Contains("'DialogueText': \"White's mail", s[0]);
         }
 
         [Fact]
