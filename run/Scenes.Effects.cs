@@ -23,7 +23,7 @@ namespace Run
             }
             AddScene("HideoutDay", BuildEffectsTestGround);
             // The menu's audio system shows that it runs on the text it looks for.
-            AddScene("Menu", () => Text(UI("AudioDebug", null, typeof(Canvas)).transform, "DEBUG_TEXT", ""));
+            AddScene("Menu", AudioDebugText);
         }
 
         static void BuildDatamosh(GameObject cam)
@@ -60,6 +60,9 @@ namespace Run
             audio._environmentBus = "bus:/Environment";
             audio.m_PauseBuses = new[] { "bus:/SFX", "bus:/Environment" };
         }
+
+        // The text that AudioSystem writes its zone values to.
+        static void AudioDebugText() => Text(UI("AudioDebug", null, typeof(Canvas)).transform, "DEBUG_TEXT", "");
 
         static void BuildLevelEffects()
         {
@@ -101,7 +104,7 @@ namespace Run
             zone.overrides = new[] { new EnvAudioZoneOverride { name = "Danger", value = 1f } };
             Music("BaseMusic", MusicChannel.Base, "event:/Music/Hideout", default, 0);
             Music("CombatMusic", MusicChannel.Combat, "event:/Music/Danger", "Danger", 1);
-            Text(UI("AudioDebug", null, typeof(Canvas)).transform, "DEBUG_TEXT", "");
+            AudioDebugText();
 
             var mosh = Obj("DatamoshTrigger", null, typeof(BoxCollider)).AddComponent<DatamoshTrigger>();
             mosh.transform.position = new Vector3(12f, 1f, 0f);

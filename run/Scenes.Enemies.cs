@@ -139,14 +139,15 @@ namespace Run
                 ("TeleportBack", "Movement"), ("TeleportForward", "Movement"));
             go.GetComponent<Animator>().runtimeAnimatorController = controller;
             // Each swing opens the axe's window, as the campaign Tinky's does, and its clip brings the axe out meanwhile.
+            const float swingStart = 0.2f, swingEnd = 0.6f;
             foreach (var state in controller.states)
             {
                 if (state.name.StartsWith("Attack"))
                 {
-                    state.behaviours.Add(Swing(0.2f, 0.6f));
+                    state.behaviours.Add(Swing(swingStart, swingEnd));
                     state.activePath = "AxeHead";
-                    state.activeFrom = 0.2f;
-                    state.activeTo = 0.6f;
+                    state.activeFrom = swingStart;
+                    state.activeTo = swingEnd;
                 }
             }
             var axe = Obj("AxeHead", go.transform, typeof(BoxCollider), typeof(TriggerEventSender));

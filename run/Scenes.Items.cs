@@ -323,9 +323,7 @@ namespace Run
         {
             Door(Around(315f, 1.5f, 1f));
 
-            var trap = Object.Instantiate(Prefab("Run/Trap"), Around(90f, 1.7f, 0f), Quaternion.identity).GetComponent<Trap>();
-            trap.name = "BunnyTrap";
-            trap.state = TrapState.Bunny;
+            var trap = GroundTrap("BunnyTrap", 90f, TrapState.Bunny);
             var caught = trap.CaughtBunny;
             caught.transform.localPosition = new Vector3(0f, 0.15f, 0f);
             caught.AddComponent<BoxCollider>().size = s_Small;
@@ -359,14 +357,15 @@ namespace Run
         /// </summary>
         static void BuildDuskTraps()
         {
-            DuskTrap("Trap", 45f, TrapState.Closed);
-            DuskTrap("ArmedTrap", 315f, TrapState.Armed).NoUseDialogues = new[] { Localization.FindElement("DLG_TRAP_ARMED") };
-            var cheap = DuskTrap("ChineseTrap", 270f, TrapState.Closed);
+            GroundTrap("Trap", 45f, TrapState.Closed);
+            GroundTrap("ArmedTrap", 315f, TrapState.Armed).NoUseDialogues = new[] { Localization.FindElement("DLG_TRAP_ARMED") };
+            var cheap = GroundTrap("ChineseTrap", 270f, TrapState.Closed);
             cheap.IsChinese = true;
             cheap.DialogueOnBreak = Localization.FindElement("DLG_TRAP_BROKEN");
         }
 
-        static Trap DuskTrap(string name, float yaw, TrapState state)
+        // A trap on the ground around the start.
+        static Trap GroundTrap(string name, float yaw, TrapState state)
         {
             var trap = Object.Instantiate(Prefab("Run/Trap"), Around(yaw, 1.7f, 0f), Quaternion.identity).GetComponent<Trap>();
             trap.name = name;
