@@ -47,12 +47,17 @@ public class ArcadeGameplayCounterGUI : MonoBehaviour
     {
         GameAnalytics.onEventRecorded += OnEventRecorded;
         GameAnalytics.onBegingRecording += Restart;
+        if (scoringQueue != null && scoringQueue.Count > 0 && !countingActive)
+            StartCoroutine(CountRoutine());
     }
 
     void OnDisable()
     {
         GameAnalytics.onEventRecorded -= OnEventRecorded;
         GameAnalytics.onBegingRecording -= Restart;
+        // The count stops here and starts again in OnEnable.
+        StopAllCoroutines();
+        countingActive = false;
     }
 
     void Restart()
@@ -64,6 +69,7 @@ public class ArcadeGameplayCounterGUI : MonoBehaviour
         // after a reset.
         lastTimeNeededScore = Time.timeAsDouble;
         StopAllCoroutines();
+        countingActive = false;
 
         SetCounter(0);
         _group.alpha = 0f;
