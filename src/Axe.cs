@@ -196,6 +196,7 @@ public class Axe : Item, IAnimatorEventReciever
         FMOD.Studio.EventInstance evt = RuntimeManager.CreateInstance(m_AxeSounds);
         RuntimeManager.AttachInstanceToGameObject(evt, transform);
         // Only the latest instance is kept, for OnDestroy to stop and release.
+        currentInstance.release();
         currentInstance = evt;
         // The FMOD "Type" parameter selects the sound variant from the enum value.
         evt.setParameterByName("Type", (float)soundID);

@@ -184,10 +184,11 @@ public class Trap : Interactable
     void PlaySound(int soundID)
     {
         EventDescription trapSoundDesc = RuntimeManager.GetEventDescription(BeartrapSounds);
-        // Sample data is reloaded on every play; the previous currentInstance is replaced without
-        // being released.
+        // Sample data is reloaded on every play; the previous currentInstance is released as it is
+        // replaced.
         trapSoundDesc.unloadSampleData();
         trapSoundDesc.loadSampleData();
+        currentInstance.release();
         currentInstance = RuntimeManager.CreateInstance(BeartrapSounds);
         currentInstance.set3DAttributes(transform.To3DAttributes());
         // "Trap Sounds" selects the clip: 0 when placed, 1 when closing on a target, 2 for the
