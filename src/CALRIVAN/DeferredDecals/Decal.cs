@@ -66,8 +66,10 @@ namespace CALRIVAN.DeferredDecals {
         }
 
         public void OnDisable() {
+            if (!decals.Remove(this)) {
+                return;
+            }
             allDecals[m_Layer].Remove(this);
-            decals.Remove(this);
             decalCount--;
         }
     }
