@@ -37,7 +37,7 @@ public class ClassicAI : MonoBehaviour
     public float _timeToKill = 5;
     public float _staminaDrainTime = 2;
     /// <summary>
-    /// Passed to Mathf.Cos, which takes radians, so 43 is used as radians and not as degrees.
+    /// In degrees; turned into radians for Mathf.Cos.
     /// </summary>
     public float _inViewAngle = 43;
 
@@ -109,7 +109,7 @@ public class ClassicAI : MonoBehaviour
             float dotProduct = Vector3.Dot(directionToPlayer, Player.Instance.transform.forward);
 
             // Attack distance and angle checks.
-            if (Vector3.Distance(transform.position, Player.Instance.transform.position) <= _attackDistance && dotProduct <= Mathf.Cos(_inViewAngle))
+            if (Vector3.Distance(transform.position, Player.Instance.transform.position) <= _attackDistance && dotProduct <= Mathf.Cos(_inViewAngle * Mathf.Deg2Rad))
             {
                 // The delay is armed once and is never reset when the player leaves range, so the
                 // countdown carries over to the next approach.
@@ -182,7 +182,8 @@ public class ClassicAI : MonoBehaviour
 
                 drainEffectTime = 0;
                 startWeightStamina = _staminaDrainVolume.weight;
-                // killTimer is not reset here, so a later attack kills sooner.
+                // The kill timer starts over for the next attack.
+                killTimer = 0;
                 isDrainingHP = false;
 
                 // The stalker reappears _onEscapeDistance behind the player, snapped to the
