@@ -319,6 +319,7 @@ public class CollectAI : CoreAI, IDamageable
                 _endPickUp = false;
 
                 _agent.speed = m_WalkSpeed;
+                _agent.isStopped = false;
                 FindClosestCustard();
 
                 // To target.
@@ -422,7 +423,10 @@ public class CollectAI : CoreAI, IDamageable
                     _animator.CrossFade(m_EndPickUpStateName, 0.1f);
                     // The custard is collected when the timer runs out, before the end animation
                     // plays.
-                    _currentCustard.Collect();
+                    if (_currentCustard != null)
+                    {
+                        _currentCustard.Collect();
+                    }
                     _currentCustard = null;
                 }
 
@@ -517,8 +521,8 @@ public class CollectAI : CoreAI, IDamageable
             {
                 ScreamerManager.Instance.PlaySpecialScreamer(Screamer.TinkyFlash, false);
             }
-            // Restart unsubscribes itself, so the scene load runs once for each time this is
-            // subscribed.
+            // Unsubscribed first, so that repeated calls leave one subscription and one scene load.
+            ScreamerManager.Instance.ScreamerEnded -= Restart;
             ScreamerManager.Instance.ScreamerEnded += Restart;
             return;
         }
