@@ -44,7 +44,7 @@ public class CollectQuestLine : MonoBehaviour
 	{
 		custardsCollected++;
 
-		_tinkyAfkAfterCollect.Random();
+		var afkTime = _tinkyAfkAfterCollect.Random();
 
 		for (var eventIndex = 0; eventIndex < _events.Length; eventIndex++)
 		{
@@ -60,15 +60,24 @@ public class CollectQuestLine : MonoBehaviour
 				_tinky.SetDifficultyLevel(evt.tinkyDifficultyLevel);
 			}
 
+			if (evt.flags.HasFlag(CustardCollectEvent.Flags.SpecificAFKTime))
+			{
+				afkTime = evt.afkTimeOverride;
+			}
+
 			evt.@event.Invoke();
 		}
 		
-		// Uses >= so that extra pickups past the target still trigger the finish, which means each
-		// one starts another sequence.
-		if (custardsCollected >= _custardsToCollect)
+		// Uses == so that only the pickup reaching the target triggers the finish; extra pickups
+		// past it start no further sequence.
+		if (custardsCollected == _custardsToCollect)
 		{
 			_tinky.AddDipsyAFK(1e8f);
 			FinishNightCollectSequence(_nextLevel, _datamoshOffTime).Forget();
+		}
+		else if (custardsCollected < _custardsToCollect)
+		{
+			_tinky.AddDipsyAFK(afkTime);
 		}
 	}
 	

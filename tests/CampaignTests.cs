@@ -166,6 +166,11 @@ namespace Tests
             Assert.Contains("Collected all custards!", output);
             Assert.Contains(Loaded("MinigameCollect"), output);
             Assert.Contains("\"maxChapter\":4,\"chapter\":4", Save(data));
+
+            // Custards counted past the target (win takes every custard in the scene, and again) start no second finish.
+            output = GameProcess.Run(GameProcess.NewDataFolder(), Level("MainlandNightCollect", "win", "#wait 5", "win", "#wait 600"));
+            Assert.Single(Regex.Matches(output, "Collected all custards!"));
+            Assert.Single(Regex.Matches(output, Regex.Escape(Loaded("MinigameCollect"))));
         }
 
         [Fact]
