@@ -15,9 +15,12 @@ public class CreditsSlide : MonoBehaviour
     {
         if (dev)
         {
-            // Each dev slide takes a random name out of the shared list, so no name repeats; the
-            // list needs at least as many names as there are dev slides.
-            List<string> devs = GetComponentInParent<CreditsSlideshow>()._devs;
+            // Each dev slide takes a random name out of a working copy of the shared list, so no
+            // name repeats until every name has been used; the copy is then refilled.
+            CreditsSlideshow slideshow = GetComponentInParent<CreditsSlideshow>();
+            if (slideshow._devPool == null || slideshow._devPool.Count == 0)
+                slideshow._devPool = new List<string>(slideshow._devs);
+            List<string> devs = slideshow._devPool;
             int index = UnityEngine.Random.Range(0, devs.Count);
             dev_txt.text = devs[index];
             devs.RemoveAt(index);
@@ -42,6 +45,23 @@ public class CreditsSlideshow : MonoBehaviour
     public float out_CreditsTime;
 
     public List<string> _devs;
+    [NonSerialized] internal List<string> _devPool;
+
+    IDisposable _pauseBlock;
+
+    void OnDisable()
+    {
+        ReleasePauseBlock();
+    }
+
+    private void ReleasePauseBlock()
+    {
+        if (_pauseBlock != null)
+        {
+            _pauseBlock.Dispose();
+            _pauseBlock = null;
+        }
+    }
 
     void OnValidate()
     {
@@ -65,14 +85,15 @@ public class CreditsSlideshow : MonoBehaviour
     public void BeginSlideShow()
     {
         StopAllCoroutines();
+        ReleasePauseBlock();
         StartCoroutine(Slideshow());
     }
 
     IEnumerator Slideshow()
     {
-        // Pausing is blocked for the whole slideshow, and the block is released even if the
-        // coroutine is stopped.
-        using (GameTime.PauseBlockScope())
+        // Pausing is blocked for the whole slideshow; a stopped coroutine is not disposed, so
+        // BeginSlideShow and OnDisable release the block through _pauseBlock.
+        using (_pauseBlock = GameTime.PauseBlockScope())
         {
             isPlaying = true;
             _transitionEffectVolume.weight = 0;
@@ -123,6 +144,7 @@ public class CreditsSlideshow : MonoBehaviour
                 yield return new WaitForSeconds(slide._holdTime);
             }
             isPlaying = false;
+            _pauseBlock = null;
         }
     }
 }
