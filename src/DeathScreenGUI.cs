@@ -89,6 +89,7 @@ public class DeathScreenGUI : MonoBehaviour
     private Vector3 deadTextDefaultPosition;
     private float deadTextDefaultSize;
     private EventInstance deathSound;
+    private FMOD.Studio.EVENT_CALLBACK deathSoundCallback;
     private float animTime;
     private float imageTime;
     private float jumpingTime;
@@ -107,8 +108,8 @@ public class DeathScreenGUI : MonoBehaviour
         deathSound = RuntimeManager.CreateInstance(m_DeathSound);
 
         deathSound.setUserData((IntPtr)infoHandle);
-        var createCallback = new FMOD.Studio.EVENT_CALLBACK(DeathSoundEventCallback);
-        deathSound.setCallback(createCallback, FMOD.Studio.EVENT_CALLBACK_TYPE.ALL);
+        deathSoundCallback = new FMOD.Studio.EVENT_CALLBACK(DeathSoundEventCallback);
+        deathSound.setCallback(deathSoundCallback, FMOD.Studio.EVENT_CALLBACK_TYPE.ALL);
 
 
         m_DeadTextBegin = m_DeadText.color;

@@ -84,6 +84,7 @@ public class LaaLaaAI : MonoBehaviour
 	float twitchingValue;
 
 	EventInstance detectSound;
+	EVENT_CALLBACK detectSoundCallback;
 	EventInstance crySound;
 
 	DetectSoundEvents detectEvents;
@@ -104,7 +105,7 @@ public class LaaLaaAI : MonoBehaviour
 		detectSound.setUserData(GCHandle.ToIntPtr(detectEventsHandle));
 		// Only timeline markers are routed to the callback; DetectSequence waits for the "Stage1"
 		// marker.
-		detectSound.setCallback(DetectSoundEventCallback, EVENT_CALLBACK_TYPE.TIMELINE_MARKER);
+		detectSound.setCallback(detectSoundCallback = DetectSoundEventCallback, EVENT_CALLBACK_TYPE.TIMELINE_MARKER);
 
 		crySound = RuntimeManager.CreateInstance(m_CrySound);
 

@@ -35,6 +35,7 @@ public class BasementQuestLine : MonoBehaviour
     [SerializeField] private FMODUnity.EventReference _deathSoundRef;
     private EventInstance poEffects;
     private EventInstance deathSound;
+    private EVENT_CALLBACK deathSoundCallback;
     [MinMax(0f, 20f)] [SerializeField] private FloatRange _poEffectsRange = new FloatRange(0.2f, 4f);
     
     [Space(10)] 
@@ -86,7 +87,7 @@ public class BasementQuestLine : MonoBehaviour
 
 	    // Pass the object through the userdata of the instance
 	    deathSound.setUserData(GCHandle.ToIntPtr(deathSemaphoreHandle));
-	    deathSound.setCallback(DeathSoundEventCallback, EVENT_CALLBACK_TYPE.STARTED);
+	    deathSound.setCallback(deathSoundCallback = DeathSoundEventCallback, EVENT_CALLBACK_TYPE.STARTED);
     }
 
     private void OnDestroy()
