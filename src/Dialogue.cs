@@ -267,11 +267,13 @@ public class Dialogue : MonoBehaviour
                 textWithControl.Append(c);
                 // Copies the whole "<...>" tag with no type time, so tags take no time and are
                 // never counted as visible.
-                while (Next(line, i++) != '>')
+                char tagChar;
+                while ((tagChar = Next(line, i++)) != '>' && tagChar != cnull)
                 {
                     textWithControl.Append(line[i]);
                 }
-                textWithControl.Append(line[i]);
+                if (tagChar != cnull)
+                    textWithControl.Append(line[i]);
                 continue;
             }
 
