@@ -20,6 +20,10 @@ public class DiaryGUI : MonoBehaviour
     {
         // Subscribed only while enabled, so a hidden diary is not rebuilt on each change.
         ObjectiveSystem.UpdateObjectiveUI += UpdateBuilder;
+        if (ObjectiveSystem.Instance != null)
+        {
+            UpdateBuilder();
+        }
     }
 
     private void OnDisable()
