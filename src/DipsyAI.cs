@@ -129,9 +129,9 @@ public class DipsyAI : Interactable
 			GameAnalytics.RecordEvent(GameAnalyticEvent.GaveBunnyToDipsy);
 
 
-			// Replays every held bunny, not only the new one, so the screamer, Tinky delay and
-			// heal run bunniesAmount times; the third handover heals 100 three times.
-			for (int i = 0; i < bunniesAmount; i++)
+			// Plays only the newly given bunny, so the screamer, Tinky delay and heal run once
+			// per handover.
+			for (int i = bunniesAmount - 1; i < bunniesAmount; i++)
 			{
 				_bunnies[i].gameObject.SetActive(true);
 				_bunnies[i].Play("Dead_" + (i + 1));

@@ -63,13 +63,13 @@ namespace Tests
         public void DipsyTakesThreeBunniesLaaLaaStrikesForHerCustardAndThanksForABunnyWithOne()
         {
             // Dipsy: the first bunny plays the screamer, holds Tinky AFK and heals 50 (100 - 60 + 50 - 80 lives);
-            // the second and third replay every held bunny, the fourth is taken for nothing.
+            // the second and third play their own bunny once each, the fourth is taken for nothing.
             string[] give = { "give Bunny", "#key E", "#wait 500" };
             string[] s = Level("MainlandNight", new[] { "#mouse -450 0", "#key W 100", "dam 60", "give Bunny", "#key E", "#wait 5", Mark, "#ui",
                 "#wait 200", "dam 80", "#wait 30", Mark, "#ui" }.Concat(give).Concat(give).Concat(new[] { Mark }).Concat(give).ToArray());
             Assert.Contains(Screamer, s[1]);
             Assert.DoesNotContain(Dead, s[2]);
-            Assert.Equal(6, Count(s[0] + s[1] + s[2], "Tinky add <color=green>DIPSY</color> AFK: 45"));
+            Assert.Equal(3, Count(s[0] + s[1] + s[2], "Tinky add <color=green>DIPSY</color> AFK: 45"));
             Assert.DoesNotContain("DIPSY", s[3]);
 
             // LaaLaa cries by the custard 20 m ahead; taking it makes her strike for 35 (65 - 64 lives, - 2 dies).
