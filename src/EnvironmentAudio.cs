@@ -46,7 +46,7 @@ public class EnvironmentAudio : MonoBehaviour
         // creating the instance.
         await UniTask.Delay(TimeSpan.FromSeconds(s), false, PlayerLoopTiming.Update);
 
-        if(gameObject && gameObject.activeInHierarchy)
+        if(gameObject && gameObject.activeInHierarchy && !instance.isValid())
         {
             instance = RuntimeManager.CreateInstance(sound);
             instance.start();
