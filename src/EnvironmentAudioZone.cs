@@ -79,9 +79,8 @@ public class EnvironmentAudioZone : MonoBehaviour
             float d = sdBox(p, boxSize);
             d = math.max(0f, d);
 
-            // There is no guard on extent here. An extent of 0 gives 0/0 NaN on the surface and
-            // infinity outside.
-            weight = 1f - math.saturate(d / extent);
+            // Guards against dividing by zero when extent is 0, so the edge becomes a hard cutoff.
+            weight = 1f - math.saturate(d / Mathf.Max(0.0001f, extent));
         }
         else if (shape == EnvAudioZoneShapeType.Global)
         {
