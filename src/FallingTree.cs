@@ -43,9 +43,11 @@ public class FallingTree : MonoBehaviour
             trigger.onTriggerEnter -= TreeFall;
         }
 
-        // Stops only the last sound started; an earlier instance created by PlaySound is no longer
-        // referenced here.
-        currentInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+        // While falling, stops the last sound started; PlaySound released the earlier ones as it
+        // replaced them.
+        if(isFalling) {
+            currentInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+        }
         currentInstance.release();
     }
 
@@ -108,6 +110,7 @@ public class FallingTree : MonoBehaviour
         e.loadSampleData();
 
         FMOD.Studio.EventInstance instance = RuntimeManager.CreateInstance(m_TreeSounds);
+        currentInstance.release();
         currentInstance = instance;
         instance.set3DAttributes(RuntimeUtils.To3DAttributes(m_Trunk));
         // Parameter value 0 is the start of the fall and 1 is the impact, as used by the callers.
