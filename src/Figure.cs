@@ -54,7 +54,7 @@ public class Figure : MonoBehaviour
         // Dividing the first value on the list by the totalChance for the math to work
         m_Chances[0] /= totalChance;
 
-        for (int i = 1; i < m_Chances.Length; i++)
+        for (int i = 1; i < m_Chances.Length && silhouetteRandom >= m_Chances[0]; i++)
         {
             // Running total: weights {1, 1, 2} become {0.25, 0.5, 1.0}, so a value of 0.4 selects
             // index 1. If no bound is passed, index 0 is used.
