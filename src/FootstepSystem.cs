@@ -129,6 +129,7 @@ public class FootstepSystem : MonoBehaviour
 
         EventInstance instance = RuntimeManager.CreateInstance(m_FootstepSounds);
 
+        currentInstance.release();
         currentInstance = instance;
 
         // Attributes are set once at start, so the sound stays where the step began even if the
