@@ -77,6 +77,7 @@ public class GameTime : MonoBehaviour
     {
         timeScale = Time.timeScale;
         frameCount = 0;
+        pauseBlockLastFrame = 0;
         pauseBlockCount = 0;
     }
 
