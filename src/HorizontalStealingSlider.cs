@@ -128,6 +128,10 @@ public class HorizontalStealingSlider : Slider
 	/// </summary>
 	private void SnapValue()
 	{
+		if (_stepSize <= 0f)
+		{
+			return;
+		}
 		float num = 1f / _stepSize;
 		base.normalizedValue = Mathf.Round(base.normalizedValue * num) / num;
 	}
