@@ -269,8 +269,8 @@ public class Inventory : MonoBehaviour
                     {
                         RuntimeManager.PlayOneShot(itemOld._takeInSoundRef);
                     }
+                    body.PlayState(itemOld._takeInState, 1, _takeInTransitionTime);
                 }
-                body.PlayState(itemOld._takeInState, 1, _takeInTransitionTime);
                 // Update(0) applies the new state now so the wait step reads it on the next frame
                 // rather than the previous clip.
                 body.Animator.Update(0);
@@ -278,7 +278,7 @@ public class Inventory : MonoBehaviour
                 break;
             case InventoryState.TakeIn_Wait:
                 // Moves on only when the put-away clip is at least 95% through.
-                if (stateOld.shortNameHash == itemOld._takeInState && stateOld.normalizedTime > 0.95f)
+                if (!itemOld || (stateOld.shortNameHash == itemOld._takeInState && stateOld.normalizedTime > 0.95f))
                 {
                     state = InventoryState.TakeOut_Begin;
                 }
