@@ -26,7 +26,7 @@ public class InventoryGUI : MonoBehaviour
 
     [Space]
     public float _hintAnimationSpeed;
-    InventorySlot hintSlot;
+    InventorySlot hintSlot = InventorySlot.Invalid;
 
     void Start()
     {
