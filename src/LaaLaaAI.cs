@@ -217,10 +217,10 @@ public class LaaLaaAI : MonoBehaviour
 		for (int i = 0; i < custards.Count; i++)
 		{
 			var cstrd = custards[i];
-			if (!cstrd || !(cstrd.isActiveAndEnabled))
+			if (!cstrd || !(cstrd.isActiveAndEnabled) || cstrd._disallowGhostActivity)
 			{
-				// Destroyed or disabled custards are pruned in place; i-- keeps the index on the
-				// shifted element.
+				// Destroyed, disabled or ghost-disallowed custards are pruned in place; i-- keeps
+				// the index on the shifted element.
 				custards.RemoveAt(i--);
 				continue;
 			}
