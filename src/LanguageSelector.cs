@@ -12,6 +12,8 @@ public class LanguageSelector : MonoBehaviour
 {
 	private HorizontalSelectorPanel selector;
 
+	private List<LanguageDescriptor> shown;
+
 	private void OnEnable()
 	{
 		selector = GetComponent<HorizontalSelectorPanel>();
@@ -44,8 +46,15 @@ public class LanguageSelector : MonoBehaviour
 			array[j] = list[j].nativeName;
 		}
 		selector.SetOptions(array);
+		shown = list;
+		int current = Localization.Load().IndexOf(Localization.Language);
+		if (current >= 0)
+		{
+			string currentId = Localization.Load()._languages[current].id;
+			current = list.FindIndex(d => d.id == currentId);
+		}
 		// Silent, so showing the current language does not set it again.
-		selector.SelectOption(Localization.Load().IndexOf(Localization.Language), silent: true);
+		selector.SelectOption(current, silent: true);
 	}
 
 	private void OnDisable()
@@ -55,7 +64,7 @@ public class LanguageSelector : MonoBehaviour
 
 	private void ChangeLanguage(int obj)
 	{
-		// The index is into the full language list, not the filtered one.
-		Localization.SetLanguage(Localization.Load()._languages[obj].id);
+		// The index is into the filtered language list shown in the selector.
+		Localization.SetLanguage(shown[obj].id);
 	}
 }
