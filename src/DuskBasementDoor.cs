@@ -22,10 +22,16 @@ public class DuskBasementDoor : Interactable
     protected override void Start()
     {
         base.Start();
-        // The loop instance is created once here and reused for every hold, and is only ever
-        // stopped, never released.
+        // The loop instance is created once here and reused for every hold, and is released in
+        // OnDestroy.
         loopInstance = RuntimeManager.CreateInstance(_loopInteractionRef);
         loopInstance.set3DAttributes(transform.To3DAttributes());        
+    }
+
+    private void OnDestroy()
+    {
+        loopInstance.stop(STOP_MODE.IMMEDIATE);
+        loopInstance.release();
     }
 
     public override string GetDescription()

@@ -115,6 +115,15 @@ public class NightVisionCamera : Item
         zoomInstance.setParameterByName("ZoomVolume", 0);
     }
 
+    private void OnDestroy()
+    {
+        if (zoomInstance.isValid())
+        {
+            zoomInstance.stop(STOP_MODE.IMMEDIATE);
+            zoomInstance.release();
+        }
+    }
+
     void SetOverlayEnabled(bool enable)
     {
         CameraOverlay.SetActive(enable);
