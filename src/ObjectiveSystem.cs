@@ -67,8 +67,8 @@ public class ObjectiveSystem : MonoBehaviour
     {
         for (int i = 0; i < m_CurrentObjectives.Length; i++)
         {
-            // Empty slots have Index 0, so looking up index 0 can match an unused slot.
-            if (m_CurrentObjectives[i].Index == index)
+            // Empty slots have Index 0, so they are skipped when matching an index.
+            if (m_CurrentObjectives[i].Index == index && !string.IsNullOrWhiteSpace(m_CurrentObjectives[i].Description))
             {
                 m_CurrentObjectives[i].Description = newText;
                 UpdateObjectiveUI?.Invoke();
@@ -81,7 +81,7 @@ public class ObjectiveSystem : MonoBehaviour
     {
         for (int i = 0; i < m_CurrentObjectives.Length; i++)
         {
-            if (m_CurrentObjectives[i].Index == index)
+            if (m_CurrentObjectives[i].Index == index && !string.IsNullOrWhiteSpace(m_CurrentObjectives[i].Description))
             {
                 return true;
             }
@@ -99,7 +99,7 @@ public class ObjectiveSystem : MonoBehaviour
     {
         for (int i = 0; i < m_CurrentObjectives.Length; i++)
         {
-            if (m_CurrentObjectives[i].Index == index)
+            if (m_CurrentObjectives[i].Index == index && !string.IsNullOrWhiteSpace(m_CurrentObjectives[i].Description))
             {
                 // Strike-through rich text; completing twice wraps it again.
                 string completeDescription = "<s>" + m_CurrentObjectives[i].Description + "</s>";
