@@ -62,7 +62,7 @@ public class Player : MonoBehaviour
 
         if (Brain == null)
         {
-            GameObject camera = Instantiate(m_CameraPrefab, transform.position, Quaternion.identity);
+            GameObject camera = Instantiate(m_CameraPrefab, base.transform.position, Quaternion.identity);
             Brain = camera.GetComponent<CinemachineBrain>();
         }
 
