@@ -134,7 +134,7 @@ public class PlayerBody : MonoBehaviour
         }
         else
         {
-            return animator.GetLayerIndex(layerName);
+            return animator != null ? animator.GetLayerIndex(layerName) : -1;
         }
     }
 }
