@@ -65,6 +65,7 @@ public class PlayerLook : MonoBehaviour
 
     public void SetRotation(Vector3 euler)
     {
+        euler.x = Mathf.DeltaAngle(0f, euler.x);
         Quaternion camHolderAngle = Quaternion.Euler(new Vector3(euler.x, 0f, 0f));
         Quaternion playerBodyAngle = Quaternion.Euler(new Vector3(0f, euler.y, 0f));
 
