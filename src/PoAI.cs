@@ -117,10 +117,8 @@ public class PoAi : MonoBehaviour
             PoEffects();
         else
         {
-            // Mathf.Cos takes radians, so m_TeleportAngle is read as radians here even though the
-            // other angles in this class are in degrees.
-            if (Vector3.Dot((Player.Instance.transform.position - transform.position).normalized,
-                Player.Instance.transform.forward) >= Mathf.Cos(m_TeleportAngle))
+            if (Vector3.Dot((transform.position - Player.Instance.transform.position).normalized,
+                Player.Instance.transform.forward) >= Mathf.Cos(m_TeleportAngle * Mathf.Deg2Rad))
             {
                 // While the player is facing it, any mouse movement of 0.1 or more makes it jump
                 // out of view again.
@@ -165,8 +163,8 @@ public class PoAi : MonoBehaviour
         if (currentAgro >= m_MaxAgro)
         {
             currentAgro = m_MaxAgro;
-            // unwindDelay gets the raw delay, not Time.time plus the delay.
-            unwindDelay = m_UnwindDelay;
+            // unwindDelay gets Time.time plus the delay.
+            unwindDelay = Time.time + m_UnwindDelay;
             if (Vector3.Distance(Player.Instance.transform.position, CollectAI.Instance.transform.position) <= 8.0f)
                 AudioActions.PlayerMadeNoise?.Invoke(1);
 
@@ -329,9 +327,10 @@ public class PoAi : MonoBehaviour
         RuntimeManager.GetEventDescription(soundToPlay).loadSampleData();
 
         EventInstance soundInstance = RuntimeManager.CreateInstance(soundToPlay);
-        // Only the last instance is kept. The instances are never released here.
+        // Only the last instance is kept. Each instance is released once started and frees itself when it stops.
         currentInstance = soundInstance;
         soundInstance.set3DAttributes(RuntimeUtils.To3DAttributes(soundOrigin));
         soundInstance.start();
+        soundInstance.release();
     }
 }
