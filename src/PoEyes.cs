@@ -46,7 +46,7 @@ public class PoEyes : MonoBehaviour
     Vector3 GetPosition()
     {
         Vector3 direction = Quaternion.AngleAxis(UnityEngine.Random.Range(-Angle, Angle), Vector3.up) * Player.Instance.transform.forward;
-        return Player.Instance.transform.position - direction * MaxDistance;
+        return Player.Instance.transform.position - direction * ((MinDistance + MaxDistance) * 0.5f);
     }
     void PoTransparency()
     {
