@@ -87,11 +87,14 @@ public class PoPropHuntGhost : MonoBehaviour
 			SetState(State.GuardCustard, true, true);
 		else
 			SetState(State.Hidden, true,  true);
-
-		CreateDeathSound();
 	}
 	void CreateDeathSound()
 	{
+		if (deathSound.isValid())
+		{
+			deathSound.stop(STOP_MODE.ALLOWFADEOUT);
+			deathSound.release();
+		}
 		deathSound = RuntimeManager.CreateInstance(_poKillSoundRef);
 		deathSound.set3DAttributes(RuntimeUtils.To3DAttributes(transform.position + Vector3.up));
 		deathSound.start();
@@ -252,6 +255,12 @@ public class PoPropHuntGhost : MonoBehaviour
 				spawnTimer = _spawnTimeRange[spawnCount].Random();
 			_body    .gameObject.SetActive(false);
 			_killEffectVolume.weight = 0;
+			if (deathSound.isValid())
+			{
+				deathSound.stop(STOP_MODE.ALLOWFADEOUT);
+				deathSound.release();
+			}
+			deathSound = default;
 		}
 		else if (s is State.GuardCustard)
 		{
