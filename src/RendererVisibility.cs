@@ -33,8 +33,8 @@ public class RendererVisibility : MonoBehaviour
         Vector3 dir = m_RayTarget.position-player.CameraHolder.position;
         Debug.DrawRay(player.CameraHolder.position, dir, Color.blue);
         
-        // The field of view value is passed straight to Mathf.Cos, which takes radians.
-        if (dot < Mathf.Cos(player.Camera.fieldOfView) && Physics.Raycast(player.CameraHolder.position, dir, out RaycastHit hit, Mathf.Infinity, m_LayerMask) && hit.collider == _collider)
+        // The field of view value is converted from degrees to radians for Mathf.Cos.
+        if (dot < Mathf.Cos(player.Camera.fieldOfView * Mathf.Deg2Rad) && Physics.Raycast(player.CameraHolder.position, dir, out RaycastHit hit, Mathf.Infinity, m_LayerMask) && hit.collider == _collider)
         {
             return true;
         }
