@@ -87,8 +87,8 @@ public class RetardedTerrainFixer : MonoBehaviour
             go.isStatic = true;
 
             var scale = go.transform.localScale;
-            // Width scales x only, while height scales both y and z.
-            scale.Scale(new Vector3(t.widthScale, t.heightScale, t.heightScale));
+            // Width scales both x and z, while height scales y only.
+            scale.Scale(new Vector3(t.widthScale, t.heightScale, t.widthScale));
             go.transform.localScale = scale;
             
             RemoveNonCollidersRecoursive(go.transform);
