@@ -59,7 +59,6 @@ public class HealthGUI : MonoBehaviour
         m_StatusOverlay.color = overlayColor;
 
         heartbeatSoundInstance = RuntimeManager.CreateInstance(m_HeartbeatSound);
-        heartbeatSoundInstance.start();
 
     }
 
@@ -90,11 +89,20 @@ public class HealthGUI : MonoBehaviour
     }
 
     /// <summary>
-    /// The heartbeat is stopped and released on disable; enabling again does not restart it.
+    /// The heartbeat is stopped on disable, started again on enable and released on destroy.
     /// </summary>
     private void OnDisable()
     {
         heartbeatSoundInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+    }
+
+    private void OnEnable()
+    {
+        heartbeatSoundInstance.start();
+    }
+
+    private void OnDestroy()
+    {
         heartbeatSoundInstance.release();
     }
 

@@ -15,8 +15,12 @@ public class ReverbController : MonoBehaviour
 
     private void OnDisable()
     {
-        // Instance is stopped and released here, so re-enabling does not recreate it.
+        // Instance is stopped here and released on destroy, so re-enabling can play it again.
         currentInstance.stop(STOP_MODE.IMMEDIATE);
+    }
+
+    private void OnDestroy()
+    {
         currentInstance.release();
     }
 
