@@ -848,9 +848,11 @@ namespace STR.AI2
 
                         if (Vector3.Distance(transform.position, playerFacingPoint) <= m_AmbushCompletionDistance)
                         {
-                            // Reaching the spot ahead of the player forces awareness on without
-                            // filling the detection meter.
+                            // Reaching the spot ahead of the player forces awareness on and
+                            // fills the detection meter.
                             awareness = PlayerAwareness.Aware;
+                            playerDetection = 1f;
+                            aiTags.Add(AITags.SpottedPlayer);
 
                             aiTags.Remove(AITags.AmbushPlayer);
                             CompleteAction();
@@ -943,6 +945,8 @@ namespace STR.AI2
                         // While teleporting, the player's yaw is pulled towards Tinky at three
                         // times deltaTime per frame, so the animation plays in view.
                         ForceLookAt();
+
+                        currentAnimatorState = _animator.GetCurrentAnimatorStateInfo(0);
 
                         if (!_animator.IsInTransition(0) && !currentAnimatorState.IsName(teleportStateName))
                         {
@@ -1108,7 +1112,7 @@ namespace STR.AI2
             var dot = Vector3.Dot(dirPlayer, Player.Instance.transform.forward);
             float hFov = Camera.VerticalToHorizontalFieldOfView(Player.Instance.Camera.fieldOfView, Player.Instance.Camera.aspect);
 
-            return dot < Mathf.Cos(hFov);
+            return dot < Mathf.Cos(hFov * Mathf.Deg2Rad);
         }
 
         /// <summary>
