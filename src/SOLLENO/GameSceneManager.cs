@@ -119,9 +119,11 @@ namespace STR
             
             AudioSystem.environmentBus.stopAllEvents(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
             Dialogue.StopAllDialogue();
-            // Set only after the early returns above; any exception past this point leaves it true
-            // and blocks every later load.
+            // Set only after the early returns above; the finally below clears it even if the
+            // swap throws.
             isLoading = true;
+            try
+            {
             
             var preSceneState = SceneManager.GetActiveScene();
 
@@ -210,7 +212,11 @@ namespace STR
 
             await UnloadDummyScene();
 
-            isLoading = false;
+            }
+            finally
+            {
+                isLoading = false;
+            }
         }
         
         const string DUMMY_SCENE = "DUMMY_SCENE";
