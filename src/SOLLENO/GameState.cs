@@ -155,6 +155,9 @@ namespace STR
             }
         }
 
+        static readonly object saveLock = new object();
+        static readonly System.Collections.Generic.Dictionary<string, int> saveSequence = new System.Collections.Generic.Dictionary<string, int>();
+
         static async UniTask SaveObject(ScriptableObject obj, string path, bool pretty)
         {
             if (!obj)
@@ -167,10 +170,21 @@ namespace STR
             // obj do not reach the write.
             var copy = UnityEngine.Object.Instantiate(obj);
 
+            int seq;
+            lock (saveLock)
+            {
+                saveSequence.TryGetValue(path, out seq);
+                saveSequence[path] = ++seq;
+            }
+
             await UniTask.SwitchToThreadPool();
 
             var solleno = JsonUtility.ToJson(copy, pretty);
-            System.IO.File.WriteAllText(path, solleno);
+            lock (saveLock)
+            {
+                if (saveSequence[path] == seq)
+                    System.IO.File.WriteAllText(path, solleno);
+            }
         }
     }
 }
