@@ -73,6 +73,8 @@ namespace STR.AI
                 // added more than once.
                 if (index != currentActiveAttack)
                 {
+                    if (currentActiveAttack >= 0)
+                        m_AvailableAttacks[currentActiveAttack].Trigger.onTriggerEnter -= OnAttackHit;
                     landedHit = false;
                     currentActiveAttack = index;
                     PlayAttackSounds(attack.AttackSounds, AxeAttackSoundId.Swoosh);
@@ -175,6 +177,7 @@ namespace STR.AI
             var inst = RuntimeManager.CreateInstance(attackEvent);
             // Only the latest instance is kept, and that is the one stopped and released on
             // destroy.
+            currentInstance.release();
             currentInstance = inst;
             if (position.HasValue)
                 inst.set3DAttributes(RuntimeUtils.To3DAttributes(position.Value));
