@@ -317,7 +317,8 @@ namespace STR.AI2
 			        if (dist <= m_AttackDistance)
 				        CompleteAction();
 			        
-			        _agent.SetDestination(currentPoint.position);
+			        if (currentPoint != null)
+				        _agent.SetDestination(currentPoint.position);
 
 			        LookAtPlayer();
 			        break;
@@ -541,11 +542,11 @@ namespace STR.AI2
             currentHits += amount;
 			
 			// Hits accumulate across phases. With defaults, the third hit starts the transition
-			// and the fifth, in phase 1, sets Die.
+			// and the fifth or a later one, in phase 1, sets Die.
 			if (currentHits == m_HitsForTransition && currentPhase == 0)
 				ScheduleDescriptionExt.Add(ref aiTags, AITags.InitiateTeleport);
 			
-			if (currentHits == m_HitsForTransition + m_HitsForDeath && currentPhase > 0)
+			if (currentHits >= m_HitsForTransition + m_HitsForDeath && currentPhase > 0)
 				ScheduleDescriptionExt.Add(ref aiTags, AITags.Die);
         }
     }
