@@ -51,6 +51,7 @@ public class ObjectSpawner : MonoBehaviour
             return;
 
         int Amount = amount;
+        selectedPoints.Clear();
         List<Spawnpoint> pPoints = new List<Spawnpoint>(CollectSpawnpoints);
 
         GameObject prefab;
