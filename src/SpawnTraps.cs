@@ -168,6 +168,14 @@ public class SpawnTraps : MonoBehaviour
 					Debug.LogError($"Invalid item spawn position ({nextPoint})", nextPoint);
 				}
 
+				if (testList != null)
+				{
+					testList.Add((i, position));
+					spawnedPositions.Add(position);
+					remaining++;
+					continue;
+				}
+
 				var newObject = Instantiate(spawnDesc.@object, position, rotation);
 				
 				SceneManager.MoveGameObjectToScene(newObject.gameObject, gameObject.scene);
