@@ -545,7 +545,7 @@ namespace SysaNex.CoreAI
                 // Warping stays active only until the markup's end time; once past it on every
                 // warped channel, the warp is cleared.
                 hasWarped |= animState.normalizedTime < markup.m_MotionWarpingTime.Max;
-                if (animState.normalizedTime < markup.m_MotionWarpingTime.Max ||
+                if (animState.normalizedTime < markup.m_MotionWarpingTime.Max &&
                     animState.normalizedTime >= markup.m_MotionWarpingTime.Min)
                 {
                     //Maintain current translation speed value so that have the same speed as the original motion
@@ -595,7 +595,7 @@ namespace SysaNex.CoreAI
 
                     //Actual motion warping code
                     var deltaWarp = Vector3.ClampMagnitude(
-                        targetDirection * (warpSpeed / deltaTime),
+                        targetDirection.normalized * (warpSpeed / deltaTime),
                         warp.maxWarpSpeed);
 
                     deltaPosition = deltaWarp * deltaTime;
@@ -606,7 +606,7 @@ namespace SysaNex.CoreAI
             if ((warp.flags & WarpFlags.Rotation) != 0)
             {
                 hasWarped |= animState.normalizedTime < markup.m_OrientationWarpingTime.Max;
-                if (animState.normalizedTime < markup.m_OrientationWarpingTime.Max ||
+                if (animState.normalizedTime < markup.m_OrientationWarpingTime.Max &&
                     animState.normalizedTime >= markup.m_OrientationWarpingTime.Min)
                 {
                     Quaternion currentRotation = markup.SampleRootRotation(animState.normalizedTime);
@@ -694,7 +694,7 @@ namespace SysaNex.CoreAI
         public void SetIKReferencePose(HashedString stateName, float blendTime)
         {
             if (m_IKReferenceAnimator)
-                m_IKReferenceAnimator.PlayInFixedTime(stateName.GetHashCode(), 0, blendTime);
+                m_IKReferenceAnimator.CrossFadeInFixedTime(stateName.GetHashCode(), blendTime, 0);
         }
 
         public void SetFloatParameter(HashedString paramName, float value)
