@@ -290,14 +290,19 @@ namespace SysaNex.CoreAI
                 // below.
                 if(fetch.frameRequested >= rejectPathFrame)
                 {
-                    // On failure the old spline and corners are kept, but the status and version
-                    // still update.
+                    // On failure the old spline and corners are kept unless no path has arrived
+                    // since the last reset, but the status and version still update.
                     if((fetch.status & ~PathQueryStatus.StatusDetailMask) != PathQueryStatus.Failure)
                     {
                         pathSpline.Clear();
                         pathSpline.CopyFromNoResize(in fetch.postProcessor.spline);
                         
                         pathCorners.CopyFrom(ref fetch.postProcessor.corners);
+                    }
+                    else if(pathVersion <= rejectPathVersion)
+                    {
+                        pathSpline.Clear();
+                        pathCorners.Clear();
                     }
                     lastClosestPoint = default;
                     
