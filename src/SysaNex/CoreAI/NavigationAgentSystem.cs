@@ -219,15 +219,15 @@ namespace SysaNex.CoreAI
 
                         if (RVO.IntersectRayLine(new Ray2D(requestingAgent.position, requestingAgent.goalVelocity), line, out float t0))
                         {
-                            // t0 is a parameter along the ray whose direction is the velocity
-                            // itself, so velocity·t0 is already a relative velocity.
-                            Vector2 candidate = requestingAgent.goalVelocity * t0;
+                            // t0 is a distance along the ray, whose direction is normalized, so
+                            // direction·t0 is a relative velocity.
+                            Vector2 candidate = requestingAgent.goalVelocity.normalized * t0;
                             candidates.Add(candidate);
                         }
 
                         if (RVO.IntersectRayLine(new Ray2D(requestingAgent.position, requestingAgent.velocity), line, out t0))
                         {
-                            Vector2 candidate = requestingAgent.velocity * t0;
+                            Vector2 candidate = requestingAgent.velocity.normalized * t0;
                             candidates.Add(candidate);
                         }
 
