@@ -160,9 +160,11 @@ namespace SysaNex.CoreAI {
                                 finishedStatus = status;
                             } else {
                                 Debug.LogError( $"Nav query failed with the status: {statusFlags}" );
-                                // Ends the loop but reports the EndFindPath status, not the
-                                // straight-path failure, so the status can read Success while the
-                                // output lists stay empty.
+                                // Ends the loop, clears the output lists and reports the
+                                // straight-path failure.
+                                output.Clear();
+                                outputVertexSides.Clear();
+                                status = PathQueryStatus.Failure | ( findStraightPathStatus & PathQueryStatus.StatusDetailMask );
                                 finishedStatus = status;
                             }
                         
