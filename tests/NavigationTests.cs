@@ -173,10 +173,11 @@ namespace Tests
             Assert.Null(RVO.CreateRVO(in a, in behind));
             var cones = new[] { RVO.CreateRVO(in a, in b).Value, RVO.CreateRVO(in a, in c).Value };
 
-            // Heading straight on runs into b's cone; a velocity turned away is in none.
+            // Heading straight on runs into b's cone, and past it into c's, whose path crosses it; a velocity turned
+            // away is in none.
             Assert.Equal(0, RVO.IsInAnyCone(a.position + a.goalVelocity, cones, -1));
             Assert.Equal(-1, RVO.IsInAnyCone(a.position + new Vector2(0, -2), cones, -1));
-            Assert.Equal(-1, RVO.IsInAnyCone(a.position + a.goalVelocity, cones, 0));
+            Assert.Equal(1, RVO.IsInAnyCone(a.position + a.goalVelocity, cones, 0));
 
             // The other cone's edges split b's left edge into pieces: sorted, from 0 to the range.
             var t = new NativeList<float>(8, Allocator.Temp);

@@ -83,13 +83,14 @@ namespace SysaNex.CoreAI
             var b = 2f * p.x * (r * r);
             var c3 = r * r * r * r - r * r * (p.y * p.y);
 
-            var sqrtStuff = Mathf.Sqrt(b * b - 4 * a * c3);
+            var sqrtStuff = Mathf.Sqrt(Mathf.Max(0f, b * b - 4 * a * c3));
             var x1 = (-b - sqrtStuff) / (2 * a);
             var x2 = (-b + sqrtStuff) / (2 * a);
 
             // solve the quadratic and get the y components of the tangents
-            var y1 = (r * r + p.x * x1) / p.y;
-            var y2 = (r * r + p.x * x2) / p.y;
+            var h  = Mathf.Sqrt(a - r * r);
+            var y1 = (r * r * p.y - Mathf.Sign(p.y) * r * h * p.x) / a;
+            var y2 = (r * r * p.y + Mathf.Sign(p.y) * r * h * p.x) / a;
 
             // The centre is added back to undo the shift to the origin made above.
             t1 = new Vector2(x1, y1) + c;
@@ -307,14 +308,14 @@ namespace SysaNex.CoreAI
             }
 
             // u is the relative velocity a0 - a1 and v points from a0 to a1. Equal velocities make
-            // a equal to 0, which gives a division by zero below.
+            // a equal to 0, and such agents never meet.
             var u    = a0.velocity - a1.velocity;
             var a    = Vector2.Dot(u, u);
             var b    = Vector2.Dot(v, u);
             var disc = b * b - a * c;
 
             // if the discriminant < 0, then there is no overlap
-            if (disc < 0f)
+            if (disc < 0f || a == 0f)
             {
                 return float.PositiveInfinity;
             }
@@ -339,14 +340,14 @@ namespace SysaNex.CoreAI
         {
             // Formula:
             // d = (position_a - position_b).magnitude - (a1Radius + a2Radius)
-            // timeToCollision = d / (maxSpeed + (velocity_b .dot. (position_a - position_b)))
+            // timeToCollision = d / (maxSpeed + (velocity_b .dot. (position_a - position_b).normalized))
             var d = (a1.position - a2.position).magnitude - (a1Radius + a2Radius);
             if (d < 0.0f)
             {
                 return 0.0f;
             }
 
-            var denom = a1.maxSpeed + Vector2.Dot(a2.velocity, a1.position - a2.position);
+            var denom = a1.maxSpeed + Vector2.Dot(a2.velocity, (a1.position - a2.position).normalized);
 
             return d / denom;
         }
@@ -394,7 +395,7 @@ namespace SysaNex.CoreAI
                 // base case with uniform centering
                 Vector2       apexBase    = agent.position;
                 float         lambda      = ignore ? 1.0f : 0.5f;
-                Vector2       apexAvgVelo = (1.0f - lambda) * -agent.velocity + lambda * obstacle.velocity;
+                Vector2       apexAvgVelo = (1.0f - lambda) * agent.velocity + lambda * obstacle.velocity;
                 var           apex        = apexBase + apexAvgVelo;
                 RVOCone coneBase    = new ();
                 Vector2       left        = (t1 - agent.position).normalized;
