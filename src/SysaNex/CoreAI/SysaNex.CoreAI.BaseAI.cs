@@ -242,17 +242,16 @@ namespace SysaNex.CoreAI
 				{
 					lastActionResult = StateUpdateWithChecks(Action, ActionEvent.Update);
 					applyActionResult(lastActionResult);
-					// After Update, Continue ends the frame while EndFrame keeps the loop going;
-					// this is the reverse of the checks above.
-					if (lastActionResult == ActionResult.CompleteAndEndFrame || lastActionResult == ActionResult.Continue )
+					// After Update, Continue and EndFrame both end the frame.
+					if (lastActionResult == ActionResult.CompleteAndEndFrame || lastActionResult == ActionResult.Continue || lastActionResult == ActionResult.EndFrame )
 					{
 						break;
 					}
 				}
 			}
 
-			// This throws when _debug_text is not assigned.
-			if (_debug_text.isActiveAndEnabled)
+			// Skipped when _debug_text is not assigned.
+			if (_debug_text != null && _debug_text.isActiveAndEnabled)
 			{
 				debug_builder.Append("Action: ").Append(ActionSafe).Append("\n");
 				debug_builder.Append("Interrupts: ").Append(interrupts).Append("\n");

@@ -690,7 +690,7 @@ namespace SysaNex.CoreAI
 
         protected override void AfterUpdate() 
         {
-            if (_debug_text.isActiveAndEnabled) 
+            if (_debug_text != null && _debug_text.isActiveAndEnabled) 
             {
                 _debug_text.SetText(debug_builder);
             }
