@@ -67,12 +67,13 @@ namespace Tests
             Assert.Contains("\"maxChapter\":1,\"chapter\":1", Save(data));
         }
 
-        // Facing back: a trap laid 3 m behind the start; Tinky, called from behind the player who is back at the start,
-        // runs into it.
+        // Facing back: a trap laid 3 m out from the start, 101.5 degrees right of the way to the door, where the first
+        // teleport outside the player's view lands; Tinky, called while the player is back at the start facing the
+        // door, runs into it.
         static readonly string[] TrapTinky =
         {
-            "#key W 40", "give Trap", "#key Digit1", "#wait 40", "#key LeftButton 130", "#wait 30",
-            "#mouse 900 0", "#wait 40", "#key W 40", "#wait 10", "tinky_afk 0 -1", "#wait 200",
+            "#mouse -392 0", "#wait 30", "#key W 40", "give Trap", "#key Digit1", "#wait 40", "#key LeftButton 130", "#wait 30",
+            "#mouse 900 0", "#wait 40", "#key W 40", "#mouse 392 0", "#wait 30", "tinky_afk 0 -1", "#wait 200",
         };
 
         [Fact]

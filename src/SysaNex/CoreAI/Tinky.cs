@@ -1243,11 +1243,10 @@ namespace SysaNex.CoreAI
             var playerLookDir = camera.transform.forward;
             var playerLookDirXZ = playerLookDir.X0Z();
 
-            float horizontalFOV = camera.fieldOfView;
             float verticalFOV = camera.fieldOfView;
             while (i < maxAttempts && !didPath)
             {
-                didPath |= SelectTeleportPointPathfind(directionRandomState, pivot, playerLookDirXZ, minDistance, maxDistance, horizontalFOV, verticalFOV, flags, out point);
+                didPath |= SelectTeleportPointPathfind(directionRandomState, pivot, playerLookDirXZ, minDistance, maxDistance, verticalFOV, camera.aspect, flags, out point);
                 i++;
 
                 // The direction moves along a golden-ratio sequence between tries, spreading the
