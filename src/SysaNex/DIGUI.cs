@@ -359,6 +359,7 @@ namespace SysaNex
             ImGui.InputTextMultiline("", ref text, (uint)text.Length, ImGui.CalcTextSize(text) + new Vector2(10, 10), ImGuiInputTextFlags.ReadOnly);
             ImGui.PopStyleColor();
             ImGui.PopItemWidth();
+            ImGui.PopID();
         }
 
         public static void LabelNoFormat(string text)
@@ -388,6 +389,11 @@ namespace SysaNex
             }
 
             ImGui.TextColored(ColorUtils.FromHEX(color), NotNull(text));
+
+            if (width != float.NegativeInfinity)
+            {
+                ImGui.PopItemWidth();
+            }
         }
 
         public static float FloatField(float value)
@@ -399,6 +405,7 @@ namespace SysaNex
         {
             PushControlID();
             ImGui.DragFloat(NotNull(label), ref value);
+            ImGui.PopID();
             return value;
         }
 
@@ -411,6 +418,7 @@ namespace SysaNex
         {
             PushControlID();
             ImGui.DragInt(NotNull(label), ref value);
+            ImGui.PopID();
             return value;
         }
 
@@ -449,17 +457,18 @@ namespace SysaNex
             }
 
             // Encodes the label as a null-terminated UTF-8 string on the stack. The buffer holds
-            // one byte per char plus the terminator, so text that needs more than one byte per
-            // char does not fit.
-            byte* labelBytes = stackalloc byte[label.Length + 1];
+            // the UTF-8 byte count plus the terminator.
+            int labelByteCount = System.Text.Encoding.UTF8.GetByteCount(label);
+            byte* labelBytes = stackalloc byte[labelByteCount + 1];
             bool updated;
-            int encodedLabelSize = System.Text.Encoding.UTF8.GetBytes(label, new System.Span<byte>(labelBytes, label.Length));
+            int encodedLabelSize = System.Text.Encoding.UTF8.GetBytes(label, new System.Span<byte>(labelBytes, labelByteCount));
             labelBytes[encodedLabelSize] = (byte)'\0';
 
             if (hint != null)
             {
-                byte* hintBytes = stackalloc byte[hint.Length + 1];
-                int encodedHintSize = System.Text.Encoding.UTF8.GetBytes(hint, new System.Span<byte>(hintBytes, hint.Length));
+                int hintByteCount = System.Text.Encoding.UTF8.GetByteCount(hint);
+                byte* hintBytes = stackalloc byte[hintByteCount + 1];
+                int encodedHintSize = System.Text.Encoding.UTF8.GetBytes(hint, new System.Span<byte>(hintBytes, hintByteCount));
                 hintBytes[encodedHintSize] = (byte)'\0';
 
                 updated = ImGuiNative.igInputTextWithHint(labelBytes, hintBytes, (byte*)value.GetUnsafePtr(), (uint)value.Capacity, flags, callback, null) != 0;
@@ -474,6 +483,11 @@ namespace SysaNex
                 // ImGui writes a null-terminated string into the buffer, so the NativeText length
                 // is reset to the position of the first zero byte.
                 value.Length = value.IndexOf(0);
+            }
+
+            if (label == "")
+            {
+                ImGui.PopID();
             }
 
             return updated;
