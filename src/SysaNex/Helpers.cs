@@ -190,8 +190,8 @@ namespace SysaNex
 
         /// <summary>
         /// Position in the history for the arrow keys. Up reads the entry at this index and then
-        /// moves it back by one, capped at the number of entries; Down reads and then moves it
-        /// forward, stopping at 0.
+        /// moves it back by one, capped at the number of entries; Down moves it forward, stopping
+        /// at 0, and reads the entry newer than the one shown last.
         /// </summary>
         int commandIndex = 0;
 
@@ -206,26 +206,26 @@ namespace SysaNex
 
         /// <summary>
         /// Replaces the text in the ImGui edit buffer with the given text and puts the cursor at
-        /// the end. It assumes one byte per char, like the label encoding in DIGUI.
+        /// the end, sizing the buffer to the UTF-8 byte count as the label encoding in DIGUI does.
         /// </summary>
         internal static unsafe void tf(ImGuiInputTextCallbackData* ptr, string text) //target function
         {
             string s = text;
 
             //encode s to buffer
-            byte* bytes = stackalloc byte[s.Length + 1];
+            int byteCount = Encoding.UTF8.GetByteCount(s);
+            byte* bytes = stackalloc byte[byteCount + 1];
             try
             {
-                int encoded = Encoding.UTF8.GetBytes(s, new Span<byte>(bytes, s.Length));
-                // The terminator goes at the char count, which matches the encoded length only for
-                // single-byte text.
-                bytes[s.Length] = 0;
+                int encoded = Encoding.UTF8.GetBytes(s, new Span<byte>(bytes, byteCount));
+                // The terminator goes right after the encoded bytes and is copied with them.
+                bytes[encoded] = 0;
 
-                UnsafeUtility.MemCpy((void*)ptr->Buf, bytes, encoded);
+                UnsafeUtility.MemCpy((void*)ptr->Buf, bytes, encoded + 1);
 
                 ptr->BufDirty = 1;
                 ptr->BufTextLen = encoded;
-                ptr->CursorPos = s.Length;
+                ptr->CursorPos = encoded;
             }
             catch (Exception e)
             {
@@ -321,7 +321,7 @@ namespace SysaNex
                     }
                     else if (eventKey == ImGuiKey.DownArrow)
                     {
-                        int index = commandIndex;
+                        int index = commandIndex - 2;
                         commandIndex = Mathf.Max(0, --commandIndex);
 
                         if (index >= 0 && index < enteredCommands.Count)
