@@ -150,8 +150,11 @@ namespace SysaNex
             MoveButBetter(ref currPosition, velocity, in groundCheck, out hadAnyGroundLastFrame);
 
             // Measured from the positional change, not the requested velocity, so RealSpeedVector
-            // reflects walls, slides and snaps; a zero deltaTime divides by zero.
-            lastVelocity = (currPosition - transform.position) / Time.deltaTime;
+            // reflects walls, slides and snaps; a zero deltaTime keeps the previous value.
+            if (Time.deltaTime > 0f)
+            {
+                lastVelocity = (currPosition - transform.position) / Time.deltaTime;
+            }
 
 
             transform.position = currPosition;
@@ -237,9 +240,10 @@ namespace SysaNex
             {
                 iterations++;
 
-                (Vector3 top, Vector3 bottom) = GetCapsulePoints(resolvedPosition);
-                // The query is rerun from the same position every iteration, and pushes from every
-                // pass are summed into the result.
+                Vector3 testPosition = resolvedPosition + depenetrationVector;
+                (Vector3 top, Vector3 bottom) = GetCapsulePoints(testPosition);
+                // The query is rerun from the position pushed so far every iteration, and pushes
+                // from every pass are summed into the result.
                 int count = OverlapCapsuleNonAlloc(top, bottom, capsule.radius, depentrationOverlapCache, collisionMask, QueryTriggerInteraction.Ignore);
 
                 if (count <= 0)
@@ -257,7 +261,7 @@ namespace SysaNex
                         continue;
 
                     bool penetrationPossible = ComputePenetration(
-                        capsule, resolvedPosition, transform.rotation,
+                        capsule, testPosition, transform.rotation,
                         hit, hit.transform.position, hit.transform.rotation,
                         out Vector3 direction, out float distance
                     );
@@ -745,7 +749,10 @@ namespace SysaNex
                     groundedInfo.surfaceType = GetNormalSurfaceType(groundedInfo.normal);
 
                     if (groundedInfo.surfaceType == SurfaceType.Stable)
+                    {
+                        position = tempPosition + direction * Max(0f, hit.distance - SkinWidth);
                         return groundedInfo;
+                    }
                     
                     Vector3 position1 = hit.point;
                     

@@ -595,7 +595,7 @@ namespace SysaNex.CoreAI
 
                     //Actual motion warping code
                     var deltaWarp = Vector3.ClampMagnitude(
-                        targetDirection.normalized * (warpSpeed / deltaTime),
+                        targetDirection.normalized * (warpSpeed / Mathf.Max(0.00012207031f, deltaTime)),
                         warp.maxWarpSpeed);
 
                     deltaPosition = deltaWarp * deltaTime;
