@@ -112,23 +112,28 @@ namespace SysaNex
 
             firedEventsCache.Clear();
 
-            for (int j = 0; j < animationClips.Count; j++)
+            // One extra pass per loop boundary crossed in this step, shifted back by whole loops,
+            // so markers near the start of the clip are checked too.
+            for (float w = 0; w == 0 || time - w >= 0; w++)
             {
-                AnimatorClipInfo clip = animationClips[j];
-                var markupInfo = AnimationMarkupDB.FindMarkup(clip.clip);
+                for (int j = 0; j < animationClips.Count; j++)
+                {
+                    AnimatorClipInfo clip = animationClips[j];
+                    var markupInfo = AnimationMarkupDB.FindMarkup(clip.clip);
 
-                // A clip is skipped when it has no markup or no clip, or its weight is at or below
-                // MinWeightToFire. With the default of 0, zero-weight clips never fire.
-                if (!markupInfo || !clip.clip || clip.weight <= this.MinWeightToFire)
-                    continue;
+                    // A clip is skipped when it has no markup or no clip, or its weight is at or below
+                    // MinWeightToFire. With the default of 0, zero-weight clips never fire.
+                    if (!markupInfo || !clip.clip || clip.weight <= this.MinWeightToFire)
+                        continue;
 
-                CollectEvents(markupInfo, prev, time, clip);
+                    CollectEvents(markupInfo, prev - w, time - w, clip);
+                }
+
+                // This behaviour's own events get a default clipInfo, so they carry no clip and a
+                // weight of 0.
+                CollectOneShotEvents(prev - w, time - w, default, m_OneShotEvents);
+                CollectRangeEvents(prev - w, time - w, default, m_RangeEvents);
             }
-
-            // This behaviour's own events get a default clipInfo, so they carry no clip and a
-            // weight of 0.
-            CollectOneShotEvents(prev, time, default, m_OneShotEvents);
-            CollectRangeEvents(prev, time, default, m_RangeEvents);
 
             lastTime = normalisedTime;
             SendCachedEvents(animator, layerIndex, ref stateInfo);
@@ -212,6 +217,7 @@ namespace SysaNex
             // Cleared first, so the exit sends only the closing range events.
             firedEventsCache.Clear();
             SendActiveRangeEvents();
+            activeRangedMarkers.Clear();
             SendCachedEvents(animator, layerIndex, ref stateInfo);
         }
 
