@@ -98,11 +98,11 @@ namespace SysaNex.Utilities.Splines
 			if (math.any(discriminant > math.float3(0f)))
 			{
 				float3 root = math.sqrt(math.abs(discriminant));
-				// When cubic is zero on an axis, the division yields infinity or NaN. The result
-				// is only used for axes with a positive discriminant.
-				float3 firstT = math.clamp((-quadratic - root) / cubic, (float3)0f, (float3)1f);
+				// When cubic is zero on an axis, the derivative is linear and its single root is
+				// used instead. The result is only used for axes with a positive discriminant.
+				float3 firstT = math.clamp(math.select((-quadratic - root) / cubic, -linear / (2f * quadratic), cubic == 0f), (float3)0f, (float3)1f);
 				float3 firstInverse = 1f - firstT;
-				float3 secondT = math.clamp((-quadratic + root) / cubic, (float3)0f, (float3)1f);
+				float3 secondT = math.clamp(math.select((-quadratic + root) / cubic, -linear / (2f * quadratic), cubic == 0f), (float3)0f, (float3)1f);
 				float3 secondInverse = 1f - secondT;
 				float3 firstPoint = firstInverse * firstInverse * firstInverse * (float3)p0 + 3f * firstInverse * firstInverse * firstT * (float3)p1 + 3f * firstInverse * firstT * firstT * (float3)p2 + firstT * firstT * firstT * (float3)p3;
 				float3 secondPoint = secondInverse * secondInverse * secondInverse * (float3)p0 + 3f * secondInverse * secondInverse * secondT * (float3)p1 + 3f * secondInverse * secondT * secondT * (float3)p2 + secondT * secondT * secondT * (float3)p3;
