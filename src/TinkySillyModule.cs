@@ -181,7 +181,7 @@ public class TinkySillyModule : MonoBehaviour
 	{
 		float num = Vector3.Dot((Player.Instance.transform.position - base.transform.position).normalized, Player.Instance.transform.forward);
 		_horizontalFOV = Camera.VerticalToHorizontalFieldOfView(Player.Instance.Camera.fieldOfView, Player.Instance.Camera.aspect);
-		return num < Mathf.Cos(Player.Instance.Camera.fieldOfView);
+		return num < Mathf.Cos(Player.Instance.Camera.fieldOfView * Mathf.Deg2Rad);
 	}
 
 	public void AddAnger(float amount)
