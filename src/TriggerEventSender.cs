@@ -123,7 +123,7 @@ public class TriggerEventSender : MonoBehaviour
         {
             for (int i = 0; i < childrenTriggers.Count; i++)
             {
-                if (childrenTriggers[i].IsInTrigger(col))
+                if (childrenTriggers[i] != this && childrenTriggers[i].IsInTrigger(col))
                 {
                     return;
                 }
