@@ -15,7 +15,8 @@ public class TubbyDomeLights : MonoBehaviour
         foreach (var material in lst)
         {
             material.EnableKeyword("_");
-            material.DisableKeyword("_EMISSION");
+            if (enable) material.EnableKeyword("_EMISSION");
+            else material.DisableKeyword("_EMISSION");
         }
 
         _domeRenderer.materials = lst;
