@@ -40,7 +40,7 @@ public class WhiteDoor : MonoBehaviour
         
         // Equals a*b/(a+b-ab), which is 1 only when both are 1 and 0 when either is 0; 0.5 and 0.5
         // give 0.25/0.75 = 0.33.
-        whiteScreenMultiplier = (distanceMultiplier * dotProductMultiplier) / (distanceMultiplier + dotProductMultiplier - (distanceMultiplier * dotProductMultiplier));
+        whiteScreenMultiplier = distanceMultiplier * dotProductMultiplier == 0 ? 0 : (distanceMultiplier * dotProductMultiplier) / (distanceMultiplier + dotProductMultiplier - (distanceMultiplier * dotProductMultiplier));
         
         screenColor = whiteScreen.color;
         screenColor.a = whiteScreenMultiplier;
