@@ -138,10 +138,10 @@ namespace STR
             
             try
             {
-                string solleno = System.IO.File.ReadAllText(path);
+                string json = System.IO.File.ReadAllText(path);
                 
                 var newObj = UnityEngine.Object.Instantiate(obj);
-                JsonUtility.FromJsonOverwrite(solleno, newObj);
+                JsonUtility.FromJsonOverwrite(json, newObj);
 
                 obj = newObj;
                 
@@ -179,11 +179,11 @@ namespace STR
 
             await UniTask.SwitchToThreadPool();
 
-            var solleno = JsonUtility.ToJson(copy, pretty);
+            var json = JsonUtility.ToJson(copy, pretty);
             lock (saveLock)
             {
                 if (saveSequence[path] == seq)
-                    System.IO.File.WriteAllText(path, solleno);
+                    System.IO.File.WriteAllText(path, json);
             }
         }
     }
