@@ -208,7 +208,7 @@ namespace SysaNex
         /// Replaces the text in the ImGui edit buffer with the given text and puts the cursor at
         /// the end, sizing the buffer to the UTF-8 byte count as the label encoding in DIGUI does.
         /// </summary>
-        internal static unsafe void tf(ImGuiInputTextCallbackData* ptr, string text) //target function
+        internal static unsafe void SetInputText(ImGuiInputTextCallbackData* ptr, string text)
         {
             string s = text;
 
@@ -317,7 +317,7 @@ namespace SysaNex
                         commandIndex = Mathf.Min(enteredCommands.Count, ++commandIndex);
 
                         if (index >= 0 && index < enteredCommands.Count)
-                            tf(ptr, enteredCommands[index]);
+                            SetInputText(ptr, enteredCommands[index]);
                     }
                     else if (eventKey == ImGuiKey.DownArrow)
                     {
@@ -326,7 +326,7 @@ namespace SysaNex
 
                         if (index >= 0 && index < enteredCommands.Count)
                         {
-                            tf(ptr, enteredCommands[index]);
+                            SetInputText(ptr, enteredCommands[index]);
                         }
                         else //Clear the input past the newest command
                         {
@@ -339,7 +339,7 @@ namespace SysaNex
                     {
                         if (suggestionCache.Count > 0)
                         {
-                            tf(ptr, suggestionCache[0]);
+                            SetInputText(ptr, suggestionCache[0]);
                         }
                     }
 
