@@ -210,14 +210,12 @@ namespace SysaNex
         /// </summary>
         internal static unsafe void SetInputText(ImGuiInputTextCallbackData* ptr, string text)
         {
-            string s = text;
-
-            //encode s to buffer
-            int byteCount = Encoding.UTF8.GetByteCount(s);
+            //encode text to buffer
+            int byteCount = Encoding.UTF8.GetByteCount(text);
             byte* bytes = stackalloc byte[byteCount + 1];
             try
             {
-                int encoded = Encoding.UTF8.GetBytes(s, new Span<byte>(bytes, byteCount));
+                int encoded = Encoding.UTF8.GetBytes(text, new Span<byte>(bytes, byteCount));
                 // The terminator goes right after the encoded bytes and is copied with them.
                 bytes[encoded] = 0;
 
