@@ -282,7 +282,7 @@ public class PlayerController : MonoBehaviour, ICharacterController
         startRun &= !moveMods.IsMoveModEnabled(MoveModType.CantRun);
         // Running needs the crouch animation fully at rest and any stamina left; a tiny positive
         // stamina still allows a run.
-        startRun &= Compare.RoughlyEquals(m_CrouchAnimationTime.Value, 0f, 0.00012207031f) && stamina > 0;
+        startRun &= Compare.RoughlyEquals(m_CrouchAnimationTime.Value, 0f, Compare.REASONABLE_EPSILON) && stamina > 0;
         startRun &= CrouchAnimationTime.Value < 0.1f;
            
         // On the frame the character leaves stable ground, horizontal speed is cut by

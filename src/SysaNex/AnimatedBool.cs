@@ -34,7 +34,7 @@ namespace SysaNex {
         /// This is true only once value is within the tolerance of 1, so it reads false
         /// mid-transition.
         /// </summary>
-        public bool BoolValue => Compare.RoughlyEquals(value, 1, 0.00012207031f);
+        public bool BoolValue => Compare.RoughlyEquals(value, 1, Compare.REASONABLE_EPSILON);
         public bool Target => target;
 
         public void SetTarget(bool value) => target = value;

@@ -199,7 +199,7 @@ namespace SysaNex.CoreAI
             {
                 // Root motion becomes a velocity for the motor; the tiny floor on deltaTime avoids
                 // dividing by zero on a paused frame.
-                steering.MotorFinalVelocity = deltaPosition / Mathf.Max(0.00012207031f, Time.deltaTime);
+                steering.MotorFinalVelocity = deltaPosition / Mathf.Max(Compare.REASONABLE_EPSILON, Time.deltaTime);
             }
 
             // Rotation from animation applies whenever not in locomotion or while warping; in
@@ -595,7 +595,7 @@ namespace SysaNex.CoreAI
 
                     //Actual motion warping code
                     var deltaWarp = Vector3.ClampMagnitude(
-                        targetDirection.normalized * (warpSpeed / Mathf.Max(0.00012207031f, deltaTime)),
+                        targetDirection.normalized * (warpSpeed / Mathf.Max(Compare.REASONABLE_EPSILON, deltaTime)),
                         warp.maxWarpSpeed);
 
                     deltaPosition = deltaWarp * deltaTime;

@@ -98,7 +98,7 @@ namespace SysaNex.CoreAI
 
             // When the point sits on the circle, within 2^-13, both tangent points coincide and
             // the count is 1. Otherwise it is 2.
-            if (!Compare.RoughlyEquals(pm, r, 0.0001220703125f))
+            if (!Compare.RoughlyEquals(pm, r, Compare.REASONABLE_EPSILON))
             {
                 return 2;
             }
