@@ -88,13 +88,18 @@ public class PoPropHuntGhost : MonoBehaviour
 		else
 			SetState(State.Hidden, true,  true);
 	}
-	void CreateDeathSound()
+	void ReleaseDeathSound()
 	{
 		if (deathSound.isValid())
 		{
 			deathSound.stop(STOP_MODE.ALLOWFADEOUT);
 			deathSound.release();
 		}
+		deathSound = default;
+	}
+	void CreateDeathSound()
+	{
+		ReleaseDeathSound();
 		deathSound = RuntimeManager.CreateInstance(_poKillSoundRef);
 		deathSound.set3DAttributes(RuntimeUtils.To3DAttributes(transform.position + Vector3.up));
 		deathSound.start();
@@ -255,12 +260,7 @@ public class PoPropHuntGhost : MonoBehaviour
 				spawnTimer = _spawnTimeRange[spawnCount].Random();
 			_body    .gameObject.SetActive(false);
 			_killEffectVolume.weight = 0;
-			if (deathSound.isValid())
-			{
-				deathSound.stop(STOP_MODE.ALLOWFADEOUT);
-				deathSound.release();
-			}
-			deathSound = default;
+			ReleaseDeathSound();
 		}
 		else if (s is State.GuardCustard)
 		{
