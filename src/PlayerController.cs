@@ -193,15 +193,15 @@ public class PlayerController : MonoBehaviour, ICharacterController
         if (timeUntilRegen <= 0) 
         {
             float recoverTime = m_StaminaRecoverTime;
-            // Picks the still recovery times; the pairing reads the fields crossed, standing for
-            // still and crouching and crouching for still only.
+            // Picks the still recovery times: crouching for still and crouching, standing for
+            // still only.
             if (isStill && isCrouching)
             {
-                recoverTime = m_StaminaRecoverTimeStanding;
+                recoverTime = m_StaminaRecoverTimeCrouching;
             }
             else if (isStill)
             {
-                recoverTime = m_StaminaRecoverTimeCrouching;
+                recoverTime = m_StaminaRecoverTimeStanding;
             }
             // A full refill from 0 takes recoverTime seconds.
             stamina += Time.deltaTime * (1f / recoverTime);
