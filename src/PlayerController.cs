@@ -306,9 +306,8 @@ public class PlayerController : MonoBehaviour, ICharacterController
             if (isMoving && (m_InAirSpeed > 0f | m_InSlideSpeed > 0f))
             {
                 var velocityNoY = Vector3.ProjectOnPlane(velocity, Vector3.up);
-                // HasAnyGround here means unstable ground, so the slide speed would apply to the
-                // opposite case of what the ternary picks.
-                wildcardMovement *= motor.GroundingStatus.HasAnyGround ? m_InAirSpeed : m_InSlideSpeed;
+                // HasAnyGround here means unstable ground, where the slide speed applies.
+                wildcardMovement *= motor.GroundingStatus.HasAnyGround ? m_InSlideSpeed : m_InAirSpeed;
                 wildcardMovement += velocityNoY;
                 wildcardMovement = Vector3.ClampMagnitude(wildcardMovement, Mathf.Max(m_InAirSpeed, velocityNoY.magnitude));
                 velocity = wildcardMovement.WithY(velocity.y);
