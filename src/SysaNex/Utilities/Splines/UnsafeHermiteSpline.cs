@@ -102,8 +102,8 @@ namespace SysaNex.Utilities.Splines
             var tmp = new UnsafeHermiteSpline(AllocateBuffer(capacity, allocator));
             var minCount = Mathf.Min(capacity, knotCount);
 
-            // Copies the header along with the first minCount knots, so the old capacity is copied
-            // too and must be overwritten below. The tLUT is not copied, so Bake must run again
+            // Copies the header along with the first minCount knots, so the old capacity and knot
+            // count are copied too and must be overwritten below. The tLUT is not copied, so Bake must run again
             // after a resize.
             UnsafeUtility.MemCpy(tmp.data - HeaderSize, data - HeaderSize,
                 HeaderSize + sizeof(HermiteSplineKnot) * minCount);
@@ -114,6 +114,7 @@ namespace SysaNex.Utilities.Splines
             
             data = tmp.data;
             *capacityPtr = capacity;
+            *knotCountPtr = minCount;
         }
 
         public void Bake()
