@@ -103,8 +103,8 @@ namespace SysaNex.Utilities.Splines
             var minCount = Mathf.Min(capacity, knotCount);
 
             // Copies the header along with the first minCount knots, so the old capacity and knot
-            // count are copied too and must be overwritten below. The tLUT is not copied, so Bake must run again
-            // after a resize.
+            // count are copied too and must be overwritten below. The tLUT is not copied, so Bake
+            // must run again after a resize.
             UnsafeUtility.MemCpy(tmp.data - HeaderSize, data - HeaderSize,
                 HeaderSize + sizeof(HermiteSplineKnot) * minCount);
             
